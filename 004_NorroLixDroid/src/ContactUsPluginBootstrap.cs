@@ -1,0 +1,18 @@
+using NorroLix.Core.Settings;
+using MvvmCross;
+using MvvmCross.Platform.Plugins;
+
+using SOLTENOR.PluginFramework;
+using SOLTENOR.PluginFramework.BaseContracts;
+using SOLTENOR.Plugin.ContactUs;
+using Xamarin.Forms;
+
+namespace NorroLix.Droid
+{
+    /// <summary>
+    /// The body is empty; the plugin is chosen by the PluginLoader type argument.
+    /// </summary>
+    public class ContactUsPluginBootstrap : MvxPluginBootstrapAction<PluginLoader>
+    {
+    }
+}

@@ -1,0 +1,17 @@
+using SOLTENOR.PluginFramework.BaseContracts;
+using SOLTENOR.PluginFramework;
+using SOLTENOR.Plugin.Geolocation;
+using MvvmCross;
+using MvvmCross.Platform.Plugins;
+using Xamarin.Forms;
+using NorroLix.Core.Helpers;
+
+namespace NorroLix.Droid
+{
+    /// <summary>
+    /// The body is empty; the plugin is chosen by the PluginLoader type argument.
+    /// </summary>
+    public class GeolocationPluginBootstrap : MvxPluginBootstrapAction<PluginLoader>
+    {
+    }
+}

@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+
+using SOLTENOR.PluginFramework.BaseContracts;
+using SOLTENOR.PluginFramework.LateralFlowContracts;
+
+namespace SOLTENOR.Plugin.LateralFlowResultDTO
+{
+    /// <summary>
+    /// Upload record for one reading. It adds to the fields inherited from PortalApiModel.
+    /// </summary>
+    public class LateralFlowTestResultDTO : PortalApiModel, ILateralFlowTestDTO
+    {
+        /// <summary>
+        /// Holds the strip models themselves, not LateralFlowTestStripDTO.
+        /// </summary>
+        public List<LateralFlowTestStrip> TestStrips { get; set; }
+
+        public ObservableCollection<LateralFlowInterpretation> Interpretations { get; set; }
+
+        public string ReaderType { get; set; }
+
+        public string ReaderAnalysisType { get; set; }
+
+        public string DeviceMake { get; set; }
+
+        public string DeviceModel { get; set; }
+
+        public string DeviceOS { get; set; }
+
+        public string DeviceID { get; set; }
+
+        public string AppVersion { get; set; }
+
+        public string SOLTENORImagingVersion { get; set; }
+
+        public string Notes { get; set; }
+
+        /// <summary>
+        /// Null when no location fix is available.
+        /// </summary>
+        public double? GeolocationLatitude { get; set; }
+
+        public double? GeolocationLongitude { get; set; }
+
+        /// <summary>
+        /// Null when the model carries no barcode JSON.
+        /// </summary>
+        public List<string> Barcode { get; set; }
+
+        public string Operator { get; set; }
+
+        public TimeStampInfo TimeStampInfo { get; set; }
+
+        public string Location { get; set; }
+
+        public List<CollectionData> CollectionData { get; set; }
+
+        public string BasicImageString { get; set; }
+
+        public ColourTestResult SVTResult { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+namespace SOLTENOR.PluginFramework.LateralFlowContracts
+{
+    /// <summary>
+    /// Control line peak data, the counterpart of the T-line DTO.
+    /// </summary>
+    public class LateralFlowCLineDTO
+    {
+        public double CScore { get; set; }
+        public int CPeakPosition { get; set; }
+        public int CPeakLowerBound { get; set; }
+        public int CPeakUpperBound { get; set; }
+        public int LeftMaximaIndex { get; set; }
+        public float LeftMaximaValue { get; set; }
+        public int RightMaximaIndex { get; set; }
+        public float RightMaximaValue { get; set; }
+    }
+}
