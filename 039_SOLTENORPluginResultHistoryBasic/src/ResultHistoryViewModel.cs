@@ -295,7 +295,7 @@ namespace SOLTENOR.Plugin.ResultHistory.Basic
         {
             IScheduledTests scheduledTests = null;
             // If no IScheduledTests is registered, the count simply stays at 0.
-            if (!Soltenor.TryResolveFirst<IScheduledTests>(ref scheduledTests))
+            if (!Soltenor.TryResolveFirst<IScheduledTests>(out scheduledTests))
             {
                 return;
             }
