@@ -1,0 +1,7 @@
+namespace JalmeTix.Imaging.Logging
+{
+    public interface ILogger
+    {
+        void Log(string className, string message);
+    }
+}
