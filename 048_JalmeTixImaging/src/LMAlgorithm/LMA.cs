@@ -20,9 +20,6 @@ namespace JalmeTix.Imaging.LMAlgorithm
         private double _minDeltaChi2;
         private int _maxIterations;
         private double _lambda;
-        private double _chi2;
-        private double _incrementedChi2;
-        private int _iterationCount;
 
         /// <summary>
         /// Sets up a fit.
@@ -72,8 +69,8 @@ namespace JalmeTix.Imaging.LMAlgorithm
         /// </summary>
         public void Fit()
         {
-            _iterationCount = 0;
-            _chi2 = CalculateChi2(_parameters);
+            int iterationCount = 0;
+            double chi2 = CalculateChi2(_parameters);
             do
             {
                 UpdateAlphaAndBeta();
@@ -82,26 +79,26 @@ namespace JalmeTix.Imaging.LMAlgorithm
                 {
                     _incrementedParameters[i] = _parameters[i] + delta[i];
                 }
-                _incrementedChi2 = CalculateChi2(_incrementedParameters);
+                double incrementedChi2 = CalculateChi2(_incrementedParameters);
 
-                double previousChi2 = _chi2;
-                if (_incrementedChi2 < _chi2)
+                double previousChi2 = chi2;
+                if (incrementedChi2 < chi2)
                 {
                     Array.Copy(_incrementedParameters, _parameters, _parameters.Length);
-                    _chi2 = _incrementedChi2;
+                    chi2 = incrementedChi2;
                     _lambda /= 10.0;
                 }
                 else
                 {
                     _lambda *= 10.0;
                 }
-                _iterationCount++;
+                iterationCount++;
 
-                if (Math.Abs(previousChi2 - _incrementedChi2) < _minDeltaChi2)
+                if (Math.Abs(previousChi2 - incrementedChi2) < _minDeltaChi2)
                 {
                     break;
                 }
-            } while (_iterationCount < _maxIterations);
+            } while (iterationCount < _maxIterations);
         }
 
         private double CalculateChi2(double[] a)
