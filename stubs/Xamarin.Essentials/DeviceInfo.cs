@@ -23,6 +23,7 @@ namespace Xamarin.Essentials
 
     public static class DeviceInfo
     {
+        /// <summary>"unknown" where the machine does not say, as Android reports it.</summary>
         public static string Manufacturer => ReadSys("/sys/class/dmi/id/sys_vendor") ?? "unknown";
 
         public static string Model => ReadSys("/sys/class/dmi/id/product_name") ?? Environment.MachineName;

@@ -362,16 +362,18 @@ namespace Xamarin.Forms.Platform.Android
                     AddPage(navigation.CurrentPage, items);
                     return;
                 case TabbedPage tabbed:
+                    AddTitle(tabbed, items);
                     AddTabs(tabbed.Children, tabbed.CurrentPage, p => tabbed.CurrentPage = p, items);
                     AddPage(tabbed.CurrentPage, items);
                     return;
                 case CarouselPage carousel:
+                    AddTitle(carousel, items);
                     AddTabs(carousel.Children, carousel.CurrentPage, p => carousel.CurrentPage = (ContentPage)p, items);
                     AddPage(carousel.CurrentPage, items);
                     return;
             }
 
-            items.Add(new Item("== " + page.Title + " ==" + (page.IsBusy ? " (busy)" : string.Empty)));
+            AddTitle(page, items);
             foreach (var toolbarItem in page.ToolbarItems)
             {
                 var menuItem = (IMenuItemController)toolbarItem;
@@ -381,6 +383,11 @@ namespace Xamarin.Forms.Platform.Android
             {
                 AddView(content.Content, null, items);
             }
+        }
+
+        private static void AddTitle(Page page, List<Item> items)
+        {
+            items.Add(new Item("== " + page.Title + " ==" + (page.IsBusy ? " (busy)" : string.Empty)));
         }
 
         private static void AddTabs(IEnumerable<Page> pages, Page current, Action<Page> select, List<Item> items)
