@@ -1,0 +1,21 @@
+// Stand-in for Mono.Android's Android.Content.PM: permission results and activity launch settings.
+namespace Android.Content.PM
+{
+    public enum Permission
+    {
+        Denied = -1,
+        Granted = 0
+    }
+
+    public enum ScreenOrientation
+    {
+        Unspecified = -1,
+        Portrait = 1
+    }
+
+    public enum LaunchMode
+    {
+        Multiple = 0,
+        SingleTop = 1
+    }
+}
