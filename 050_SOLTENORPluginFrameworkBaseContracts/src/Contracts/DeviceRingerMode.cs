@@ -1,0 +1,10 @@
+namespace SOLTENOR.PluginFramework.BaseContracts
+{
+    public enum DeviceRingerMode
+    {
+        Unknown,
+        Silent,
+        Vibrate,
+        Loud
+    }
+}

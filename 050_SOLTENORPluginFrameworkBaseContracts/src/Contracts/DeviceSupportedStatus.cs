@@ -1,0 +1,9 @@
+namespace SOLTENOR.PluginFramework.BaseContracts
+{
+    public enum DeviceSupportedStatus
+    {
+        DeviceSupported,
+        DeviceNotRecommended,
+        DeviceNotSupported
+    }
+}

@@ -1,0 +1,8 @@
+namespace SOLTENOR.PluginFramework.BaseContracts
+{
+    public interface IAPITools
+    {
+        bool IsConnected { get; }
+        SOLTENORNetworkAccess NetworkStatus { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SOLTENOR.PluginFramework.BaseContracts
+{
+    public interface ICryptoToolsService
+    {
+        string SHA512StringHash(string input);
+    }
+}

@@ -1,0 +1,9 @@
+namespace SOLTENOR.PluginFramework.BaseContracts
+{
+    /// <summary>
+    /// Registered by the Android setup; nothing resolves it, so it declares no members.
+    /// </summary>
+    public interface IMediaService
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace SOLTENOR.PluginFramework.BaseContracts
+{
+    public interface IScheduledTests
+    {
+        void OpenScheduledTests();
+        Task<int> NumberOfDueTests();
+        Task DeleteCompletedTest(ScheduledTestType type, int locationId);
+    }
+}

@@ -1,0 +1,7 @@
+namespace SOLTENOR.PluginFramework.BaseContracts
+{
+    public enum ScheduledTestType
+    {
+        EPIC_LATERAL_FLOW
+    }
+}
