@@ -1,0 +1,6 @@
+namespace SOLTENOR.PluginFramework.BaseContracts
+{
+    public class ConfiguredQuestion
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace SOLTENOR.PluginFramework.BaseContracts
+{
+    public interface IUserLoginPage
+    {
+        void ShowLoginPage(IBasicDashboardStart dashboard, AuthenticationStatus status);
+    }
+}

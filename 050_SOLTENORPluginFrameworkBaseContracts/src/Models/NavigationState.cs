@@ -1,0 +1,15 @@
+namespace SOLTENOR.PluginFramework.BaseContracts
+{
+    /// <summary>
+    /// Step asked of the test flow. Forward (018 intro and carousel) is Next, Previous (018, 035) is
+    /// Back: the flow controller handles Next, Back and Reset.
+    /// </summary>
+    public enum NavigationState
+    {
+        Next = 0,
+        Forward = Next,
+        Back = 1,
+        Previous = Back,
+        Reset = 2
+    }
+}
