@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace SOLTENOR.PluginFramework.BaseContracts
 {
@@ -16,5 +17,15 @@ namespace SOLTENOR.PluginFramework.BaseContracts
         public bool IsPending { get; set; }
 
         public string Operator { get; set; }
+
+        public string BatchID { get; set; }
+
+        public Dictionary<string, string> ResultData { get; set; }
+
+        public QuestionnaireData QuestionnaireData { get; set; }
+
+        public string QuestionnaireDataJson { get; set; }
+
+        public ReaderConfigurationVersions ReaderConfigurations { get; set; }
     }
 }
