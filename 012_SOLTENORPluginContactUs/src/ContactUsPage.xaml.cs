@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SOLTENOR.Plugin.ContactUs
 {
-    [XamlFilePath("Page/ContactUsPage.xaml")]
     public partial class ContactUsPage : ContentPage, IRegionView
     {
         public ContactUsPage()

@@ -227,14 +227,14 @@ namespace SOLTENOR.Plugin.RalvaRix
         public override void Next()
         {
             _timer.Unsubscribe(timerAction);
-            _messenger.Publish(new ChoreographyMessage(this, NavigationState.Next, TimerViewModel.MessageId));
+            _messenger.Publish(new ChoreographyMessage(this, NavigationState.Next, TimerViewModel.MessageId, null));
         }
 
         public override void Previous()
         {
             // Going back stops the countdown before navigating away.
             EndTimerFlow();
-            _messenger.Publish(new ChoreographyMessage(this, NavigationState.Previous, TimerViewModel.MessageId));
+            _messenger.Publish(new ChoreographyMessage(this, NavigationState.Previous, TimerViewModel.MessageId, null));
         }
 
         /// <summary>

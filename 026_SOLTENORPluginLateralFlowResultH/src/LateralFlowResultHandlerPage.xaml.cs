@@ -2,13 +2,13 @@ using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using SOLTENOR.PluginFramework;
 using SOLTENOR.PluginFramework.BaseContracts;
 using SOLTENOR.PluginFramework.LateralFlowContracts;
 using SOLTENOR.Plugin.Messenger;
 
 namespace SOLTENOR.Plugin.LateralFlowResultHandler
 {
-    [XamlFilePath(nameof(LateralFlowResultHandlerPage) + ".xaml")]
     public partial class LateralFlowResultHandlerPage : ContentPage, IRegionView
     {
 

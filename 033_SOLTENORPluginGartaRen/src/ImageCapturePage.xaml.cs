@@ -10,7 +10,6 @@ using SOLTENOR.Plugin.Messenger;
 
 namespace SOLTENOR.Plugin.GartaRen
 {
-    [XamlFilePath("ImageCapturePage.xaml")]
     public partial class ImageCapturePage : SOLTENORContentPage, IRegionView, INavigationEvent
     {
         private ContentView _scanPreviewContentView;

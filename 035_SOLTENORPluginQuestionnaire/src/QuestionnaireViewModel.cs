@@ -16,6 +16,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Text;
 using System.Text.RegularExpressions;
+using ITimer = SOLTENOR.PluginFramework.BaseContracts.ITimer;
 
 #endregion
 

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SOLTENOR.Plugin.UserAccount
 {
-    [XamlFilePath("UserAccountPage.xaml")]
     public partial class UserAccountPage : ContentPage, IRegionView
     {
         public UserAccountPage()

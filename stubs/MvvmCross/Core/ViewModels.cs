@@ -231,6 +231,11 @@ namespace MvvmCross.Core.ViewModels
 
 namespace MvvmCross.Core.Navigation
 {
+    internal static class NamespaceMarker { }
+}
+
+namespace MvvmCross.Core.ViewModels
+{
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
     public class MvxNavigationAttribute : Attribute
     {

@@ -7,7 +7,6 @@ using SOLTENOR.PluginFramework.BaseContracts;
 
 namespace NorroLix.Core
 {
-    [XamlFilePath("Pages/FAQPage.xaml")]
 	public partial class FAQPage : ContentPage, IRegionView, INavigationRoot
 	{
         ILanguageProvider _langProvider;

@@ -1,0 +1,7 @@
+namespace SOLTENOR.PluginFramework.BaseContracts
+{
+    public interface IContactUsPageStart
+    {
+        void OpenPage();
+    }
+}

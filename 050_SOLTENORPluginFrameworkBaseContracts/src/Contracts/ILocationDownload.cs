@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace SOLTENOR.PluginFramework.BaseContracts
+{
+    public interface ILocationDownload
+    {
+        Task<bool> RunTask();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace SOLTENOR.PluginFramework.BaseContracts
+{
+    public interface INetworkTask
+    {
+        Task<bool> RunTask();
+    }
+}

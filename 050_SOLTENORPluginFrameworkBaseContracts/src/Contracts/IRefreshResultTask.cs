@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace SOLTENOR.PluginFramework.BaseContracts
+{
+    public interface IRefreshResultTask
+    {
+        Task<bool> RunTask();
+    }
+}

@@ -1,0 +1,7 @@
+namespace SOLTENOR.PluginFramework.BaseContracts
+{
+    public interface IResultHistoryStart
+    {
+        void StartViewModel();
+    }
+}

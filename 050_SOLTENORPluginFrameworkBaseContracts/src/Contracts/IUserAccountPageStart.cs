@@ -1,0 +1,7 @@
+namespace SOLTENOR.PluginFramework.BaseContracts
+{
+    public interface IUserAccountPageStart
+    {
+        void OpenPage();
+    }
+}
