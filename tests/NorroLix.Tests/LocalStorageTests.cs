@@ -1,0 +1,30 @@
+using System.Threading.Tasks;
+using SOLTENOR.Plugin.Locations;
+using SOLTENOR.PluginFramework;
+using SOLTENOR.PluginFramework.BaseContracts;
+using Xunit;
+
+namespace NorroLix.Tests
+{
+    public class LocalStorageTests
+    {
+        public LocalStorageTests() => AppFixture.Ensure();
+
+        [Fact]
+        public async Task LocationsRepositorySavesAndReadsBack()
+        {
+            var repository = Soltenor.ResolveFirst<IGenericLocalStorage<BaseLocation>>();
+            Assert.IsType<LocationsLocalRepository>(repository);
+
+            await repository.DeleteAllRecordsAsync();
+            await repository.SaveAsync(new BaseLocation { Name = "Ward 4", SerialNumber = "SN-0042", Description = "Cold tap" });
+            await repository.SaveAsync(new BaseLocation { Name = "Kitchen", SerialNumber = "SN-0007", Description = "Hot tap" });
+
+            Assert.Equal(2, await repository.ExecuteScalarAsync<int>("SELECT COUNT(*) FROM BaseLocation"));
+            Assert.Equal("SN-0042", await repository.ExecuteScalarAsync<string>("SELECT SerialNumber FROM BaseLocation WHERE Name = ?", "Ward 4"));
+
+            await repository.DeleteAllRecordsAsync();
+            Assert.Equal(0, await repository.ExecuteScalarAsync<int>("SELECT COUNT(*) FROM BaseLocation"));
+        }
+    }
+}
