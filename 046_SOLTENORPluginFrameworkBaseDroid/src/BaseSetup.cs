@@ -15,7 +15,8 @@ using SOLTENOR.PluginFramework.BaseContracts;
 namespace SOLTENOR.PluginFramework.Base.Droid
 {
     /// <summary>
-    /// Platform setup shared by apps. Subclasses only supply CreateApp.
+    /// Platform setup shared by apps. Subclasses supply CreateApp and the app's own third-party
+    /// platform service.
     /// </summary>
     public abstract class BaseSetup : MvxAndroidSetup
     {
@@ -26,6 +27,8 @@ namespace SOLTENOR.PluginFramework.Base.Droid
         }
 
         protected abstract override IMvxApplication CreateApp();
+
+        protected abstract IThirdPartyPlatformService CreateThirdPartyPlatformService();
 
         protected override IMvxTrace CreateDebugTrace()
         {
@@ -80,7 +83,7 @@ namespace SOLTENOR.PluginFramework.Base.Droid
             Soltenor.RegisterSingleton<ISupportedDevicesService>(() => { return new SupportedDevicesService(); });
             Soltenor.RegisterSingleton<IThirdPartyWrapperHelperService>(() => { return new ThirdPartyWrapperHelperService(); });
 
-            Soltenor.RegisterSingleton<IThirdPartyPlatformService>(() => { return new ThirdPartyPlatformService(); });
+            Soltenor.RegisterSingleton<IThirdPartyPlatformService>(() => { return CreateThirdPartyPlatformService(); });
 
             // The logger is resolved when the crash happens, so ILoggerService must be registered
             // above first. An ExceptionObject that is not an Exception reaches

@@ -14,7 +14,7 @@ namespace SOLTENOR.PluginFramework.Base.Droid
     /// <summary>
     /// Shows a placeholder in its own colour while the first item is selected.
     /// </summary>
-    public class CustomColoredPickerRenderer : PickerRenderer
+    public class CustomColoredPickerRenderer : Xamarin.Forms.Platform.Android.AppCompat.PickerRenderer
     {
         public CustomColoredPickerRenderer(Context context) : base(context) { }
 

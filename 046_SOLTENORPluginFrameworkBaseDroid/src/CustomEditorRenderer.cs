@@ -7,7 +7,7 @@ using SOLTENOR.PluginFramework.BaseContracts;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
-[assembly: ExportRenderer(typeof(SOLTENORCustomEditor), typeof(SOLTENOR.PluginFramework.Base.Droid.CustomEditorRenderer))]
+[assembly: ExportRenderer(typeof(SOLTENOR.PluginFramework.SOLTENORCustomEditor), typeof(SOLTENOR.PluginFramework.Base.Droid.CustomEditorRenderer))]
 namespace SOLTENOR.PluginFramework.Base.Droid
 {
     /// <summary>

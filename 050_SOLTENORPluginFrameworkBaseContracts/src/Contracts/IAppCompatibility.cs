@@ -1,10 +1,18 @@
+using System.Threading.Tasks;
+
 namespace SOLTENOR.PluginFramework.BaseContracts
 {
     /// <summary>
-    /// Provided by the app compatibility plug-in; nothing calls it through the contract, so it
-    /// declares no members.
+    /// The server's build and device requirements for this app, as the version control and supported
+    /// devices services read them.
     /// </summary>
     public interface IAppCompatibility
     {
+        bool? IsDeviceSupported { get; }
+        bool IsLatestBuild { get; }
+        bool IsMinimumBuild { get; }
+        int LatestBuild { get; }
+        int MinimumBuild { get; }
+        Task<bool> GetAppCompatibilityData();
     }
 }

@@ -75,6 +75,8 @@ namespace Android.App
                         return _notificationManager ?? (_notificationManager = new NotificationManager());
                     case AudioService:
                         return _audioManager ?? (_audioManager = new Android.Media.AudioManager());
+                    case KeyguardService:
+                        return new KeyguardManager();
                     default:
                         return null;
                 }

@@ -17,6 +17,7 @@ namespace Android.Content
         public const string AlarmService = "alarm";
         public const string AudioService = "audio";
         public const string NotificationService = "notification";
+        public const string KeyguardService = "keyguard";
 
         public virtual Context ApplicationContext => Android.App.Application.Context;
 

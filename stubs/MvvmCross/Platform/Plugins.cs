@@ -50,14 +50,10 @@ namespace MvvmCross.Platform.Plugins
     public class MvxPluginBootstrapAction<TLoader> : MvvmCross.Platform.Platform.IMvxBootstrapAction
         where TLoader : IMvxPluginLoader
     {
+        /// <summary>Loads the plug-in once the setup registers the plug-in manager (at once if it already has).</summary>
         public virtual void Run()
         {
-            if (!Mvx.TryResolve<IMvxPluginManager>(out var manager))
-            {
-                manager = new MvxPluginManager();
-                Mvx.RegisterSingleton(manager);
-            }
-            manager.EnsurePluginLoaded<TLoader>();
+            Mvx.CallbackWhenRegistered<IMvxPluginManager>(() => Mvx.Resolve<IMvxPluginManager>().EnsurePluginLoaded<TLoader>());
         }
     }
 }

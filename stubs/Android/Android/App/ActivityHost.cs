@@ -36,12 +36,18 @@ namespace Android.App
         }
 
         /// <summary>Starts the activity marked MainLauncher in the app's assembly, as the launcher does.</summary>
-        public static void Launch(Assembly appAssembly)
+        /// <summary>The launch intent carries the given string extras, as another app's launch would.</summary>
+        public static void Launch(Assembly appAssembly, IDictionary<string, string> extras = null)
         {
             Type launcher = appAssembly.GetTypes().FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true)
                 ?? throw new ActivityNotFoundException($"No activity with MainLauncher = true in {appAssembly.GetName().Name}");
             Application.Instance.AppPackageName = appAssembly.GetName().Name;
-            Start(Application.Context, new Intent(Application.Context, launcher), -1);
+            var intent = new Intent(Application.Context, launcher);
+            foreach (var extra in extras ?? new Dictionary<string, string>())
+            {
+                intent.PutExtra(extra.Key, extra.Value);
+            }
+            Start(Application.Context, intent, -1);
         }
 
         internal static void Start(Context from, Intent intent, int requestCode)

@@ -1,0 +1,21 @@
+// Namespaces that 046's files import and that hold nothing these files use.
+namespace SOLTENOR.PluginFramework.Droids.Base
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace SOLTENORDroid.PluginFramework.Utils
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace SOLTENOR.PluginFramework.Droid
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
