@@ -1,11 +1,11 @@
 // Stand-in for Mono.Android's Bitmap and BitmapFactory, as 046 uses them: an ARGB pixel buffer that is scaled and
-// rotated for real. Decoding and encoding image files belong to the imaging stand-in and are not done here.
+// rotated for real. Decoding and encoding image files are in Imaging/Bitmaps.cs.
 using System;
 using System.IO;
 
 namespace Android.Graphics
 {
-    public class Bitmap : Java.Lang.Object
+    public partial class Bitmap : Java.Lang.Object
     {
         private int[] _pixels;
 
@@ -86,18 +86,9 @@ namespace Android.Graphics
         {
             _pixels = null;
         }
-
-        public bool Compress(CompressFormat format, int quality, Stream stream)
-        {
-            throw new NotSupportedException("Encoding images is left to the imaging stand-in");
-        }
     }
 
-    public static class BitmapFactory
+    public static partial class BitmapFactory
     {
-        public static Bitmap DecodeStream(Stream stream)
-        {
-            throw new NotSupportedException("Decoding images is left to the imaging stand-in");
-        }
     }
 }

@@ -49,7 +49,7 @@ namespace Android.Content.Res
         }
     }
 
-    public sealed class Resources : Java.Lang.Object
+    public sealed partial class Resources : Java.Lang.Object
     {
         private Dictionary<string, string> _strings;
 

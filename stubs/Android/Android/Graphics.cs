@@ -6,7 +6,7 @@ using Android.Content.Res;
 
 namespace Android.Graphics
 {
-    public struct Color
+    public partial struct Color
     {
         private readonly int _argb;
 
@@ -235,7 +235,7 @@ namespace Android.Graphics
     }
 
     /// <summary>The renderers' canvas: it keeps its save depth and clip; it draws no pixels.</summary>
-    public class Canvas : Java.Lang.Object
+    public partial class Canvas : Java.Lang.Object
     {
         private int _saveCount = 1;
 
