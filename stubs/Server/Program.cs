@@ -28,6 +28,12 @@ namespace NorroLix.Server
 
         public static void Main(string[] args)
         {
+            Create(args).Run();
+        }
+
+        /// <summary>The service, built from the arguments and ready to run.</summary>
+        public static WebApplication Create(string[] args)
+        {
             _settings = Settings.Load(args);
             _store = Store.Open(_settings);
 
@@ -64,7 +70,7 @@ namespace NorroLix.Server
             app.MapPost("/Result/New", UploadResults);
             app.MapGet("/results/{id:int}", Result);
             app.MapGet("/norrolix_data/{id:int}", ResultData);
-            app.Run();
+            return app;
         }
 
         /// <summary>

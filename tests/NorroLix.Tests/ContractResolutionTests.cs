@@ -10,7 +10,7 @@ namespace NorroLix.Tests
     /// <summary>IBasicDashboardStart is provided by 013 and by 018, loaded in that order.</summary>
     public class ContractResolutionTests
     {
-        public ContractResolutionTests() => AppFixture.Ensure();
+        public ContractResolutionTests() => RunningApp.Ensure();
 
         [Fact]
         public void ResolveFirstGivesTheFirstLoadedPluginsProvider()

@@ -8,7 +8,7 @@ namespace NorroLix.Tests
 {
     public class GenericFactoryTests
     {
-        public GenericFactoryTests() => AppFixture.Ensure();
+        public GenericFactoryTests() => RunningApp.Ensure();
 
         private static IPluginFactoryGeneric Factory => Soltenor.Resolve<IPluginFactoryGeneric>();
 

@@ -8,7 +8,7 @@ namespace NorroLix.Tests
 {
     public class LocalStorageTests
     {
-        public LocalStorageTests() => AppFixture.Ensure();
+        public LocalStorageTests() => RunningApp.Ensure();
 
         [Fact]
         public async Task LocationsRepositorySavesAndReadsBack()

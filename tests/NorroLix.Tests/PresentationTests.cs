@@ -9,7 +9,7 @@ namespace NorroLix.Tests
 {
     public class PresentationTests
     {
-        public PresentationTests() => AppFixture.Ensure();
+        public PresentationTests() => RunningApp.Ensure();
 
         [Fact]
         public void TheAppsPageIsChosenOverThePluginsOwn()

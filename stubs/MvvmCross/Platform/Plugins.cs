@@ -2,6 +2,7 @@
 // bootstrap actions that load them, plus the small platform types this repo names.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace MvvmCross.Platform.Plugins
@@ -70,12 +71,13 @@ namespace MvvmCross.Platform.Platform
         void Trace(string tag, string message);
     }
 
-    /// <summary>Runs every IMvxBootstrapAction class of the assembly, in the order the assembly lists them.</summary>
+    /// <summary>Runs every IMvxBootstrapAction class of the assembly, in the order of their names.</summary>
     public class MvxBootstrapRunner
     {
         public virtual void Run(System.Reflection.Assembly assembly)
         {
-            foreach (var type in assembly.GetTypes())
+            // By full name, so that the order does not hang on the order the build lists the files in.
+            foreach (var type in assembly.GetTypes().OrderBy(t => t.FullName, StringComparer.Ordinal))
             {
                 if (type.IsAbstract || type.IsInterface || !typeof(IMvxBootstrapAction).IsAssignableFrom(type) || type.GetConstructor(Type.EmptyTypes) == null)
                     continue;

@@ -1,0 +1,159 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using ActivityHost = Android.App.ActivityHost;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Xunit;
+
+// One app and one server serve every test, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace NorroLix.Tests
+{
+    /// <summary>
+    /// The program as the README starts it, once per test run: the server stand-in on a free port, and
+    /// the app launched from its launcher activity on a main thread of its own, shown on the text
+    /// screen. Tests type the text screen's commands and read the page it prints after each.
+    /// </summary>
+    public static class RunningApp
+    {
+        private static readonly Lazy<Session> Started = new Lazy<Session>(Start, LazyThreadSafetyMode.ExecutionAndPublication);
+
+        public static string ServerUrl => Started.Value.ServerUrl;
+
+        public static void Ensure() => _ = Started.Value;
+
+        /// <summary>The page printed last.</summary>
+        public static string Screen => Started.Value.Output.LastPage;
+
+        /// <summary>Types one command and returns the page printed after it.</summary>
+        public static string Do(string command)
+        {
+            var session = Started.Value;
+            var printed = session.Output.Pages;
+            session.Input.Add(command);
+            if (!SpinWait.SpinUntil(() => session.Output.Pages > printed, TimeSpan.FromSeconds(60)))
+                throw new TimeoutException("No page after \"" + command + "\"");
+            return session.Output.LastPage;
+        }
+
+        /// <summary>Types commands until the page shows the text (waiting a second between tries).</summary>
+        public static string DoUntil(string command, string expected, int tries = 15)
+        {
+            var page = Do(command);
+            for (var i = 0; i < tries && !page.Contains(expected); i++)
+                page = Do("wait 1");
+            Assert.Contains(expected, page);
+            return page;
+        }
+
+        /// <summary>Runs the function on the app's main thread and returns its result.</summary>
+        public static T OnMainThread<T>(Func<T> function)
+        {
+            _ = Started.Value;
+            var done = new TaskCompletionSource<T>();
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                try
+                {
+                    done.SetResult(function());
+                }
+                catch (Exception e)
+                {
+                    done.SetException(e);
+                }
+            });
+            return done.Task.GetAwaiter().GetResult();
+        }
+
+        private static Session Start()
+        {
+            var data = Path.Combine(Path.GetTempPath(), "norrolix-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            Environment.SetEnvironmentVariable("NORROLIX_DATA", data);
+
+            var port = FreePort();
+            var server = NorroLix.Server.Program.Create(new[] { "--port", port.ToString(), "--processing-seconds", "1" });
+            server.StartAsync().Wait();
+            var session = new Session { ServerUrl = "http://127.0.0.1:" + port + "/" };
+
+            var thread = new Thread(() =>
+            {
+                HeadlessPlatform.Install();
+                ActivityHost.MainThread = Device.BeginInvokeOnMainThread;
+                TextScreen.BackPressed = () => ActivityHost.Current?.OnBackPressed();
+                Device.BeginInvokeOnMainThread(() => ActivityHost.Launch(typeof(NorroLix.Droid.Setup).Assembly));
+                TextScreen.Run(session.Input, session.Output);
+            });
+            thread.IsBackground = true;
+            thread.Start();
+            SpinWait.SpinUntil(() => session.Output.Pages > 0, TimeSpan.FromSeconds(60));
+            // The app's settings point at this run's server, as they point at the started one.
+            var pointed = new TaskCompletionSource<bool>();
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                Application.Current.Resources["API-Base"] = session.ServerUrl;
+                Application.Current.Resources["Hub-Base"] = session.ServerUrl + "hub/";
+                pointed.SetResult(true);
+            });
+            pointed.Task.Wait();
+            return session;
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private class Session
+        {
+            public string ServerUrl;
+            public readonly LineInput Input = new LineInput();
+            public readonly PageOutput Output = new PageOutput();
+        }
+
+        /// <summary>What the user types, a line at a time.</summary>
+        private class LineInput : TextReader
+        {
+            private readonly BlockingCollection<string> _lines = new BlockingCollection<string>();
+
+            public void Add(string line) => _lines.Add(line);
+
+            public override string ReadLine() => _lines.Take();
+        }
+
+        /// <summary>What the screen prints; each flush ends a page.</summary>
+        private class PageOutput : TextWriter
+        {
+            private readonly StringBuilder _current = new StringBuilder();
+            private volatile string _last = string.Empty;
+            private int _pages;
+
+            public override Encoding Encoding => Encoding.UTF8;
+
+            public int Pages => Volatile.Read(ref _pages);
+
+            public string LastPage => _last;
+
+            public override void Write(char value) => _current.Append(value);
+
+            public override void Flush()
+            {
+                _last = _current.ToString();
+                _current.Clear();
+                Interlocked.Increment(ref _pages);
+            }
+        }
+    }
+}
