@@ -155,7 +155,7 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
             {
                 ShowViewModel<LateralFlowResultHandlerViewModel>(new
                 {
-                    ShowSaveButton = true
+                    PostResult = true
                 });
             }
             else
@@ -293,14 +293,14 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
 
                     var myFactory = new GenericFactory();
                     IResultDetailPageStart pageStart = myFactory.CreateByNameOrDefault<IResultDetailPageStart>(pageType);
-                    pageStart.OpenResultDetail(Result, false, true, i);
+                    pageStart.OpenResultDetail(MultiResult[i], false, true, i);
 
                 }
                 else
                 {
                     ShowViewModel<LateralFlowResultHandlerViewModel>(new
                     {
-                        ShowSaveButton = true,
+                        MultiResult = true,
                         ResultNumber = i
                     });
                 }
@@ -706,17 +706,17 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
         /// <returns>completed Task</returns>
         public async Task AddResultInfo(ApplicationResultModel resultModel)
         {
-            // Every non-null property declared directly on the model's runtime type is copied onto
-            // Result by reflection, and null values leave Result's values in place. Result must
-            // already be set, which GetNewResult does just before calling this. Properties the
-            // runtime type only inherits are not included in DeclaredProperties.
-            var properties = resultModel.GetType().GetTypeInfo().DeclaredProperties.ToList();
+            // Every stored property the model has set (its own and the ones it inherits) is copied
+            // onto Result by reflection; unset values (null or the type's default) leave Result's
+            // values in place. Result must already be set, which GetNewResult does just before
+            // calling this.
+            var properties = resultModel.GetType().GetProperties().Where(p => p.CanWrite && p.GetCustomAttribute<SQLite.IgnoreAttribute>() == null).ToList();
             if (properties != null && properties.Count > 0)
             {
                 foreach (var prop in properties)
                 {
                     var val = prop.GetValue(resultModel);
-                    if (val != null)
+                    if (val != null && !(prop.PropertyType.IsValueType && val.Equals(Activator.CreateInstance(prop.PropertyType))))
                     {
                         prop.SetValue(Result, val);
                     }

@@ -224,13 +224,13 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
             // Result is passed as a JSON string because the navigation parameters are carried as
             // simple values.
             var jsonResult = JsonConvert.SerializeObject(Result);
-            ShowViewModel<StripDetailViewModel>(new { StripResult = jsonResult });
+            ShowViewModel<StripDetailViewModel>(new { result = jsonResult });
         }
 
         public ICommand ExtendedCommand { get; set; }
         public void ExtendedAction(Results r)
         {
-            ShowViewModel<ExtendedResultDetailViewModel>(new { Title = r.SectionTitle, ExtendedSectionBlurb = r.ExtendedSectionBlurb });
+            ShowViewModel<ExtendedResultDetailViewModel>(new { ExpandedTitle = r.SectionTitle, ExpandedBlurb = r.ExtendedSectionBlurb });
         }
 
         public void ShowItemDetail(LateralFlowInterpretation model)

@@ -34,7 +34,7 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
         {
             base.OnAppearing();
 
-            var carousel = this.FindByName<CarouselPage>("Carousel");
+            var carousel = this.FindByName<CarouselPage>("LateralFlowResultHandlerCarousel");
             var result = this.BindingContext as StripDetailViewModel;
 
             var numStrips = result.Result.TestStrips.Count;

@@ -264,7 +264,7 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
 
             ShowViewModel<StripDetailViewModel>(new
             {
-                Result = serialisedResult
+                result = serialisedResult
             });
         }
         #endregion
