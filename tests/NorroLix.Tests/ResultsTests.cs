@@ -1,0 +1,242 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using SOLTENOR.Plugin.LateralFlowResultHandler;
+using SOLTENOR.Plugin.ResultDetail.NorroLix;
+using SOLTENOR.Plugin.ResultHistory.Basic;
+using SOLTENOR.Plugin.ResultModelManager;
+using SOLTENOR.PluginFramework;
+using SOLTENOR.PluginFramework.BaseContracts;
+using SOLTENOR.PluginFramework.LateralFlowContracts;
+using SQLite;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xunit;
+
+namespace NorroLix.Tests
+{
+    /// <summary>
+    /// Results: a finished result (built by the app's factory, as the scan leaves it) saved by the
+    /// result handler, its screens, local storage, history, upload and result data, and share.
+    /// </summary>
+    public class ResultsTests
+    {
+        public ResultsTests()
+        {
+            RunningApp.Ensure();
+            var session = Soltenor.ResolveFirst<IAuthentication>().CurrentSession;
+            if (session.Username != "demo" || session.Valid != SessionStatus.VALID)
+            {
+                SignIn(session);
+            }
+        }
+
+        [Fact]
+        public async Task AFinishedResultIsStoredInResultsDbAndAnOlderDatabaseIsMigrated()
+        {
+            var result = await SaveNewResult("positive", 0.4);
+
+            var repository = Soltenor.ResolveFirst<IResultRepository<ApplicationResultModel>>();
+            var stored = await repository.GetByIdAsync(result.Id);
+            Assert.Equal("demo", stored.AuthorisationID);
+            Assert.True(stored.IsPending);
+            Assert.Equal("positive", stored.Interpretations[0].Classification);
+            Assert.Equal(0.4, JsonConvert.DeserializeObject<List<LateralFlowTestStrip>>(stored.TestStripsJson)[0].TLines[0].TCRatio);
+
+            // An older "results" database (table Result) beside Results.db is read into it and removed.
+            var oldPath = Soltenor.Resolve<IDocumentsPathSourceService>().GetPrivateFilePath("results");
+            using (var old = new SQLiteConnection(oldPath, true))
+            {
+                old.CreateTable<OldApplicationResultModel>();
+                old.Insert(new OldApplicationResultModel { UniqueId = "old-1", AuthorisationID = "demo", Notes = "from the old app", Timestamp = DateTime.Now.AddDays(-1) });
+            }
+
+            var migrated = new ResultRepository();
+            Assert.False(File.Exists(oldPath));
+            var rows = await migrated.ExecuteQueryAsync("SELECT * FROM ApplicationResultModel WHERE UniqueId = ?", "old-1");
+            Assert.Equal("from the old app", Assert.Single(rows).Notes);
+            await migrated.DeleteAsync(rows[0]);
+        }
+
+        [Fact]
+        public async Task HistoryListsTheUsersResultsFiltersSortsAndDeletesAfterConfirming()
+        {
+            var repository = Soltenor.ResolveFirst<IResultRepository<ApplicationResultModel>>();
+            await repository.DeleteAllResultsAsync();
+            var older = await SaveNewResult("negative", 0.1, DateTime.Now.AddHours(-2));
+            var newer = await SaveNewResult("positive", 0.6, DateTime.Now.AddHours(-1));
+            var otherUsers = await SaveNewResult("positive", 0.7, DateTime.Now, "someone-else");
+
+            RunningApp.OnMainThread(() => { Soltenor.ResolveFirst<IResultHistoryStart>().StartViewModel(); return true; });
+            var page = RunningApp.DoUntil("wait 1", "Result history");
+            var vm = RunningApp.OnMainThread(() => (ResultHistoryViewModel)Application.Current.MainPage.Navigation.NavigationStack.Concat(Detail()).Last(p => p.BindingContext is ResultHistoryViewModel).BindingContext);
+            SpinWaitFor(() => !vm.IsLoading);
+            Assert.Equal(new[] { newer.Id, older.Id }, vm.FilteredResults.Select(i => i.Model.Id));
+
+            // Filter "result" (filteroptions.json: Interpretations) = negative, sort oldest first (sortoptions.json).
+            RunningApp.OnMainThread(() =>
+            {
+                vm.SelectedFilter = 1;
+                vm.GetFilterFields();
+                vm.SelectedField = vm.FilterFieldList.IndexOf("negative");
+                vm.SelectedSort = 1;
+                vm.FilterCommand.Execute(null);
+                return true;
+            });
+            Assert.Equal(new[] { older.Id }, vm.FilteredResults.Select(i => i.Model.Id));
+
+            RunningApp.Do("tap Delete all");
+            RunningApp.Do("tap Delete");
+            SpinWaitFor(() => vm.Results.Count == 0);
+            Assert.Null(await repository.GetByIdAsync(newer.Id));
+            Assert.NotNull(await repository.GetByIdAsync(otherUsers.Id));
+            await repository.DeleteAllResultsAsync();
+        }
+
+        [Fact]
+        public async Task SeeMyResultUploadsTheResultAndShowsTheServersResultData()
+        {
+            var result = await SaveNewResult("positive", 0.5);
+
+            RunningApp.OnMainThread(() => { Handler().DisplayResult(result); return true; });
+            RunningApp.DoUntil("wait 1", "See my result");
+            var summary = RunningApp.DoUntil("tap See my result", "il-8: T/C ratio 0.5");
+
+            Assert.Contains("Your result", summary);
+            var stored = await Soltenor.ResolveFirst<IResultRepository<ApplicationResultModel>>().GetByIdAsync(result.Id);
+            Assert.False(stored.IsPending);
+            Assert.Contains("norrolix_data", stored.ResultDataJson);
+            RunningApp.Do("back");
+        }
+
+        [Fact]
+        public async Task AnUploadTheServerRefusesShowsTheDownloadError()
+        {
+            var result = await SaveNewResult("positive", 0.5);
+            var session = Soltenor.ResolveFirst<IAuthentication>().CurrentSession;
+            var token = session.SessionToken;
+            session.SessionToken = "not-a-token";
+            try
+            {
+                RunningApp.OnMainThread(() => { Handler().DisplayResult(result); return true; });
+                RunningApp.DoUntil("wait 1", "See my result");
+                RunningApp.DoUntil("tap See my result", "Could not get your result");
+            }
+            finally
+            {
+                session.SessionToken = token;
+            }
+
+            RunningApp.Do("tap Later");
+            Assert.True((await Soltenor.ResolveFirst<IResultRepository<ApplicationResultModel>>().GetByIdAsync(result.Id)).IsPending);
+        }
+
+        [Fact]
+        public async Task ResultDataInErrorShowsTheDownloadError()
+        {
+            // Uploaded without the line parameters, the server answers its result data with "error".
+            var result = await SaveNewResult("positive", 0.5);
+            var link = await Soltenor.ResolveFirst<ISingleUploadTask>().UploadSingleResult<Newtonsoft.Json.Linq.JObject>(result);
+            Assert.NotNull(link);
+            result.ResultData["NorroLixDataEndPoint"] = link.ToString();
+            await Task.Delay(1500);
+
+            RunningApp.OnMainThread(() => { Handler().DisplayResult(result); return true; });
+            RunningApp.DoUntil("wait 1", "See my result");
+            RunningApp.DoUntil("tap See my result", "Could not get your result");
+            RunningApp.Do("tap Later");
+        }
+
+        [Fact]
+        public async Task ShareSendsAnEmailWithTheResultText()
+        {
+            var result = await SaveNewResult("positive", 0.5);
+            var before = DeviceRequests.All.Count;
+            RunningApp.OnMainThread(() => Application.Current.Resources["LaterFlowPageType"] = "Standard");
+            try
+            {
+                RunningApp.OnMainThread(() => { Handler().DisplayResult(result); return true; });
+                RunningApp.DoUntil("wait 1", "Share");
+                RunningApp.Do("tap Share");
+            }
+            finally
+            {
+                RunningApp.OnMainThread(() => Application.Current.Resources["LaterFlowPageType"] = "NorroLixResultDetail");
+            }
+
+            var email = Assert.Single(DeviceRequests.All.Skip(before));
+            Assert.Contains("My NorroLix result", email);
+            Assert.Contains("Here is my NorroLix test result.", email);
+            Assert.Contains("IL-8: positive", email);
+            RunningApp.Do("back");
+        }
+
+        /// <summary>A finished scan's result, saved by the result handler as a scan saves it.</summary>
+        private static async Task<ApplicationResultModel> SaveNewResult(string classification, double ratio, DateTime? when = null, string owner = "demo")
+        {
+            var result = Soltenor.ResolveFirst<IResultModelFactory<ApplicationResultModel>>().GetModel();
+            result.UniqueId = Guid.NewGuid().ToString();
+            result.AuthorisationID = owner;
+            result.IsPending = true;
+            result.Timestamp = when ?? DateTime.Now;
+            result.ReaderType = "NorroLix";
+            result.QuestionnaireData = new QuestionnaireData { test = "norrolix" };
+            result.ResultData = new Dictionary<string, string>();
+            result.Interpretations = new ObservableCollection<LateralFlowInterpretation> { new LateralFlowInterpretation { Name = "IL-8", Classification = classification } };
+            result.TestStrips = new List<LateralFlowTestStrip>
+            {
+                new LateralFlowTestStrip
+                {
+                    CLine = new LateralFlowCLine { CScore = 0.9 },
+                    TLines = new List<LateralFlowTLine> { new LateralFlowTLine { TCRatio = ratio }, new LateralFlowTLine { TCRatio = ratio }, new LateralFlowTLine { TCRatio = ratio } },
+                },
+            };
+            result.TimeStampInfo = new TimeStampInfo();
+            result.ReaderConfigurationsJson = "{}";
+
+            var handler = (LateralFlowResultHandler)Handler();
+            handler.MultiResult = new List<ApplicationResultModel> { result };
+            await handler.SaveResult(true, 0);
+            return result;
+        }
+
+        /// <summary>
+        /// The session a sign-in leaves: the demo user's token from the server's password grant.
+        /// (The sign-in page does not yet sign in on this branch: 009 answers ServerNotResponding.)
+        /// </summary>
+        private static void SignIn(SessionData session)
+        {
+            using (var http = new System.Net.Http.HttpClient())
+            {
+                var form = new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string>
+                {
+                    ["grant_type"] = "password", ["client_id"] = "norrolix-app", ["client_secret"] = "norrolix-secret",
+                    ["username"] = "demo", ["password"] = "demo123",
+                });
+                var reply = http.PostAsync(RunningApp.ServerUrl + "oauth/token", form).Result.Content.ReadAsStringAsync().Result;
+                session.SessionToken = (string)Newtonsoft.Json.Linq.JObject.Parse(reply)["access_token"];
+                session.Username = "demo";
+                session.ExpiryDate = DateTime.Now.AddHours(1);
+            }
+        }
+
+        private static IResultHandler Handler()
+        {
+            return Soltenor.Resolve<IPluginFactoryGeneric>().Create<IResultHandler>("SOLTENOR.Plugin.LateralFlowResultHandler.LateralFlowResultHandler");
+        }
+
+        private static IEnumerable<Page> Detail()
+        {
+            return Application.Current.MainPage is MasterDetailPage shell && shell.Detail is NavigationPage nav ? nav.Navigation.NavigationStack : new Page[] { (Application.Current.MainPage as MasterDetailPage)?.Detail };
+        }
+
+        private static void SpinWaitFor(Func<bool> condition)
+        {
+            Assert.True(System.Threading.SpinWait.SpinUntil(condition, TimeSpan.FromSeconds(20)));
+        }
+    }
+}
