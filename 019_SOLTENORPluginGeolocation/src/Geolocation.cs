@@ -48,10 +48,9 @@ namespace SOLTENOR.Plugin.Geolocation
             }
             try
             {
-                // The integer is passed to TimeSpan(long), so it counts ticks: the default 100 is
-                // 10 microseconds.
+                // The integer counts seconds.
                 int timeOut = resourceProxy.GetResource<int>("GeolocationTimeOut", 100);
-                var location = await Xamarin.Essentials.Geolocation.GetLocationAsync(new GeolocationRequest(_accuracy, new System.TimeSpan(timeOut)));
+                var location = await Xamarin.Essentials.Geolocation.GetLocationAsync(new GeolocationRequest(_accuracy, System.TimeSpan.FromSeconds(timeOut)));
 
                 if (location != null)
                 {

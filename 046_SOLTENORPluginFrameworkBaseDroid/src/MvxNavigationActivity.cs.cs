@@ -258,7 +258,7 @@ namespace SOLTENOR.PluginFramework.Base.Droid
                     Mvx.Resolve<MvvmCross.Core.ViewModels.IMvxAppStart>().Start();
                 }
                 else
-                    Soltenor.Resolve<IThirdPartyPlatformService>().ReturnToWrapper(AuthenticationStatus.Unauthorized);
+                    Soltenor.Resolve<IThirdPartyPlatformService>().ReturnToWrapper(AuthenticationStatus.Unauthorized, new System.Collections.Generic.Dictionary<string, string>(), wrapperSvc);
             }
         }
     }

@@ -1,5 +1,7 @@
 // Stand-in for Xamarin.Essentials.Geolocation: the device's position comes from a setting, env var
-// NORROLIX_LOCATION=lat,lon; without it location services count as off.
+// NORROLIX_LOCATION=lat,lon; without it location services count as off. A fix takes FixTime; a request
+// whose timeout (other than zero, no limit) is shorter gets null, as on a device. The last known
+// location is the last fix obtained.
 using System;
 using System.Globalization;
 using System.Threading.Tasks;
@@ -48,20 +50,30 @@ namespace Xamarin.Essentials
             return GetLocationAsync(new GeolocationRequest(GeolocationAccuracy.Default, TimeSpan.Zero));
         }
 
-        public static Task<Location> GetLocationAsync(GeolocationRequest request)
+        private static readonly TimeSpan FixTime = TimeSpan.FromMilliseconds(50);
+        private static Location _lastKnown;
+
+        public static async Task<Location> GetLocationAsync(GeolocationRequest request)
         {
             var location = FromSetting();
             if (location == null)
             {
-                return Task.FromException<Location>(new FeatureNotEnabledException("Location services are not enabled on device (set NORROLIX_LOCATION=lat,lon)."));
+                throw new FeatureNotEnabledException("Location services are not enabled on device (set NORROLIX_LOCATION=lat,lon).");
             }
-            return Task.FromResult(location);
+            if (request.Timeout > TimeSpan.Zero && request.Timeout < FixTime)
+            {
+                await Task.Delay(request.Timeout);
+                return null;
+            }
+            await Task.Delay(FixTime);
+            _lastKnown = location;
+            return location;
         }
 
-        /// <summary>Null when the device has no position.</summary>
+        /// <summary>Null when the device has had no fix.</summary>
         public static Task<Location> GetLastKnownLocationAsync()
         {
-            return Task.FromResult(FromSetting());
+            return Task.FromResult(_lastKnown);
         }
 
         private static Location FromSetting()

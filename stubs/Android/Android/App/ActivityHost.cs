@@ -62,6 +62,8 @@ namespace Android.App
                     return;
                 }
 
+                // As Android's activity manager logs it: the intent (component and extras) that found no activity.
+                HostData.Report("ActivityManager", "no activity for " + intent);
                 throw new ActivityNotFoundException(intent.Component != null
                     ? $"Unable to find explicit activity class {{{intent.Component}}}"
                     : $"No Activity found to handle {intent}");

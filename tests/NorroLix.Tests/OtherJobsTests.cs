@@ -1,0 +1,224 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using MvvmCross.Core.ViewModels;
+using MvvmCross.Platform;
+using Newtonsoft.Json;
+using SOLTENOR.PluginFramework;
+using SOLTENOR.PluginFramework.Base.Droid;
+using SOLTENOR.PluginFramework.BaseContracts;
+using Xamarin.Essentials;
+using Xunit;
+using Application = Xamarin.Forms.Application;
+
+namespace NorroLix.Tests
+{
+    /// <summary>
+    /// The dashboard's and menu pages' actions, the third-party (wrapper) entry, notifications and alarms,
+    /// and the geolocation of a result.
+    /// </summary>
+    public class OtherJobsTests
+    {
+        private const string WelcomeText = "Welcome";
+
+        [Fact]
+        public void TheBuyPanelAndTheContactPageHandTheirLinksToTheDevice()
+        {
+            Dashboard();
+            RunningApp.DoUntil("tap Buy tests", "Go to the shop");
+            RunningApp.Do("tap Go to the shop");
+            Assert.Contains("browser https://norrolix.example/buy", DeviceRequests.All);
+
+            OpenMenuItem("Contact us");
+            RunningApp.DoUntil("wait 0.5", "E-mail us");
+            RunningApp.Do("tap E-mail us");
+            RunningApp.DoUntil("wait 0.5", "Open");
+            RunningApp.Do("tap Open");
+            RunningApp.Do("wait 0.5");
+            Assert.Contains(DeviceRequests.All, r => r.StartsWith("email to=support@norrolix.example"));
+            Dashboard();
+        }
+
+        [Fact]
+        public void AWrapperLaunchOpensTheTestFlowAndACancelGoesBackToTheCallingApp()
+        {
+            Dashboard();
+            CallingApp.Received = null;
+            Launch(JsonConvert.SerializeObject(new Dictionary<string, string>
+            {
+                ["WrapperCallbackPackage"] = "com.example.caller",
+                ["WrapperCallbackClass"] = typeof(CallingApp).FullName,
+                ["UserId"] = "caller-user"
+            }));
+            var intro = RunningApp.DoUntil("wait 1", "Instruction", 20);
+
+            RunningApp.Do("back");
+            Assert.True(SpinWait.SpinUntil(() => CallingApp.Received != null, TimeSpan.FromSeconds(10)));
+            var returned = JsonConvert.DeserializeObject<Dictionary<string, string>>(CallingApp.Received.GetStringExtra("json"));
+            Assert.Equal(AuthenticationStatus.CancelledByUser.ToString(), returned["Status"]);
+            EndWrapperSession();
+        }
+
+        [Fact]
+        public void AnExtraThatIsNotJsonIsAnsweredUnauthorizedAndDataWithoutCallbackKeysAddressesNoApp()
+        {
+            Dashboard();
+            var wrapper = Soltenor.Resolve<IThirdPartyWrapperHelperService>();
+            wrapper.ParseData(JsonConvert.SerializeObject(new Dictionary<string, string>
+            {
+                ["WrapperCallbackPackage"] = "com.example.caller",
+                ["WrapperCallbackClass"] = typeof(CallingApp).FullName
+            }));
+            CallingApp.Received = null;
+
+            Launch("not json");
+            Assert.True(SpinWait.SpinUntil(() => CallingApp.Received != null, TimeSpan.FromSeconds(10)));
+            var returned = JsonConvert.DeserializeObject<Dictionary<string, string>>(CallingApp.Received.GetStringExtra("json"));
+            Assert.Equal(AuthenticationStatus.Unauthorized.ToString(), returned["Status"]);
+            Assert.False(wrapper.IsWrapperSession);
+
+            Assert.True(wrapper.ParseData("{\"UserId\":\"caller-user\"}"));
+            Assert.Throws<KeyNotFoundException>(() => wrapper.ReturnToThirdParty(AuthenticationStatus.CancelledByUser, new Dictionary<string, string>()));
+        }
+
+        [Fact]
+        public void TheTimerInTheBackgroundNotifiesAndAScheduledAlarmFires()
+        {
+            var stderr = Console.Error;
+            var seen = new StringWriter();
+            Console.SetError(TextWriter.Synchronized(seen));
+            try
+            {
+                Dashboard();
+                RunningApp.OnMainThread(() => Application.Current.Resources["NorroLixTimerLengthSeconds"] = 3);
+                RunningApp.DoUntil("tap New test", "Instruction");
+                var page = RunningApp.Screen;
+                for (var i = 0; i < 10 && !page.Contains("Start"); i++)
+                {
+                    page = RunningApp.Do("tap Next");
+                }
+                RunningApp.Do("tap Start");
+
+                // Another app comes to the front: the app goes to the background with the timer running.
+                CallingApp.Received = null;
+                CallingApp.Stay = true;
+                Application.Context.StartActivity(new Intent(Application.Context, typeof(CallingApp)));
+                Assert.True(SpinWait.SpinUntil(() => seen.ToString().Contains("Notification: "), TimeSpan.FromSeconds(10)));
+
+                var fired = new ManualResetEventSlim();
+                var cancelled = new ManualResetEventSlim();
+                var alarms = Soltenor.Resolve<IAlarmService>();
+                alarms.ScheduleAlarm(TimeSpan.FromMilliseconds(100), fired.Set);
+                alarms.CancelAlarm(alarms.ScheduleAlarm(TimeSpan.FromMilliseconds(100), cancelled.Set));
+                Assert.True(fired.Wait(TimeSpan.FromSeconds(5)));
+                Assert.False(cancelled.Wait(TimeSpan.FromMilliseconds(300)));
+            }
+            finally
+            {
+                Console.SetError(stderr);
+                CallingApp.Stay = false;
+                CallingApp.Current?.Finish();
+                RunningApp.OnMainThread(() => Application.Current.Resources["NorroLixTimerLengthSeconds"] = 180);
+            }
+            RunningApp.Do("wait 1");
+            Dashboard();
+        }
+
+        [Fact]
+        public void AResultsGeolocationIsWhereTheDeviceIsNow()
+        {
+            var geolocation = Soltenor.ResolveFirst<IGeolocation>();
+            Environment.SetEnvironmentVariable("NORROLIX_LOCATION", "51.5,-0.12");
+            Assert.Equal(51.5, geolocation.GetGeolocationAsync().Result.Latitude);
+
+            Environment.SetEnvironmentVariable("NORROLIX_LOCATION", "55.95,-3.19");
+            var moved = geolocation.GetGeolocationAsync().Result;
+            Assert.Equal(55.95, moved.Latitude);
+            Assert.Equal(-3.19, moved.Longitude);
+        }
+
+        /// <summary>The app another app launches, as Android delivers a launch to its single-top activity.</summary>
+        private static void Launch(string json)
+        {
+            var intent = new Intent(Application.Context, typeof(MvxNavigationActivity));
+            intent.PutExtra("json", json);
+            Application.Context.StartActivity(intent);
+        }
+
+        /// <summary>The user leaves the calling app's session: the app starts afresh, ending the third-party session.</summary>
+        private static void EndWrapperSession()
+        {
+            RunningApp.OnMainThread(() =>
+            {
+                Soltenor.Resolve<IThirdPartyWrapperHelperService>().IsWrapperSession = false;
+                Mvx.Resolve<IMvxAppStart>().Start();
+                return true;
+            });
+            RunningApp.Do("wait 2");
+            Dashboard();
+        }
+
+        private static void OpenMenuItem(string title)
+        {
+            var page = RunningApp.Screen;
+            for (var i = 0; i < 3 && !page.Contains("[ " + title + " ]"); i++)
+            {
+                page = RunningApp.Do("back");
+            }
+            RunningApp.Do("tap " + title);
+        }
+
+        /// <summary>Signs in when the sign-in page shows, accepts the EULA, and comes back to the dashboard.</summary>
+        private static string Dashboard()
+        {
+            var page = RunningApp.Do("wait 0.5");
+            if (page.Contains("[ Log in ]"))
+            {
+                RunningApp.Do("type Username demo");
+                RunningApp.Do("type Password demo123");
+                page = RunningApp.Do("tap Log in");
+            }
+            for (var i = 0; i < 30 && !(page.Contains(WelcomeText) && page.Contains("[ New test ]")); i++)
+            {
+                if (page.Contains("[ Accept ]"))
+                {
+                    page = RunningApp.Do("tap Accept");
+                }
+                else if (page.Contains("[ Home ]"))
+                {
+                    page = RunningApp.Do("tap Home");
+                }
+                else
+                {
+                    page = RunningApp.Do(i % 3 == 2 ? "back" : "wait 1");
+                }
+            }
+            Assert.Contains(WelcomeText, page);
+            return page;
+        }
+    }
+
+    /// <summary>The app that launched NorroLix in a wrapper session: it keeps the intent it is opened with and closes.</summary>
+    public class CallingApp : Activity
+    {
+        public static volatile Intent Received;
+        public static volatile bool Stay;
+        public static volatile CallingApp Current;
+
+        protected override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            Received = Intent;
+            Current = this;
+            if (!Stay)
+            {
+                Finish();
+            }
+        }
+    }
+}
