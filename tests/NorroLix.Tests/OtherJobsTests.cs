@@ -29,7 +29,7 @@ namespace NorroLix.Tests
         [Fact]
         public void TheBuyPanelAndTheContactPageHandTheirLinksToTheDevice()
         {
-            Dashboard();
+            Assert.Contains("Welcome Demo", Dashboard());
             RunningApp.DoUntil("tap Buy tests", "Go to the shop");
             RunningApp.Do("tap Go to the shop");
             Assert.Contains("browser https://norrolix.example/buy", DeviceRequests.All);
@@ -107,12 +107,12 @@ namespace NorroLix.Tests
                 // Another app comes to the front: the app goes to the background with the timer running.
                 CallingApp.Received = null;
                 CallingApp.Stay = true;
-                Application.Context.StartActivity(new Intent(Application.Context, typeof(CallingApp)));
+                Android.App.Application.Context.StartActivity(new Intent(Android.App.Application.Context, typeof(CallingApp)));
                 Assert.True(SpinWait.SpinUntil(() => seen.ToString().Contains("Notification: "), TimeSpan.FromSeconds(10)));
 
                 var fired = new ManualResetEventSlim();
                 var cancelled = new ManualResetEventSlim();
-                var alarms = Soltenor.Resolve<IAlarmService>();
+                var alarms = Assert.IsType<AlarmService>(Soltenor.Resolve<IAlarmService>());
                 alarms.ScheduleAlarm(TimeSpan.FromMilliseconds(100), fired.Set);
                 alarms.CancelAlarm(alarms.ScheduleAlarm(TimeSpan.FromMilliseconds(100), cancelled.Set));
                 Assert.True(fired.Wait(TimeSpan.FromSeconds(5)));
@@ -133,10 +133,10 @@ namespace NorroLix.Tests
         public void AResultsGeolocationIsWhereTheDeviceIsNow()
         {
             var geolocation = Soltenor.ResolveFirst<IGeolocation>();
-            Environment.SetEnvironmentVariable("NORROLIX_LOCATION", "51.5,-0.12");
+            System.Environment.SetEnvironmentVariable("NORROLIX_LOCATION", "51.5,-0.12");
             Assert.Equal(51.5, geolocation.GetGeolocationAsync().Result.Latitude);
 
-            Environment.SetEnvironmentVariable("NORROLIX_LOCATION", "55.95,-3.19");
+            System.Environment.SetEnvironmentVariable("NORROLIX_LOCATION", "55.95,-3.19");
             var moved = geolocation.GetGeolocationAsync().Result;
             Assert.Equal(55.95, moved.Latitude);
             Assert.Equal(-3.19, moved.Longitude);
@@ -145,9 +145,9 @@ namespace NorroLix.Tests
         /// <summary>The app another app launches, as Android delivers a launch to its single-top activity.</summary>
         private static void Launch(string json)
         {
-            var intent = new Intent(Application.Context, typeof(MvxNavigationActivity));
+            var intent = new Intent(Android.App.Application.Context, typeof(MvxNavigationActivity));
             intent.PutExtra("json", json);
-            Application.Context.StartActivity(intent);
+            Android.App.Application.Context.StartActivity(intent);
         }
 
         /// <summary>The user leaves the calling app's session: the app starts afresh, ending the third-party session.</summary>
