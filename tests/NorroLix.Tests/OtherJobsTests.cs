@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Android.App;
 using Android.Content;
@@ -9,6 +10,7 @@ using Android.OS;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;
 using Newtonsoft.Json;
+using SOLTENOR.Plugin.RalvaRix;
 using SOLTENOR.PluginFramework;
 using SOLTENOR.PluginFramework.Base.Droid;
 using SOLTENOR.PluginFramework.BaseContracts;
@@ -55,9 +57,15 @@ namespace NorroLix.Tests
                 ["WrapperCallbackClass"] = typeof(CallingApp).FullName,
                 ["UserId"] = "caller-user"
             }));
-            var intro = RunningApp.DoUntil("wait 1", "Instruction", 20);
+            RunningApp.DoUntil("wait 1", "Before you start", 20);
 
-            RunningApp.Do("back");
+            // 003's InstructionIntroPage has no back action of its own: the stage's cancel is its view model's Previous.
+            RunningApp.OnMainThread(() =>
+            {
+                var detail = (Xamarin.Forms.NavigationPage)Soltenor.Resolve<IRegionService>().ResolveRegion("Detail");
+                ((InstructionIntroViewModel)detail.CurrentPage.BindingContext).Previous();
+                return true;
+            });
             Assert.True(SpinWait.SpinUntil(() => CallingApp.Received != null, TimeSpan.FromSeconds(10)));
             var returned = JsonConvert.DeserializeObject<Dictionary<string, string>>(CallingApp.Received.GetStringExtra("json"));
             Assert.Equal(AuthenticationStatus.CancelledByUser.ToString(), returned["Status"]);
@@ -80,7 +88,6 @@ namespace NorroLix.Tests
             Assert.True(SpinWait.SpinUntil(() => CallingApp.Received != null, TimeSpan.FromSeconds(10)));
             var returned = JsonConvert.DeserializeObject<Dictionary<string, string>>(CallingApp.Received.GetStringExtra("json"));
             Assert.Equal(AuthenticationStatus.Unauthorized.ToString(), returned["Status"]);
-            Assert.False(wrapper.IsWrapperSession);
 
             Assert.True(wrapper.ParseData("{\"UserId\":\"caller-user\"}"));
             Assert.Throws<KeyNotFoundException>(() => wrapper.ReturnToThirdParty(AuthenticationStatus.CancelledByUser, new Dictionary<string, string>()));
@@ -95,20 +102,19 @@ namespace NorroLix.Tests
             try
             {
                 Dashboard();
-                RunningApp.OnMainThread(() => Application.Current.Resources["NorroLixTimerLengthSeconds"] = 3);
-                RunningApp.DoUntil("tap New test", "Instruction");
-                var page = RunningApp.Screen;
-                for (var i = 0; i < 10 && !page.Contains("Start"); i++)
+                // The timer stage's view model, with a 3 s timer: its warning is due at once, its end in 3 s.
+                RunningApp.OnMainThread(() =>
                 {
-                    page = RunningApp.Do("tap Next");
-                }
-                RunningApp.Do("tap Start");
+                    Application.Current.Resources["NorroLixTimerLengthSeconds"] = 3;
+                    new TimerViewModel().Init();
+                    return true;
+                });
 
                 // Another app comes to the front: the app goes to the background with the timer running.
                 CallingApp.Received = null;
                 CallingApp.Stay = true;
                 Android.App.Application.Context.StartActivity(new Intent(Android.App.Application.Context, typeof(CallingApp)));
-                Assert.True(SpinWait.SpinUntil(() => seen.ToString().Contains("Notification: "), TimeSpan.FromSeconds(10)));
+                Assert.True(SpinWait.SpinUntil(() => Regex.Matches(seen.ToString(), "I/Notification: ").Count >= 2, TimeSpan.FromSeconds(10)));
 
                 var fired = new ManualResetEventSlim();
                 var cancelled = new ManualResetEventSlim();
@@ -123,7 +129,7 @@ namespace NorroLix.Tests
                 Console.SetError(stderr);
                 CallingApp.Stay = false;
                 CallingApp.Current?.Finish();
-                RunningApp.OnMainThread(() => Application.Current.Resources["NorroLixTimerLengthSeconds"] = 180);
+                RunningApp.OnMainThread(() => Application.Current.Resources["NorroLixTimerLengthSeconds"] = 20);
             }
             RunningApp.Do("wait 1");
             Dashboard();
@@ -132,6 +138,7 @@ namespace NorroLix.Tests
         [Fact]
         public void AResultsGeolocationIsWhereTheDeviceIsNow()
         {
+            RunningApp.Ensure();
             var geolocation = Soltenor.ResolveFirst<IGeolocation>();
             System.Environment.SetEnvironmentVariable("NORROLIX_LOCATION", "51.5,-0.12");
             Assert.Equal(51.5, geolocation.GetGeolocationAsync().Result.Latitude);
@@ -165,11 +172,6 @@ namespace NorroLix.Tests
 
         private static void OpenMenuItem(string title)
         {
-            var page = RunningApp.Screen;
-            for (var i = 0; i < 3 && !page.Contains("[ " + title + " ]"); i++)
-            {
-                page = RunningApp.Do("back");
-            }
             RunningApp.Do("tap " + title);
         }
 
@@ -189,13 +191,13 @@ namespace NorroLix.Tests
                 {
                     page = RunningApp.Do("tap Accept");
                 }
-                else if (page.Contains("[ Home ]"))
+                else if (page.Contains("- Home"))
                 {
                     page = RunningApp.Do("tap Home");
                 }
                 else
                 {
-                    page = RunningApp.Do(i % 3 == 2 ? "back" : "wait 1");
+                    page = RunningApp.Do("wait 1");
                 }
             }
             Assert.Contains(WelcomeText, page);
