@@ -11,6 +11,7 @@ using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;
 using Newtonsoft.Json;
 using SOLTENOR.Plugin.RalvaRix;
+using SettingsHandler = SOLTENOR.Plugin.SettingsHandler.SettingsHandler;
 using SOLTENOR.PluginFramework;
 using SOLTENOR.PluginFramework.Base.Droid;
 using SOLTENOR.PluginFramework.BaseContracts;
@@ -43,13 +44,35 @@ namespace NorroLix.Tests
             RunningApp.Do("tap Open");
             RunningApp.Do("wait 0.5");
             Assert.Contains(DeviceRequests.All, r => r.StartsWith("email to=support@norrolix.example"));
+
             Dashboard();
+            RunningApp.DoUntil("tap About", "https://norrolix.example/");
+            RunningApp.Do("tap https://norrolix.example/");
+            Assert.Contains("browser https://norrolix.example/", DeviceRequests.All);
+            SignOut();
+        }
+
+        [Fact]
+        public void SettingsStartAtTheAppsDefaultsAndKeepAChangeUntilReset()
+        {
+            RunningApp.Ensure();
+            var settings = Assert.IsType<SettingsHandler>(Soltenor.ResolveFirst<ISettingsHandler>());
+            RunningApp.OnMainThread(() =>
+            {
+                settings.ResetToDefault();
+                Assert.False(settings.TouchToFocusShown);
+                settings.TouchToFocusShown = true;
+                Assert.True(new SettingsHandler().TouchToFocusShown);
+                settings.ResetToDefault();
+                Assert.False(new SettingsHandler().TouchToFocusShown);
+                return true;
+            });
         }
 
         [Fact]
         public void AWrapperLaunchOpensTheTestFlowAndACancelGoesBackToTheCallingApp()
         {
-            Dashboard();
+            RunningApp.Ensure();
             CallingApp.Received = null;
             Launch(JsonConvert.SerializeObject(new Dictionary<string, string>
             {
@@ -75,7 +98,7 @@ namespace NorroLix.Tests
         [Fact]
         public void AnExtraThatIsNotJsonIsAnsweredUnauthorizedAndDataWithoutCallbackKeysAddressesNoApp()
         {
-            Dashboard();
+            RunningApp.Ensure();
             var wrapper = Soltenor.Resolve<IThirdPartyWrapperHelperService>();
             wrapper.ParseData(JsonConvert.SerializeObject(new Dictionary<string, string>
             {
@@ -101,7 +124,7 @@ namespace NorroLix.Tests
             Console.SetError(TextWriter.Synchronized(seen));
             try
             {
-                Dashboard();
+                RunningApp.Ensure();
                 // The timer stage's view model, with a 3 s timer: its warning is due at once, its end in 3 s.
                 RunningApp.OnMainThread(() =>
                 {
@@ -132,7 +155,6 @@ namespace NorroLix.Tests
                 RunningApp.OnMainThread(() => Application.Current.Resources["NorroLixTimerLengthSeconds"] = 20);
             }
             RunningApp.Do("wait 1");
-            Dashboard();
         }
 
         [Fact]
@@ -157,7 +179,7 @@ namespace NorroLix.Tests
             Android.App.Application.Context.StartActivity(intent);
         }
 
-        /// <summary>The user leaves the calling app's session: the app starts afresh, ending the third-party session.</summary>
+        /// <summary>The user leaves the calling app's session: the app starts afresh, ends the third-party session and asks for a sign-in.</summary>
         private static void EndWrapperSession()
         {
             RunningApp.OnMainThread(() =>
@@ -166,8 +188,14 @@ namespace NorroLix.Tests
                 Mvx.Resolve<IMvxAppStart>().Start();
                 return true;
             });
-            RunningApp.Do("wait 2");
-            Dashboard();
+            RunningApp.DoUntil("wait 1", "[ Log in ]");
+        }
+
+        /// <summary>Logs out through the menu, leaving the sign-in page as the app starts.</summary>
+        private static void SignOut()
+        {
+            RunningApp.DoUntil("tap Log out", "Log out?");
+            RunningApp.DoUntil("tap Log out", "[ Log in ]");
         }
 
         private static void OpenMenuItem(string title)
