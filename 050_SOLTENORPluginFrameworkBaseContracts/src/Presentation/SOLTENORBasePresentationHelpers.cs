@@ -105,17 +105,13 @@ namespace SOLTENOR.PluginFramework.BaseContracts
                 return null;
             var pageName = viewModelType.Name.Substring(0, viewModelType.Name.Length - suffix.Length) + "Page";
 
-            foreach (var assembly in new[] { SOLTENORApplicationCore.Assembly, viewModelType.GetTypeInfo().Assembly })
-            {
-                if (assembly == null)
-                    continue;
-                var pages = assembly.GetTypes()
-                    .Where(t => t.Name == pageName && !t.IsAbstract && typeof(Page).IsAssignableFrom(t))
-                    .ToList();
-                if (pages.Count > 0)
-                    return pages.FirstOrDefault(t => t.Namespace == viewModelType.Namespace) ?? pages[0];
-            }
-            return null;
+            // The page in the view model's own namespace wins (the app's copy first), else the app's page of that name.
+            var pages = new[] { SOLTENORApplicationCore.Assembly, viewModelType.GetTypeInfo().Assembly }
+                .Where(a => a != null)
+                .SelectMany(a => a.GetTypes())
+                .Where(t => t.Name == pageName && !t.IsAbstract && typeof(Page).IsAssignableFrom(t))
+                .ToList();
+            return pages.FirstOrDefault(t => t.Namespace == viewModelType.Namespace) ?? pages.FirstOrDefault();
         }
     }
 }

@@ -248,7 +248,11 @@ namespace Xamarin.Forms.Platform.Android
                         output.WriteLine("\"" + name + "\" does not take input");
                         return;
                     }
+                    // As a finger does: the field takes the focus, takes the text, and gives the focus up.
+                    var controller = (IElementController)field.Field;
+                    controller.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
                     field.Field.Text = string.Join(" ", words.Skip(count));
+                    controller.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
                     return;
                 }
             }
