@@ -1,7 +1,9 @@
 using Android.Content;
 using MvvmCross.Core.ViewModels;
+using MvvmCross.Platform;
 using SOLTENOR.PluginFramework.Base.Droid;
 using SOLTENOR.PluginFramework.BaseContracts;
+using SOLTENOR.PluginFramework.LateralFlowContracts;
 
 namespace NorroLix.Droid
 {
@@ -18,6 +20,13 @@ namespace NorroLix.Droid
         protected override IMvxApplication CreateApp()
         {
             return new NorroLix.Core.App();
+        }
+
+        /// <summary>The test flow's configuration loader (047), which no plug-in registers; the flow's finish resolves it.</summary>
+        protected override void InitializeLastChance()
+        {
+            base.InitializeLastChance();
+            Mvx.LazyConstructAndRegisterSingleton<IPMFInfoLoaderService, DALREBEXInfoLoaderService>();
         }
 
         protected override IThirdPartyPlatformService CreateThirdPartyPlatformService()

@@ -1,6 +1,7 @@
 using System;
 using SOLTENOR.PluginFramework;
 using SOLTENOR.PluginFramework.BaseContracts;
+using SOLTENOR.Plugin.RalvaRix;
 using Xamarin.Forms;
 using Xunit;
 using Xunit.Abstractions;
@@ -39,12 +40,60 @@ namespace NorroLix.Tests
             return page;
         }
 
-        [Fact]
-        public void Explore()
+        private static string ToQuestionnaire()
         {
-            _out.WriteLine(ToDashboard());
-            foreach (var cmd in new[] { "tap New test", "tap Start", "tap Next", "tap Next", "tap Next", "tap Next", "tap Next", "tap Next", "tap Next", "tap ready", "tap Continue", "tap Start the questions", "type txtUserAge 150", "tap OK", "type txtUserAge 34", "wait 1" })
-                _out.WriteLine(cmd + "\n" + RunningApp.Do(cmd));
+            ToDashboard();
+            foreach (var cmd in new[] { "tap New test", "tap Start", "tap Next", "tap Next", "tap Next", "tap Next", "tap Next", "tap Next", "tap Next", "tap ready", "tap Continue" })
+                RunningApp.Do(cmd);
+            return RunningApp.DoUntil("tap Start the questions", "How old are you?");
+        }
+
+        [Fact]
+        public void NewTestRunsEveryStageAndHandsTheAnswersToTheResultHandler()
+        {
+            ToQuestionnaire();
+            RunningApp.Do("type txtUserAge 34");
+            foreach (var answer in new[] { "2.1a Cool", "2.1b Humid", "2.2a Cold", "2.2b Dry", "2.4 No", "3.1 soap", "3.2 day cream",
+                "3.3 serum", "3.4 shade", "3.5 none", "3.6 No", "4.1 Yes", "4.2 breakouts" })
+                RunningApp.Do("tap " + answer);
+            var page = RunningApp.Do("wait 1");
+            for (var i = 0; i < 3 && page.Contains("+---"); i++)
+                page = RunningApp.Do("tap OK");
+            page = RunningApp.Do("tap Save");
+            Assert.Contains("Check your answers", page);
+            page = RunningApp.Do("tap No, save");
+            if (page.Contains("Almost ready"))
+                page = RunningApp.Do("tap Next");
+            page = RunningApp.Do("tap Start the timer");
+            page = RunningApp.Do("tap Scan now");
+            _out.WriteLine(page);
+            var questions = RalvaRixController.ResultModel.QuestionnaireData.questions;
+            Assert.Equal("34", questions["age"]);
+            Assert.Equal("Cool", questions["indoortemperature"]);
+            Assert.Equal("breakouts", questions["skinconcern"]);
+        }
+
+        [Fact]
+        public void TheQuestionnaireRefusesAnAgeOutOfRange()
+        {
+            ToQuestionnaire();
+            var page = RunningApp.Do("type txtUserAge 150");
+            Assert.Contains("Please enter an age from 1 to 99.", page);
+            page = RunningApp.Do("tap OK");
+            Assert.Contains("field: []", page);
+        }
+
+        [Fact]
+        public void BackOnTheFirstStageReturnsToTheDashboardAndLaterAsksThenRestarts()
+        {
+            ToDashboard();
+            RunningApp.Do("tap New test");
+            Assert.Contains("[ New test ]", RunningApp.Do("back"));
+            ToQuestionnaire();
+            var page = RunningApp.Do("back");
+            Assert.Contains("+---", page);
+            page = RunningApp.Do("tap " + "Yes");
+            Assert.Contains("Before you start", page);
         }
     }
 }
