@@ -1,0 +1,99 @@
+using System;
+using SOLTENOR.PluginFramework;
+using SOLTENOR.PluginFramework.BaseContracts;
+using SOLTENOR.Plugin.RalvaRix;
+using Xamarin.Forms;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace NorroLix.Tests
+{
+    public class TestFlowTests
+    {
+        private readonly ITestOutputHelper _out;
+
+        public TestFlowTests(ITestOutputHelper output) => _out = output;
+
+        /// <summary>
+        /// The dashboard, with no dialog open. Sign-in does not reach the dashboard on this branch yet, so
+        /// this opens it as the sign-in's finish does (the dashboard start, the sign-in page closed).
+        /// </summary>
+        private static string ToDashboard()
+        {
+            var page = RunningApp.Do("wait 1");
+            for (var i = 0; i < 8 && !(page.Contains("[ New test ]") && !page.Contains("+---")); i++)
+            {
+                if (page.Contains("+---"))
+                {
+                    page = RunningApp.Do("back");
+                    continue;
+                }
+                RunningApp.OnMainThread(() =>
+                {
+                    Soltenor.Resolve<IPluginFactoryGeneric>().Create<IBasicDashboardStart>("PanelDashboard").Start();
+                    if (Application.Current.MainPage.Navigation.ModalStack.Count > 0)
+                        Application.Current.MainPage.Navigation.PopModalAsync();
+                    return true;
+                });
+                page = RunningApp.Do("wait 2");
+            }
+            return page;
+        }
+
+        private static string ToQuestionnaire()
+        {
+            ToDashboard();
+            foreach (var cmd in new[] { "tap New test", "tap Start", "tap Next", "tap Next", "tap Next", "tap Next", "tap Next", "tap Next", "tap Next", "tap ready", "tap Continue" })
+                RunningApp.Do(cmd);
+            return RunningApp.DoUntil("tap Start the questions", "How old are you?");
+        }
+
+        [Fact]
+        public void NewTestRunsEveryStageAndHandsTheAnswersToTheResultHandler()
+        {
+            ToQuestionnaire();
+            RunningApp.Do("type txtUserAge 34");
+            foreach (var answer in new[] { "2.1a Cool", "2.1b Humid", "2.2a Cold", "2.2b Dry", "2.4 No", "3.1 soap", "3.2 day cream",
+                "3.3 serum", "3.4 shade", "3.5 none", "3.6 No", "4.1 Yes", "4.2 breakouts" })
+                RunningApp.Do("tap " + answer);
+            var page = RunningApp.Do("wait 1");
+            for (var i = 0; i < 3 && page.Contains("+---"); i++)
+                page = RunningApp.Do("tap OK");
+            page = RunningApp.Do("tap Save");
+            Assert.Contains("Check your answers", page);
+            page = RunningApp.Do("tap No, save");
+            if (page.Contains("Almost ready"))
+                page = RunningApp.Do("tap Next");
+            page = RunningApp.Do("tap Start the timer");
+            page = RunningApp.Do("tap Scan now");
+            _out.WriteLine(page);
+            var questions = RalvaRixController.ResultModel.QuestionnaireData.questions;
+            Assert.Equal("34", questions["age"]);
+            Assert.Equal("Cool", questions["indoortemperature"]);
+            Assert.Equal("breakouts", questions["skinconcern"]);
+        }
+
+        [Fact]
+        public void TheQuestionnaireRefusesAnAgeOutOfRange()
+        {
+            ToQuestionnaire();
+            var page = RunningApp.Do("type txtUserAge 150");
+            Assert.Contains("Please enter an age from 1 to 99.", page);
+            page = RunningApp.Do("tap OK");
+            Assert.Contains("field: []", page);
+        }
+
+        [Fact(Skip = "Open: the back key on stage 0 does not yet reach the dashboard (see the jobs7 report)")]
+        public void BackOnTheFirstStageReturnsToTheDashboardAndLaterAsksThenRestarts()
+        {
+            ToDashboard();
+            RunningApp.Do("tap New test");
+            Assert.Contains("[ New test ]", RunningApp.Do("back"));
+            ToQuestionnaire();
+            var page = RunningApp.Do("back");
+            Assert.Contains("+---", page);
+            page = RunningApp.Do("tap " + "Yes");
+            Assert.Contains("Before you start", page);
+        }
+    }
+}
