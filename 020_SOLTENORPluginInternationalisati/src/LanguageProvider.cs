@@ -81,6 +81,7 @@ namespace SOLTENOR.Plugin.Internationalisation
         public void LoadLanguageData()
         {
             string jsonString = null;
+            localDictionary = null;
 
             // Resources come from the application assembly, not this plugin's, so each app embeds
             // its own language files.
@@ -99,8 +100,6 @@ namespace SOLTENOR.Plugin.Internationalisation
                 {
                     jsonString = reader.ReadToEnd();
                 }
-                // A second call that finds no local file keeps the previously loaded
-                // localDictionary.
                 localDictionary = ParseResource(jsonString);               
             }
             else
