@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -439,6 +440,19 @@ namespace Xamarin.Forms.Platform.Android
                 case ListView list:
                     AddListItems(list, items);
                     return;
+                case WebView web:
+                    if (web.Source is HtmlWebViewSource html)
+                    {
+                        foreach (var line in HtmlLines(html.Html))
+                        {
+                            items.Add(new Item("  " + line, line, web));
+                        }
+                    }
+                    else if (web.Source is UrlWebViewSource url)
+                    {
+                        items.Add(new Item("  <" + url.Url + ">", url.Url, web));
+                    }
+                    return;
             }
             if (tap != null && element is View && !element.LogicalChildren.Any())
             {
@@ -448,6 +462,15 @@ namespace Xamarin.Forms.Platform.Android
             {
                 AddView(child, tap, items);
             }
+        }
+
+        /// <summary>The text a web view shows of its HTML: a line for each block, without the head and tags.</summary>
+        private static IEnumerable<string> HtmlLines(string html)
+        {
+            var body = Regex.Replace(html ?? string.Empty, "<(head|script|style)[^>]*>.*?</\\1>", string.Empty, RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            body = Regex.Replace(body, "<(br|/p|/h[1-6]|/li|/div|/tr)[^>]*>", "\n", RegexOptions.IgnoreCase);
+            body = System.Net.WebUtility.HtmlDecode(Regex.Replace(body, "<[^>]*>", string.Empty));
+            return body.Split('\n').Select(l => Regex.Replace(l, "\\s+", " ").Trim()).Where(l => l.Length > 0);
         }
 
         private static void Press(IButtonController button)
