@@ -303,6 +303,16 @@ namespace SOLTENOR.Plugin.DALREBEXDetector.Droid
     }
 
 
+    /// <summary>
+    /// Lays the overlay over the camera preview; nativeView is the preview's layout.
+    /// </summary>
+    public void RegisterOverlayView(object nativeView)
+    {
+      var layout = (global::Android.Views.ViewGroup)nativeView;
+      _overlayView = new OverlayView(layout.Context, _resultHandler);
+      layout.AddView(_overlayView);
+    }
+
     public void DisposeOverlayView()
     {
       if (_overlayView != null)

@@ -6,6 +6,7 @@ namespace SOLTENOR.PluginFramework.LateralFlowContracts
     public enum EReaderTypes
     {
         Standard,
-        DALREBEX
+        DALREBEX,
+        Android
     }
 }

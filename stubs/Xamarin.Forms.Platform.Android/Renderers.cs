@@ -69,6 +69,11 @@ namespace Xamarin.Forms.Platform.Android
         {
         }
 
+        [Obsolete("Use ViewRenderer(Context) instead.")]
+        protected ViewRenderer() : base(Forms.Context)
+        {
+        }
+
         public TNativeView Control { get; private set; }
 
         protected void SetNativeControl(TNativeView control)
@@ -163,6 +168,11 @@ namespace Xamarin.Forms.Platform.Android
     public class ProgressBarRenderer : ViewRenderer<ProgressBar, global::Android.Widget.ProgressBar>
     {
         public ProgressBarRenderer(Context context) : base(context)
+        {
+        }
+
+        [Obsolete("Use ProgressBarRenderer(Context) instead.")]
+        public ProgressBarRenderer() : base(Forms.Context)
         {
         }
 

@@ -83,6 +83,8 @@ namespace Android.Graphics
 
         public float StrokeWidth { get; set; }
 
+        public int Alpha { get; set; } = 255;
+
         internal Style PaintStyle { get; private set; }
 
         internal Shader Shader { get; private set; }

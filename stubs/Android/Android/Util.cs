@@ -25,6 +25,11 @@ namespace Android.Util
             return Write("E", tag, msg);
         }
 
+        public static int Error(string tag, string msg, Exception tr)
+        {
+            return Write("E", tag, msg + "\n" + tr);
+        }
+
         public static int Warn(string tag, string format, params object[] args)
         {
             return Write("W", tag, args.Length == 0 ? format : string.Format(format, args));

@@ -187,6 +187,11 @@ namespace Android.Views
             return false;
         }
 
+        public virtual bool OnTouchEvent(MotionEvent e)
+        {
+            return false;
+        }
+
         protected virtual void OnSizeChanged(int w, int h, int oldw, int oldh)
         {
         }

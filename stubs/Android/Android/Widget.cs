@@ -92,6 +92,10 @@ namespace Android.Widget
 
         public Drawable ProgressDrawable { get; private set; } = new ResourceDrawable("progress_horizontal_material");
 
+        public Drawable IndeterminateDrawable { get; } = new ResourceDrawable("progress_indeterminate_horizontal_material");
+
+        public float ScaleY { get; set; } = 1;
+
         public void SetProgressDrawableTiled(Drawable d)
         {
             ProgressDrawable = d;

@@ -23,7 +23,11 @@ namespace Xamarin.Forms.Platform.Android
         private static List<Page> _visiblePages = new List<Page>();
 
         /// <summary>The image file the camera stand-in takes its frames from (set by "camera FILE").</summary>
-        public static string CameraFile { get; set; }
+        public static string CameraFile
+        {
+            get => global::Android.Hardware.Camera.FrameFile;
+            set => global::Android.Hardware.Camera.FrameFile = value;
+        }
 
         /// <summary>
         /// The hardware back key: the activity sets its OnBackPressed here. Without one, the
