@@ -1,7 +1,9 @@
 using Android.Content;
 using MvvmCross.Core.ViewModels;
 using SOLTENOR.PluginFramework.Base.Droid;
+using SOLTENOR.PluginFramework;
 using SOLTENOR.PluginFramework.BaseContracts;
+using SOLTENOR.PluginFramework.LateralFlowContracts;
 
 namespace NorroLix.Droid
 {
@@ -18,6 +20,13 @@ namespace NorroLix.Droid
         protected override IMvxApplication CreateApp()
         {
             return new NorroLix.Core.App();
+        }
+
+        /// <summary>The test-configuration loader (047) that the test flow and the scan resolve; no plug-in registers it.</summary>
+        protected override void InitializeLastChance()
+        {
+            base.InitializeLastChance();
+            Soltenor.RegisterSingleton<IPMFInfoLoaderService>(() => new DALREBEXInfoLoaderService());
         }
 
         protected override IThirdPartyPlatformService CreateThirdPartyPlatformService()

@@ -90,7 +90,7 @@ namespace SOLTENOR.Plugin.GartaRen.Droid
                     _showViewModelCompletion = new TaskCompletionSource<bool>();
                     // The handler type goes by full name so the view model can resolve the same
                     // handler.
-                    ShowViewModel<ImageCaptureViewModel>(new { resHandlerType = _resultHandler.GetType().FullName });
+                    ShowViewModel<ImageCaptureViewModel>(new { ResultHandlerType = _resultHandler.GetType().FullName });
                     Logger.Print( "ImageCapture Awaiting Camera Ready");
                     // Completed by CameraReady once the renderer has configured the camera.
                     await _showViewModelCompletion.Task;

@@ -1,14 +1,45 @@
 // Stand-in for Xamarin.Forms.Platform.Android's ExportRendererAttribute: names the renderer of a Forms element type,
-// as Xamarin.Forms' handler registrar reads it.
+// as Xamarin.Forms' handler registrar reads it. Attach plays the platform's part: an element added to the
+// application's pages gets the renderer its type is exported with.
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 
 namespace Xamarin.Forms
 {
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
     public sealed class ExportRendererAttribute : HandlerAttribute
     {
+        private static readonly Dictionary<Element, object> _renderers = new Dictionary<Element, object>();
+
         public ExportRendererAttribute(Type handler, Type target) : base(handler, target)
         {
+            Handler = handler;
+            Target = target;
+        }
+
+        internal Type Handler { get; }
+
+        internal Type Target { get; }
+
+        /// <summary>Makes the exported renderer of the element's own type (if any) and hands it the element.</summary>
+        internal static void Attach(Element element)
+        {
+            var export = AppDomain.CurrentDomain.GetAssemblies()
+                .Where(a => !a.IsDynamic)
+                .SelectMany(a => a.GetCustomAttributes<ExportRendererAttribute>())
+                .FirstOrDefault(x => x.Target == element.GetType());
+            if (export == null || _renderers.ContainsKey(element))
+            {
+                return;
+            }
+
+            var renderer = export.Handler.GetConstructor(new[] { typeof(global::Android.Content.Context) }) != null
+                ? Activator.CreateInstance(export.Handler, Forms.Context)
+                : Activator.CreateInstance(export.Handler);
+            _renderers[element] = renderer;
+            export.Handler.GetMethod("SetElement").Invoke(renderer, new object[] { element });
         }
     }
 }

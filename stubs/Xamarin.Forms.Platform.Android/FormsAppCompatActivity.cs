@@ -19,6 +19,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             _application = application;
             Xamarin.Forms.Application.SetCurrentApplication(application);
+            application.DescendantAdded += (sender, e) => ExportRendererAttribute.Attach(e.Element);
         }
 
         protected override void OnStart()

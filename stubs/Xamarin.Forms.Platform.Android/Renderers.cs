@@ -32,6 +32,11 @@ namespace Xamarin.Forms.Platform.Android
 
         public TElement Element { get; private set; }
 
+        public void SetElement(TElement element)
+        {
+            OnElementChanged(new ElementChangedEventArgs<TElement>(Element, element));
+        }
+
         /// <summary>Takes the element: the old one is let go, the renderer follows the new one's property changes.</summary>
         protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e)
         {

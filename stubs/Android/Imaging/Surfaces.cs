@@ -59,10 +59,14 @@ namespace Android.Views
 
         private sealed class SurfaceHolder : Java.Lang.Object, ISurfaceHolder
         {
+            /// <summary>The surface comes up after the view is laid out: on the main thread's next turn.</summary>
             public void AddCallback(ISurfaceHolderCallback callback)
             {
-                callback.SurfaceCreated(this);
-                callback.SurfaceChanged(this, Android.Graphics.Format.Rgb565, 640, 480);
+                (Android.App.ActivityHost.MainThread ?? (a => a()))(() =>
+                {
+                    callback.SurfaceCreated(this);
+                    callback.SurfaceChanged(this, Android.Graphics.Format.Rgb565, 640, 480);
+                });
             }
 
             public void SetType(SurfaceType type)

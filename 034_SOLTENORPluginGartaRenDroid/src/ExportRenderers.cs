@@ -1,0 +1,6 @@
+using SOLTENOR.Plugin.GartaRen;
+using SOLTENOR.Plugin.GartaRen.Droid;
+using Xamarin.Forms;
+
+// The camera preview control (033) is drawn by this part's renderer, which opens the camera.
+[assembly: ExportRenderer(typeof(ScanPreviewView), typeof(ScanPreviewViewRenderer))]
