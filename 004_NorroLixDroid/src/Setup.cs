@@ -1,7 +1,7 @@
 using Android.Content;
 using MvvmCross.Core.ViewModels;
-using MvvmCross.Platform;
 using SOLTENOR.PluginFramework.Base.Droid;
+using SOLTENOR.PluginFramework;
 using SOLTENOR.PluginFramework.BaseContracts;
 using SOLTENOR.PluginFramework.LateralFlowContracts;
 
@@ -22,11 +22,13 @@ namespace NorroLix.Droid
             return new NorroLix.Core.App();
         }
 
-        /// <summary>The test flow's configuration loader (047), which no plug-in registers; the flow's finish resolves it.</summary>
+        /// <summary>The lateral-flow services of 047 that no plug-in registers: the test-configuration loader,
+        /// which the test flow and the scan resolve, and the CSV writer that sharing a result resolves.</summary>
         protected override void InitializeLastChance()
         {
             base.InitializeLastChance();
-            Mvx.LazyConstructAndRegisterSingleton<IPMFInfoLoaderService, DALREBEXInfoLoaderService>();
+            Soltenor.RegisterSingleton<IPMFInfoLoaderService>(() => new DALREBEXInfoLoaderService());
+            Soltenor.RegisterSingleton<IModelToCsvService>(() => new ModelToCsvService());
         }
 
         protected override IThirdPartyPlatformService CreateThirdPartyPlatformService()

@@ -32,6 +32,11 @@ namespace Xamarin.Forms.Platform.Android
 
         public TElement Element { get; private set; }
 
+        public void SetElement(TElement element)
+        {
+            OnElementChanged(new ElementChangedEventArgs<TElement>(Element, element));
+        }
+
         /// <summary>Takes the element: the old one is let go, the renderer follows the new one's property changes.</summary>
         protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e)
         {
@@ -66,6 +71,11 @@ namespace Xamarin.Forms.Platform.Android
         where TView : View where TNativeView : global::Android.Views.View
     {
         protected ViewRenderer(Context context) : base(context)
+        {
+        }
+
+        [Obsolete("Use ViewRenderer(Context) instead.")]
+        protected ViewRenderer() : base(Forms.Context)
         {
         }
 
@@ -163,6 +173,11 @@ namespace Xamarin.Forms.Platform.Android
     public class ProgressBarRenderer : ViewRenderer<ProgressBar, global::Android.Widget.ProgressBar>
     {
         public ProgressBarRenderer(Context context) : base(context)
+        {
+        }
+
+        [Obsolete("Use ProgressBarRenderer(Context) instead.")]
+        public ProgressBarRenderer() : base(Forms.Context)
         {
         }
 
