@@ -53,6 +53,11 @@ namespace NorroLix.Tests
             var missing = RunningApp.OnMainThread(() => pages
                 .Where(p => p.Title == "INVALID_KEY" || Labels(p).Any(l => l.Text == "INVALID_KEY"))
                 .Select(p => p.GetType().FullName + ": INVALID_KEY").ToList());
+            // The pages never reached the screen: let them go, and with them their (weak) message subscriptions.
+            pages = null;
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            GC.Collect();
             lock (failures)
                 Assert.True(failures.Count + missing.Count == 0, string.Join("\n", failures.Concat(missing)));
         }
@@ -106,7 +111,7 @@ namespace NorroLix.Tests
         private static readonly HashSet<string> NeedTheFlowsState = new HashSet<string>
         {
             "QuestionsIntroViewModel", "TimerExpiringViewModel", "LateralFlowResultHandlerViewModel",
-            "TabbedLateralFlowResultHandlerViewModel", "StripDetailViewModel", "ResultSummaryViewModel",
+            "TabbedLateralFlowResultHandlerViewModel", "StripDetailViewModel", "ResultSummaryViewModel", "ImageCaptureViewModel",
         };
 
         /// <summary>Each page type XxxPage of the solution's assemblies with its view model XxxViewModel (the one in its namespace first).</summary>
