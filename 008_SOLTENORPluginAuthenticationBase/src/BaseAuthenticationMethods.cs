@@ -239,8 +239,8 @@ namespace SOLTENOR.Plugin.Authentication.Base
                 case SOLTENORNetworkAccess.Local:
                     return AuthenticationStatus.LocalNetworkNotFixed;
 
-                case SOLTENORNetworkAccess.ConstrainedInternet:
-                case SOLTENORNetworkAccess.Internet:
+                case SOLTENORNetworkAccess.None:
+                case SOLTENORNetworkAccess.Unknown:
                     return AuthenticationStatus.ServerNotResponding;
 
                 default:

@@ -71,9 +71,9 @@ namespace SOLTENOR.Plugin.Authentication.Remote
             // session in place.
             bool enable = await BaseAuthenticationMethods.BiometricReAuthCheckAsync(); 
 
-            // The returned session replaces the old one, so it carries only what
-            // RemoteAuthentication filled in, not the AuthorisationParameters set up at
-            // construction.
+            // The returned session replaces the old one and keeps the AuthorisationParameters
+            // set up at construction (client id and secret for later refreshes).
+            remoteAuthStatus.ReturnedSessionData.AuthorisationParameters = CurrentSession.AuthorisationParameters;
             CurrentSession = remoteAuthStatus.ReturnedSessionData;
             CurrentSession.BioReAuthorisationEnabled = enable;
 
