@@ -50,10 +50,9 @@ namespace SOLTENOR.Plugin.Eula
 
 		public void AcceptCommandAction(object obj)
 		{
-			// The key is the same "lastAcceptedEula" that EulaHelper uses. Here it is written
-			// through SetKey with the current UTC time, while EulaHelper reads it through
-			// GetAlternativeBehaviour and compares it as a date.
-			Soltenor.ResolveFirst<IKeyStore>().SetKey("lastAcceptedEula", DateTime.UtcNow.ToString());
+			// The key is the same "lastAcceptedEula" that EulaHelper reads through
+			// GetAlternativeBehaviour and compares as a date, so it is written the same way.
+			Soltenor.ResolveFirst<IKeyStore>().SetAlternativeBehaviour("lastAcceptedEula", DateTime.UtcNow.ToString());
 			this.Close(this);
 		}
 	}

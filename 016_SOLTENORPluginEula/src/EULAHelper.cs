@@ -57,9 +57,9 @@ namespace SOLTENOR.Plugin.Eula
 
 		public void AcceptEula()
 		{
-			// The stored value is the ValidFrom of the model in memory, so EulaModel must have
-			// been downloaded first.
-			KeyStore.SetAlternativeBehaviour(LastAcceptedEulaKey, EulaModel.ValidFrom);
+			// The stored value is the ValidFrom of the model in memory; offline, with none
+			// downloaded, the time of acceptance.
+			KeyStore.SetAlternativeBehaviour(LastAcceptedEulaKey, EulaModel?.ValidFrom ?? DateTime.UtcNow.ToString());
 		}
 
 		public void ShowStaticEula()
