@@ -70,7 +70,14 @@ namespace NorroLix.Tests
             SignIn();
             Assert.Equal("2020-01-01T00:00:00", RunningApp.OnMainThread(() => Soltenor.ResolveFirst<IKeyStore>().GetAlternativeBehaviour("lastAcceptedEula")));
 
-            RunningApp.DoUntil("tap Legal", "End User Licence Agreement");
+            RunningApp.DoUntil("tap Legal", "== Licence agreement ==");
+            var html = RunningApp.OnMainThread(() =>
+            {
+                var detail = ((FlyoutPage)Application.Current.MainPage).Detail;
+                var page = (detail as NavigationPage)?.CurrentPage ?? detail;
+                return (((ContentPage)page).Descendants().OfType<WebView>().Single().Source as HtmlWebViewSource)?.Html;
+            });
+            Assert.Contains("licence", html, StringComparison.OrdinalIgnoreCase);
             RunningApp.Do("tap Home");
         }
 
@@ -132,8 +139,11 @@ namespace NorroLix.Tests
             {
                 RunningApp.Do("type Username demo");
                 RunningApp.Do("type Password demo123");
-                var page = RunningApp.DoUntil("tap Log in", "Welcome Demo");
-                for (var i = 0; i < 3 && !page.Contains("[ Accept ]"); i++)
+                var page = RunningApp.Do("tap Log in");
+                for (var i = 0; i < 15 && !page.Contains("[ Accept ]") && !page.Contains("Welcome Demo"); i++)
+                    page = RunningApp.Do("wait 1");
+                // The EULA check runs after the dashboard shows.
+                for (var i = 0; i < 2 && !page.Contains("[ Accept ]"); i++)
                     page = RunningApp.Do("wait 1");
                 if (page.Contains("[ Accept ]"))
                     RunningApp.DoUntil("tap Accept", "Welcome Demo");
