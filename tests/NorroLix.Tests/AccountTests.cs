@@ -87,8 +87,22 @@ namespace NorroLix.Tests
             SignIn();
             var page = RunningApp.DoUntil("tap My account", "Given name");
             Assert.Contains("Demo", page.Substring(page.IndexOf("Given name", StringComparison.Ordinal)));
-            Assert.Equal("OPERATOR", RunningApp.OnMainThread(() => Soltenor.ResolveFirst<IUserTypeManager>().UserType.ToString()));
             RunningApp.Do("tap Home");
+        }
+
+        [Fact]
+        public void SignInDownloadsTheUserTypeItsVersionStatusAndSites()
+        {
+            SignOut();
+            var locations = RunningApp.OnMainThread(() => Soltenor.ResolveFirst<IGenericLocalStorage<BaseLocation>>());
+            locations.DeleteAllRecordsAsync().GetAwaiter().GetResult();
+            SignIn();
+
+            var manager = RunningApp.OnMainThread(() => Soltenor.ResolveFirst<IUserTypeManager>());
+            Assert.Equal(UserType.OPERATOR, manager.UserType);
+            Assert.Equal(AuthenticationStatus.APP_VERSION_OK, RunningApp.OnMainThread(() => manager.AppVersionStatus));
+            var sites = locations.ExecuteScalarAsync<int>("SELECT COUNT(*) FROM BaseLocation WHERE Name = ?", "Main site").GetAwaiter().GetResult();
+            Assert.Equal(1, sites);
         }
 
         [Fact]
