@@ -121,6 +121,12 @@ namespace Xamarin.Forms.Platform.Android
         {
             var main = Application.Current?.MainPage;
             var pages = VisiblePages(main == null ? null : main.Navigation.ModalStack.LastOrDefault() ?? main).ToList();
+            // Android renders the main page under its modals too, so the alerts it is asked for
+            // go out while a modal (the sign-in page) covers it.
+            if (main != null)
+            {
+                ((IVisualElementController)main).IsPlatformEnabled = true;
+            }
             var gone = _visiblePages.Where(p => !pages.Contains(p)).Reverse().ToList();
             var come = pages.Where(p => !_visiblePages.Contains(p)).ToList();
             _visiblePages = pages;
