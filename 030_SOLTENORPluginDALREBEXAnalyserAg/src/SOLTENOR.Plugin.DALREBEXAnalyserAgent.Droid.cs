@@ -754,7 +754,8 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyserAgent.Droid
                 _cts.Cancel();
             }
             _collectionData.Clear();
-            for (int i = 0; i < _numStrips; i++)
+            // The strips' lists exist once the analysis was set up; a scan left before that has none.
+            for (int i = 0; i < _listStripProfiles.Count; i++)
             {
                 _listStripProfiles[i].Clear();
                 _listTScore.Clear();
@@ -776,7 +777,8 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyserAgent.Droid
                 _cts.Cancel();
             }
             _collectionData.Clear();
-            for (int i = 0; i < _numStrips; i++)
+            // The strips' lists exist once the analysis was set up; a scan left before that has none.
+            for (int i = 0; i < _listStripProfiles.Count; i++)
             {
                 _listStripProfiles[i].Clear();
                 _listTScore.Clear();

@@ -148,26 +148,13 @@ namespace NorroLix.Tests
         /// <summary>Signs in as demo through the sign-in page (accepting the EULA if it shows) and goes home.</summary>
         private static void SignIn()
         {
-            RunningApp.Ensure();
-            if (RunningApp.Screen.Contains("[ Log in ]"))
-            {
-                RunningApp.Do("type Username demo");
-                RunningApp.Do("type Password demo123");
-                var page = RunningApp.Do("tap Log in");
-                for (var i = 0; i < 15 && !page.Contains("[ Accept ]") && !page.Contains("Welcome Demo"); i++)
-                    page = RunningApp.Do("wait 1");
-                // The EULA check runs after the dashboard shows.
-                for (var i = 0; i < 2 && !page.Contains("[ Accept ]"); i++)
-                    page = RunningApp.Do("wait 1");
-                if (page.Contains("[ Accept ]"))
-                    RunningApp.DoUntil("tap Accept", "Welcome Demo");
-            }
+            RunningApp.SignIn();
         }
 
         /// <summary>Logs out through the menu when signed in.</summary>
         private static void SignOut()
         {
-            RunningApp.Ensure();
+            RunningApp.Restart();
             if (!RunningApp.Screen.Contains("[ Log in ]"))
             {
                 RunningApp.Do("tap Log out");

@@ -10,6 +10,8 @@ using System.Threading.Tasks;
 using ActivityHost = Android.App.ActivityHost;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+using SOLTENOR.PluginFramework;
+using SOLTENOR.PluginFramework.BaseContracts;
 using Xunit;
 
 // One app and one server serve every test, so tests run one at a time.
@@ -50,7 +52,45 @@ namespace NorroLix.Tests
             var page = Do(command);
             for (var i = 0; i < tries && !page.Contains(expected); i++)
                 page = Do("wait 1");
-            Assert.Contains(expected, page);
+            Assert.True(page.Contains(expected), "\"" + expected + "\" is not on the page:\n" + page);
+            return page;
+        }
+
+        /// <summary>
+        /// Brings the app back to its start as its own restart does (AppStartUp), with no timer
+        /// running and no dialog open.
+        /// </summary>
+        public static string Restart()
+        {
+            OnMainThread(() =>
+            {
+                Soltenor.ResolveFirst<SOLTENOR.PluginFramework.BaseContracts.ITimer>().ClearTimers();
+                new AppStartUp().AppStart();
+                return true;
+            });
+            var page = Do("wait 1");
+            for (var i = 0; i < 5 && page.Contains("+---"); i++)
+                page = Do("back");
+            return page;
+        }
+
+        /// <summary>Signs in as the server's user where the sign-in page shows, accepting the EULA if asked.</summary>
+        public static string SignIn()
+        {
+            var page = Do("wait 0.1");
+            if (page.Contains("[ Log in ]"))
+            {
+                Do("type Username demo");
+                Do("type Password demo123");
+                page = Do("tap Log in");
+                for (var i = 0; i < 15 && !page.Contains("[ Accept ]") && !page.Contains("Welcome Demo"); i++)
+                    page = Do("wait 1");
+                // The EULA check runs after the dashboard shows.
+                for (var i = 0; i < 2 && !page.Contains("[ Accept ]"); i++)
+                    page = Do("wait 1");
+                if (page.Contains("[ Accept ]"))
+                    page = DoUntil("tap Accept", "Welcome Demo");
+            }
             return page;
         }
 

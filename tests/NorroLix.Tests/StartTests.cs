@@ -8,14 +8,14 @@ namespace NorroLix.Tests
     public class StartTests
     {
         [Fact]
-        public void TheLauncherReachesTheShellWithTheMenuAndTheSignInPage()
+        public void TheLauncherReachesTheShellWithTheMenuAndTheSignInPageOrTheDashboard()
         {
-            var page = RunningApp.Screen;
+            var page = RunningApp.Do("wait 0.1");
 
             var shell = RunningApp.OnMainThread(() => Application.Current.MainPage);
             var basePage = Assert.IsType<BasePage>(shell);
             Assert.IsType<NorroLix.Core.MenuPage>(RunningApp.OnMainThread(() => basePage.Master));
-            Assert.Contains("[ Log in ]", page);
+            Assert.True(page.Contains("[ Log in ]") || page.Contains("Welcome"), page);
         }
     }
 }

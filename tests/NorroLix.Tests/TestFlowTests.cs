@@ -14,36 +14,18 @@ namespace NorroLix.Tests
 
         public TestFlowTests(ITestOutputHelper output) => _out = output;
 
-        /// <summary>
-        /// The dashboard, with no dialog open. Sign-in does not reach the dashboard on this branch yet, so
-        /// this opens it as the sign-in's finish does (the dashboard start, the sign-in page closed).
-        /// </summary>
+        /// <summary>The dashboard, signed in, with no timer running and no dialog open.</summary>
         private static string ToDashboard()
         {
-            var page = RunningApp.Do("wait 1");
-            for (var i = 0; i < 8 && !(page.Contains("[ New test ]") && !page.Contains("+---")); i++)
-            {
-                if (page.Contains("+---"))
-                {
-                    page = RunningApp.Do("back");
-                    continue;
-                }
-                RunningApp.OnMainThread(() =>
-                {
-                    Soltenor.Resolve<IPluginFactoryGeneric>().Create<IBasicDashboardStart>("PanelDashboard").Start();
-                    if (Application.Current.MainPage.Navigation.ModalStack.Count > 0)
-                        Application.Current.MainPage.Navigation.PopModalAsync();
-                    return true;
-                });
-                page = RunningApp.Do("wait 2");
-            }
-            return page;
+            RunningApp.Restart();
+            RunningApp.SignIn();
+            return RunningApp.DoUntil("wait 0.1", "[ New test ]");
         }
 
         private static string ToQuestionnaire()
         {
             ToDashboard();
-            foreach (var cmd in new[] { "tap New test", "tap Start", "tap Next", "tap Next", "tap Next", "tap Next", "tap Next", "tap Next", "tap Next", "tap ready", "tap Continue" })
+            foreach (var cmd in new[] { "tap New test", "tap Start", "tap Next", "tap Next", "tap Next", "tap Next", "tap ready", "tap Continue" })
                 RunningApp.Do(cmd);
             return RunningApp.DoUntil("tap Start the questions", "How old are you?");
         }
@@ -71,6 +53,7 @@ namespace NorroLix.Tests
             Assert.Equal("34", questions["age"]);
             Assert.Equal("Cool", questions["indoortemperature"]);
             Assert.Equal("breakouts", questions["skinconcern"]);
+            RunningApp.Restart();
         }
 
         [Fact]
@@ -81,6 +64,7 @@ namespace NorroLix.Tests
             Assert.Contains("Please enter an age from 1 to 99.", page);
             page = RunningApp.Do("tap OK");
             Assert.Contains("field: []", page);
+            RunningApp.Restart();
         }
 
         [Fact(Skip = "Open: the back key on stage 0 does not yet reach the dashboard (see the jobs7 report)")]
