@@ -110,8 +110,8 @@ namespace SOLTENOR.PluginFramework.Base.Droid
         }
 
         /// <summary>
-        /// On the root detail page Back toggles the side menu, otherwise it pops the page; the app
-        /// is never closed from here.
+        /// On the root detail page Back toggles the side menu unless the page takes it (the test
+        /// flow's first stage), otherwise it pops the page; the app is never closed from here.
         /// </summary>
         public override async void OnBackPressed()
         {
@@ -121,6 +121,8 @@ namespace SOLTENOR.PluginFramework.Base.Droid
             {
                 if (detailRegion.RootPage == detailRegion.CurrentPage)
                 {
+                    if (detailRegion.SendBackButtonPressed())
+                        return;
                     var rootPage = regSvc.ResolveRegion("Root") as MasterDetailPage;
                     rootPage.IsPresented = !rootPage.IsPresented;
                 }

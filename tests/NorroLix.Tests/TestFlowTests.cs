@@ -67,17 +67,50 @@ namespace NorroLix.Tests
             RunningApp.Restart();
         }
 
-        [Fact(Skip = "Open: the back key on stage 0 does not yet reach the dashboard (see the jobs7 report)")]
+        [Fact]
         public void BackOnTheFirstStageReturnsToTheDashboardAndLaterAsksThenRestarts()
         {
             ToDashboard();
             RunningApp.Do("tap New test");
             Assert.Contains("[ New test ]", RunningApp.Do("back"));
-            ToQuestionnaire();
-            var page = RunningApp.Do("back");
-            Assert.Contains("+---", page);
-            page = RunningApp.Do("tap " + "Yes");
+            foreach (var cmd in new[] { "tap New test", "tap Start", "tap Next", "tap Next", "tap Next", "tap Next" })
+                RunningApp.Do(cmd);
+            var page = RunningApp.Do("tap ready");
+            Assert.Contains("[ Continue ]", page);
+            page = RunningApp.Do("back");
+            Assert.Contains("Start again?", page);
+            page = RunningApp.Do("tap Yes");
             Assert.Contains("Before you start", page);
+            Assert.Equal(0, RalvaRixController.stage);
+            RunningApp.Restart();
+        }
+
+        [Fact]
+        public void OnceTheTimerHasStoppedTheQuestionnaireSkipsTheExpiryPage()
+        {
+            var length = RunningApp.OnMainThread(() => Application.Current.Resources["NorroLixTimerLengthSeconds"]);
+            RunningApp.OnMainThread(() => Application.Current.Resources["NorroLixTimerLengthSeconds"] = 2);
+            try
+            {
+                ToQuestionnaire();
+                RunningApp.Do("type txtUserAge 34");
+                foreach (var answer in new[] { "2.1a Cool", "2.1b Humid", "2.2a Cold", "2.2b Dry", "2.4 No", "3.1 soap", "3.2 day cream",
+                    "3.3 serum", "3.4 shade", "3.5 none", "3.6 No", "4.1 Yes", "4.2 breakouts" })
+                    RunningApp.Do("tap " + answer);
+                var page = RunningApp.Do("wait 3");
+                for (var i = 0; i < 5 && page.Contains("+---"); i++)
+                    page = RunningApp.Do("tap OK");
+                RunningApp.Do("tap Save");
+                page = RunningApp.Do("tap No, save");
+                Assert.DoesNotContain("Almost ready", page);
+                Assert.Contains("[ Start the timer ]", page);
+                Assert.Equal(6, RalvaRixController.stage);
+            }
+            finally
+            {
+                RunningApp.OnMainThread(() => Application.Current.Resources["NorroLixTimerLengthSeconds"] = length);
+                RunningApp.Restart();
+            }
         }
     }
 }

@@ -28,6 +28,13 @@ namespace SOLTENOR.Plugin.RalvaRix
             return "Detail";
         }
 
+        /// <summary>Back is the flow's: the controller returns to the dashboard from this first stage.</summary>
+        protected override bool OnBackButtonPressed()
+        {
+            (BindingContext as InstructionIntroViewModel).Previous();
+            return true;
+        }
+
         protected override void OnAppearing()
         {
             base.OnAppearing();
