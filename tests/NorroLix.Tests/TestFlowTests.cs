@@ -92,12 +92,19 @@ namespace NorroLix.Tests
             RunningApp.OnMainThread(() => Application.Current.Resources["NorroLixTimerLengthSeconds"] = 2);
             try
             {
-                ToQuestionnaire();
+                ToDashboard();
+                foreach (var cmd in new[] { "tap New test", "tap Start", "tap Next", "tap Next", "tap Next", "tap Next", "tap ready" })
+                    RunningApp.Do(cmd);
+                var page = RunningApp.Do("wait 3");
+                for (var i = 0; i < 5 && page.Contains("+---"); i++)
+                    page = RunningApp.Do("tap OK");
+                RunningApp.Do("tap Continue");
+                RunningApp.DoUntil("tap Start the questions", "How old are you?");
                 RunningApp.Do("type txtUserAge 34");
                 foreach (var answer in new[] { "2.1a Cool", "2.1b Humid", "2.2a Cold", "2.2b Dry", "2.4 No", "3.1 soap", "3.2 day cream",
                     "3.3 serum", "3.4 shade", "3.5 none", "3.6 No", "4.1 Yes", "4.2 breakouts" })
                     RunningApp.Do("tap " + answer);
-                var page = RunningApp.Do("wait 3");
+                page = RunningApp.Do("wait 0.5");
                 for (var i = 0; i < 5 && page.Contains("+---"); i++)
                     page = RunningApp.Do("tap OK");
                 RunningApp.Do("tap Save");
