@@ -25,17 +25,11 @@ namespace NorroLix.Tests
     /// </summary>
     public class ResultsTests
     {
-        /// <summary>The result pages show under the sign-in page until a sign-in dismisses it.</summary>
-        private const string SignInFirst = "Needs the sign-in page to sign in and leave the shell's detail visible (sign-in job): 009 answers ServerNotResponding on this branch";
-
+        /// <summary>Each test starts at the dashboard, signed in as demo through the sign-in page.</summary>
         public ResultsTests()
         {
-            RunningApp.Ensure();
-            var session = Soltenor.ResolveFirst<IAuthentication>().CurrentSession;
-            if (session.Username != "demo" || session.Valid != SessionStatus.VALID)
-            {
-                SignIn(session);
-            }
+            RunningApp.Restart();
+            RunningApp.SignIn();
         }
 
         [Fact]
@@ -65,7 +59,7 @@ namespace NorroLix.Tests
             await migrated.DeleteAsync(rows[0]);
         }
 
-        [Fact(Skip = SignInFirst)]
+        [Fact]
         public async Task HistoryListsTheUsersResultsFiltersSortsAndDeletesAfterConfirming()
         {
             var repository = Soltenor.ResolveFirst<IResultRepository<ApplicationResultModel>>();
@@ -100,7 +94,7 @@ namespace NorroLix.Tests
             await repository.DeleteAllResultsAsync();
         }
 
-        [Fact(Skip = SignInFirst)]
+        [Fact]
         public async Task SeeMyResultUploadsTheResultAndShowsTheServersResultData()
         {
             var result = await SaveNewResult("positive", 0.5);
@@ -116,7 +110,7 @@ namespace NorroLix.Tests
             RunningApp.Do("back");
         }
 
-        [Fact(Skip = SignInFirst)]
+        [Fact]
         public async Task AnUploadTheServerRefusesShowsTheDownloadError()
         {
             var result = await SaveNewResult("positive", 0.5);
@@ -138,7 +132,7 @@ namespace NorroLix.Tests
             Assert.True((await Soltenor.ResolveFirst<IResultRepository<ApplicationResultModel>>().GetByIdAsync(result.Id)).IsPending);
         }
 
-        [Fact(Skip = SignInFirst)]
+        [Fact]
         public async Task ResultDataInErrorShowsTheDownloadError()
         {
             // Uploaded without the line parameters, the server answers its result data with "error".
@@ -154,7 +148,7 @@ namespace NorroLix.Tests
             RunningApp.Do("tap Later");
         }
 
-        [Fact(Skip = SignInFirst)]
+        [Fact]
         public async Task ShareSendsAnEmailWithTheResultText()
         {
             var result = await SaveNewResult("positive", 0.5);
@@ -205,26 +199,6 @@ namespace NorroLix.Tests
             handler.MultiResult = new List<ApplicationResultModel> { result };
             await handler.SaveResult(true, 0);
             return result;
-        }
-
-        /// <summary>
-        /// The session a sign-in leaves: the demo user's token from the server's password grant.
-        /// (The sign-in page does not yet sign in on this branch: 009 answers ServerNotResponding.)
-        /// </summary>
-        private static void SignIn(SessionData session)
-        {
-            using (var http = new System.Net.Http.HttpClient())
-            {
-                var form = new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string>
-                {
-                    ["grant_type"] = "password", ["client_id"] = "norrolix-app", ["client_secret"] = "norrolix-secret",
-                    ["username"] = "demo", ["password"] = "demo123",
-                });
-                var reply = http.PostAsync(RunningApp.ServerUrl + "oauth/token", form).Result.Content.ReadAsStringAsync().Result;
-                session.SessionToken = (string)Newtonsoft.Json.Linq.JObject.Parse(reply)["access_token"];
-                session.Username = "demo";
-                session.ExpiryDate = DateTime.Now.AddHours(1);
-            }
         }
 
         private static IResultHandler Handler()
