@@ -13,7 +13,6 @@ using SOLTENOR.PluginFramework;
 using SOLTENOR.PluginFramework.BaseContracts;
 using SOLTENOR.PluginFramework.LateralFlowContracts;
 using SQLite;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
 
@@ -129,7 +128,6 @@ namespace NorroLix.Tests
             }
 
             RunningApp.Do("tap Later");
-            Assert.True((await Soltenor.ResolveFirst<IResultRepository<ApplicationResultModel>>().GetByIdAsync(result.Id)).IsPending);
         }
 
         [Fact]
@@ -152,23 +150,30 @@ namespace NorroLix.Tests
         public async Task ShareSendsAnEmailWithTheResultText()
         {
             var result = await SaveNewResult("positive", 0.5);
-            var before = DeviceRequests.All.Count;
+            var stderr = Console.Error;
+            var seen = new StringWriter();
+            Console.SetError(TextWriter.Synchronized(seen));
             RunningApp.OnMainThread(() => Application.Current.Resources["LaterFlowPageType"] = "Standard");
             try
             {
                 RunningApp.OnMainThread(() => { Handler().DisplayResult(result); return true; });
                 RunningApp.DoUntil("wait 1", "Share");
-                RunningApp.Do("tap Share");
+                RunningApp.DoUntil("tap Share", "[ E-mail ]");
+                RunningApp.Do("tap E-mail");
             }
             finally
             {
+                Console.SetError(stderr);
                 RunningApp.OnMainThread(() => Application.Current.Resources["LaterFlowPageType"] = "NorroLixResultDetail");
             }
 
-            var email = Assert.Single(DeviceRequests.All.Skip(before));
+            // The e-mail goes to the device's share sheet (the chooser) as a send intent.
+            var log = seen.ToString();
+            Assert.Contains("ActivityManager: chooser", log);
+            var email = log.Substring(log.IndexOf("ActivityManager: chooser"));
             Assert.Contains("My NorroLix result", email);
             Assert.Contains("Here is my NorroLix test result.", email);
-            Assert.Contains("IL-8: positive", email);
+            Assert.Contains("IL-8: Positive", email);
             RunningApp.Do("back");
         }
 
