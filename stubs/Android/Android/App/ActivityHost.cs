@@ -42,9 +42,10 @@ namespace Android.App
             Type launcher = appAssembly.GetTypes().FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true)
                 ?? throw new ActivityNotFoundException($"No activity with MainLauncher = true in {appAssembly.GetName().Name}");
             Application.Instance.AppPackageName = appAssembly.GetName().Name;
-            // The app's private files folder (its "Personal" folder, as .NET reads it from HOME) is the
-            // device's, as Android gives each app its own.
+            // The app's private files folder is the device's, as Android gives each app its own. .NET 8+
+            // reads "Personal" as HOME/Documents and answers "" (the working folder) while it is missing.
             System.Environment.SetEnvironmentVariable("HOME", HostData.SubDirectory("files"));
+            HostData.SubDirectory(System.IO.Path.Combine("files", "Documents"));
             var intent = new Intent(Application.Context, launcher);
             foreach (var extra in extras ?? new Dictionary<string, string>())
             {
