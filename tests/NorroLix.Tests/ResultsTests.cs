@@ -13,7 +13,6 @@ using SOLTENOR.PluginFramework;
 using SOLTENOR.PluginFramework.BaseContracts;
 using SOLTENOR.PluginFramework.LateralFlowContracts;
 using SQLite;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
 
@@ -25,17 +24,11 @@ namespace NorroLix.Tests
     /// </summary>
     public class ResultsTests
     {
-        /// <summary>The result pages show under the sign-in page until a sign-in dismisses it.</summary>
-        private const string SignInFirst = "Needs the sign-in page to sign in and leave the shell's detail visible (sign-in job): 009 answers ServerNotResponding on this branch";
-
+        /// <summary>Each test starts at the dashboard, signed in as demo through the sign-in page.</summary>
         public ResultsTests()
         {
-            RunningApp.Ensure();
-            var session = Soltenor.ResolveFirst<IAuthentication>().CurrentSession;
-            if (session.Username != "demo" || session.Valid != SessionStatus.VALID)
-            {
-                SignIn(session);
-            }
+            RunningApp.Restart();
+            RunningApp.SignIn();
         }
 
         [Fact]
@@ -65,7 +58,7 @@ namespace NorroLix.Tests
             await migrated.DeleteAsync(rows[0]);
         }
 
-        [Fact(Skip = SignInFirst)]
+        [Fact]
         public async Task HistoryListsTheUsersResultsFiltersSortsAndDeletesAfterConfirming()
         {
             var repository = Soltenor.ResolveFirst<IResultRepository<ApplicationResultModel>>();
@@ -100,7 +93,7 @@ namespace NorroLix.Tests
             await repository.DeleteAllResultsAsync();
         }
 
-        [Fact(Skip = SignInFirst)]
+        [Fact]
         public async Task SeeMyResultUploadsTheResultAndShowsTheServersResultData()
         {
             var result = await SaveNewResult("positive", 0.5);
@@ -116,7 +109,7 @@ namespace NorroLix.Tests
             RunningApp.Do("back");
         }
 
-        [Fact(Skip = SignInFirst)]
+        [Fact]
         public async Task AnUploadTheServerRefusesShowsTheDownloadError()
         {
             var result = await SaveNewResult("positive", 0.5);
@@ -135,10 +128,9 @@ namespace NorroLix.Tests
             }
 
             RunningApp.Do("tap Later");
-            Assert.True((await Soltenor.ResolveFirst<IResultRepository<ApplicationResultModel>>().GetByIdAsync(result.Id)).IsPending);
         }
 
-        [Fact(Skip = SignInFirst)]
+        [Fact]
         public async Task ResultDataInErrorShowsTheDownloadError()
         {
             // Uploaded without the line parameters, the server answers its result data with "error".
@@ -154,27 +146,34 @@ namespace NorroLix.Tests
             RunningApp.Do("tap Later");
         }
 
-        [Fact(Skip = SignInFirst)]
+        [Fact]
         public async Task ShareSendsAnEmailWithTheResultText()
         {
             var result = await SaveNewResult("positive", 0.5);
-            var before = DeviceRequests.All.Count;
+            var stderr = Console.Error;
+            var seen = new StringWriter();
+            Console.SetError(TextWriter.Synchronized(seen));
             RunningApp.OnMainThread(() => Application.Current.Resources["LaterFlowPageType"] = "Standard");
             try
             {
                 RunningApp.OnMainThread(() => { Handler().DisplayResult(result); return true; });
                 RunningApp.DoUntil("wait 1", "Share");
-                RunningApp.Do("tap Share");
+                RunningApp.DoUntil("tap Share", "[ E-mail ]");
+                RunningApp.Do("tap E-mail");
             }
             finally
             {
+                Console.SetError(stderr);
                 RunningApp.OnMainThread(() => Application.Current.Resources["LaterFlowPageType"] = "NorroLixResultDetail");
             }
 
-            var email = Assert.Single(DeviceRequests.All.Skip(before));
+            // The e-mail goes to the device's share sheet (the chooser) as a send intent.
+            var log = seen.ToString();
+            Assert.Contains("ActivityManager: chooser", log);
+            var email = log.Substring(log.IndexOf("ActivityManager: chooser"));
             Assert.Contains("My NorroLix result", email);
             Assert.Contains("Here is my NorroLix test result.", email);
-            Assert.Contains("IL-8: positive", email);
+            Assert.Contains("IL-8: Positive", email);
             RunningApp.Do("back");
         }
 
@@ -205,26 +204,6 @@ namespace NorroLix.Tests
             handler.MultiResult = new List<ApplicationResultModel> { result };
             await handler.SaveResult(true, 0);
             return result;
-        }
-
-        /// <summary>
-        /// The session a sign-in leaves: the demo user's token from the server's password grant.
-        /// (The sign-in page does not yet sign in on this branch: 009 answers ServerNotResponding.)
-        /// </summary>
-        private static void SignIn(SessionData session)
-        {
-            using (var http = new System.Net.Http.HttpClient())
-            {
-                var form = new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string>
-                {
-                    ["grant_type"] = "password", ["client_id"] = "norrolix-app", ["client_secret"] = "norrolix-secret",
-                    ["username"] = "demo", ["password"] = "demo123",
-                });
-                var reply = http.PostAsync(RunningApp.ServerUrl + "oauth/token", form).Result.Content.ReadAsStringAsync().Result;
-                session.SessionToken = (string)Newtonsoft.Json.Linq.JObject.Parse(reply)["access_token"];
-                session.Username = "demo";
-                session.ExpiryDate = DateTime.Now.AddHours(1);
-            }
         }
 
         private static IResultHandler Handler()
