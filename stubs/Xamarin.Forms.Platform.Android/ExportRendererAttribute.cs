@@ -13,15 +13,16 @@ namespace Xamarin.Forms
     {
         private static readonly Dictionary<Element, object> _renderers = new Dictionary<Element, object>();
 
+        /// <summary>As in Xamarin.Forms: handler is the element type, target its renderer.</summary>
         public ExportRendererAttribute(Type handler, Type target) : base(handler, target)
         {
-            Handler = handler;
-            Target = target;
+            ElementType = handler;
+            RendererType = target;
         }
 
-        internal Type Handler { get; }
+        internal Type ElementType { get; }
 
-        internal Type Target { get; }
+        internal Type RendererType { get; }
 
         /// <summary>Makes the exported renderer of the element's own type (if any) and hands it the element.</summary>
         internal static void Attach(Element element)
@@ -29,17 +30,17 @@ namespace Xamarin.Forms
             var export = AppDomain.CurrentDomain.GetAssemblies()
                 .Where(a => !a.IsDynamic)
                 .SelectMany(a => a.GetCustomAttributes<ExportRendererAttribute>())
-                .FirstOrDefault(x => x.Target == element.GetType());
+                .FirstOrDefault(x => x.ElementType == element.GetType());
             if (export == null || _renderers.ContainsKey(element))
             {
                 return;
             }
 
-            var renderer = export.Handler.GetConstructor(new[] { typeof(global::Android.Content.Context) }) != null
-                ? Activator.CreateInstance(export.Handler, Forms.Context)
-                : Activator.CreateInstance(export.Handler);
+            var renderer = export.RendererType.GetConstructor(new[] { typeof(global::Android.Content.Context) }) != null
+                ? Activator.CreateInstance(export.RendererType, Forms.Context)
+                : Activator.CreateInstance(export.RendererType);
             _renderers[element] = renderer;
-            export.Handler.GetMethod("SetElement").Invoke(renderer, new object[] { element });
+            export.RendererType.GetMethod("SetElement").Invoke(renderer, new object[] { element });
         }
     }
 }
