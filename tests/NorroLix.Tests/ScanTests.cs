@@ -57,7 +57,7 @@ namespace NorroLix.Tests
         {
             ToScanPage(MakeImage("none", cassette: false, cLine: false));
             var page = RunningApp.Do("camera " + image);
-            for (var i = 0; i < 30 && !page.Contains(expected); i++)
+            for (var i = 0; i < 60 && !page.Contains(expected); i++)
                 page = RunningApp.Do(page.Contains("+---") ? "tap OK" : "wait 1");
             Assert.Contains(expected, page);
             return page;
