@@ -14,7 +14,7 @@ namespace NorroLix.Tests
         [Fact]
         public void TheLauncherReachesTheShellWithTheMenuAndTheSignInPageOrTheDashboard()
         {
-            var page = RunningApp.Do("wait 0.1");
+            var page = RunningApp.Restart();
 
             var shell = RunningApp.OnMainThread(() => Application.Current.MainPage);
             var basePage = Assert.IsType<BasePage>(shell);
