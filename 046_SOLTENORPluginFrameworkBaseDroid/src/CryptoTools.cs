@@ -1,11 +1,20 @@
+using System;
+using System.Security.Cryptography;
 using System.Text;
 
+using SOLTENOR.PluginFramework;
 using SOLTENOR.PluginFramework.BaseContracts;
 
 namespace SOLTENOR.PluginFramework.Base.Droid
 {
     public class CryptoTools : ICryptoToolsService
     {
+        private const string LocalStorageKeyAlias = "LocalStorageKey";
+        private const int NonceSize = 12;
+        private const int TagSize = 16;
+
+        private byte[] _localStorageKey;
+
         /// <summary>
         /// Returns the SHA-512 of the UTF-8 bytes as 128 lowercase hex characters.
         /// </summary>
@@ -18,6 +27,44 @@ namespace SOLTENOR.PluginFramework.Base.Droid
             input = builder.ToString();
 
             return input;
+        }
+
+        /// <summary>
+        /// AES-256-GCM; the result is the Base64 of nonce, cipher text and tag.
+        /// </summary>
+        public string Encrypt(string plainText)
+        {
+            byte[] plain = Encoding.UTF8.GetBytes(plainText);
+            byte[] stored = new byte[NonceSize + plain.Length + TagSize];
+            Span<byte> nonce = stored.AsSpan(0, NonceSize);
+            RandomNumberGenerator.Fill(nonce);
+            using (var aes = new AesGcm(LocalStorageKey, TagSize))
+                aes.Encrypt(nonce, plain, stored.AsSpan(NonceSize, plain.Length), stored.AsSpan(NonceSize + plain.Length));
+            return Convert.ToBase64String(stored);
+        }
+
+        public string Decrypt(string cipherText)
+        {
+            byte[] stored = Convert.FromBase64String(cipherText);
+            byte[] plain = new byte[stored.Length - NonceSize - TagSize];
+            using (var aes = new AesGcm(LocalStorageKey, TagSize))
+                aes.Decrypt(stored.AsSpan(0, NonceSize), stored.AsSpan(NonceSize, plain.Length), stored.AsSpan(NonceSize + plain.Length), plain);
+            return Encoding.UTF8.GetString(plain);
+        }
+
+        /// <summary>
+        /// Made at random on first use and kept in the device's key store.
+        /// </summary>
+        private byte[] LocalStorageKey
+        {
+            get
+            {
+                if (_localStorageKey != null) return _localStorageKey;
+                var keyStore = Soltenor.ResolveFirst<IKeyStore>();
+                if (!keyStore.HasKey(LocalStorageKeyAlias))
+                    keyStore.SetKey(LocalStorageKeyAlias, Convert.ToBase64String(RandomNumberGenerator.GetBytes(32)));
+                return _localStorageKey = Convert.FromBase64String(keyStore.GetKey(LocalStorageKeyAlias));
+            }
         }
     }
 }

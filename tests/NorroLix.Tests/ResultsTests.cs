@@ -32,7 +32,7 @@ namespace NorroLix.Tests
         }
 
         [Fact]
-        public async Task AFinishedResultIsStoredInResultsDbAndAnOlderDatabaseIsMigrated()
+        public async Task AFinishedResultIsStoredInResultsDbEncryptedAndAnOlderDatabaseIsMigrated()
         {
             var result = await SaveNewResult("positive", 0.4);
 
@@ -42,6 +42,10 @@ namespace NorroLix.Tests
             Assert.True(stored.IsPending);
             Assert.Equal("positive", stored.Interpretations[0].Classification);
             Assert.Equal(0.4, JsonConvert.DeserializeObject<List<LateralFlowTestStrip>>(stored.TestStripsJson)[0].TLines[0].TCRatio);
+            // [Secure] values are kept encrypted in the file and read back plain.
+            using (var file = new SQLiteConnection(Soltenor.Resolve<IDocumentsPathSourceService>().GetPrivateFilePath("Results.db"), true))
+                Assert.NotEqual("NorroLix", file.ExecuteScalar<string>("SELECT ReaderType FROM ApplicationResultModel WHERE Id = ?", result.Id));
+            Assert.Equal("NorroLix", stored.ReaderType);
 
             // An older "results" database (table Result) beside Results.db is read into it and removed.
             var oldPath = Soltenor.Resolve<IDocumentsPathSourceService>().GetPrivateFilePath("results");

@@ -143,12 +143,12 @@ namespace SOLTENOR.Plugin.ResultModelManager
 
         public async Task SaveAsync(ApplicationResultModel resultModel)
         {
-            await database.InsertAsync(resultModel).ConfigureAwait(false);
+            await SecureAttribute.WhileEncryptedAsync(resultModel, row => database.InsertAsync(row)).ConfigureAwait(false);
         }
 
         public async Task UpdateAsync(ApplicationResultModel resultModel)
         {
-            await database.UpdateAsync(resultModel).ConfigureAwait(false);
+            await SecureAttribute.WhileEncryptedAsync(resultModel, row => database.UpdateAsync(row)).ConfigureAwait(false);
         }
 
         public async Task<ApplicationResultModel> GetByIdAsync(string id)
@@ -156,7 +156,7 @@ namespace SOLTENOR.Plugin.ResultModelManager
             // The string id is bound against the integer id column.
             string query = $"SELECT * FROM {nameof(ApplicationResultModel)} WHERE id = ? ";
 
-            return (await database.QueryAsync<ApplicationResultModel>(query, id).ConfigureAwait(false))
+            return SecureAttribute.Decrypted(await database.QueryAsync<ApplicationResultModel>(query, id).ConfigureAwait(false))
                 .FirstOrDefault();
         }
 
@@ -168,7 +168,7 @@ namespace SOLTENOR.Plugin.ResultModelManager
         {
             SepeateQueryModelArgs(ref sqlQuery, ref args);
 
-            var entities = await database.QueryAsync<ApplicationResultModel>(sqlQuery, args).ConfigureAwait(false);
+            var entities = SecureAttribute.Decrypted(await database.QueryAsync<ApplicationResultModel>(sqlQuery, args).ConfigureAwait(false));
 
             return entities;
         }
@@ -266,21 +266,21 @@ namespace SOLTENOR.Plugin.ResultModelManager
         {
             string query = $"SELECT * FROM {nameof(ApplicationResultModel)} WHERE IsPending = ? ";
 
-            return await database.QueryAsync<ApplicationResultModel>(query, true).ConfigureAwait(false);
+            return SecureAttribute.Decrypted(await database.QueryAsync<ApplicationResultModel>(query, true).ConfigureAwait(false));
         }
 
         public async Task<List<ApplicationResultModel>> GetUploadedResultsAsync()
         {
             string query = $"SELECT * FROM {nameof(ApplicationResultModel)} WHERE IsPending = ? ";
 
-            return await database.QueryAsync<ApplicationResultModel>(query, false).ConfigureAwait(false);
+            return SecureAttribute.Decrypted(await database.QueryAsync<ApplicationResultModel>(query, false).ConfigureAwait(false));
         }
 
         public async Task<List<ApplicationResultModel>> GetAllResultsAsync()
         {
             string query = $"SELECT * FROM {nameof(ApplicationResultModel)}";
 
-            return await database.QueryAsync<ApplicationResultModel>(query).ConfigureAwait(false);
+            return SecureAttribute.Decrypted(await database.QueryAsync<ApplicationResultModel>(query).ConfigureAwait(false));
         }
 
         public async Task<int> DeleteAllResultsAsync()

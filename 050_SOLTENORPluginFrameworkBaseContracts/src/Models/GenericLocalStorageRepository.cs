@@ -5,7 +5,8 @@ using SQLite;
 namespace SOLTENOR.PluginFramework.BaseContracts
 {
     /// <summary>
-    /// Keeps the rows of T in the table typeof(T).Name of the app's private local storage database.
+    /// Keeps the rows of T in the table typeof(T).Name of the app's private local storage database, [Secure]
+    /// values encrypted.
     /// </summary>
     public class GenericLocalStorageRepository<T> : IGenericLocalStorage<T> where T : new()
     {
@@ -25,7 +26,7 @@ namespace SOLTENOR.PluginFramework.BaseContracts
         public async Task SaveAsync(T item)
         {
             await _table.Value.ConfigureAwait(false);
-            await _database.InsertAsync(item).ConfigureAwait(false);
+            await SecureAttribute.WhileEncryptedAsync(item, row => _database.InsertAsync(row)).ConfigureAwait(false);
         }
 
         public async Task DeleteAllRecordsAsync()
