@@ -26,5 +26,25 @@ namespace NorroLix.Tests
             await repository.DeleteAllRecordsAsync();
             Assert.Equal(0, await repository.ExecuteScalarAsync<int>("SELECT COUNT(*) FROM BaseLocation"));
         }
+
+        public class SecureRow
+        {
+            [Secure(nameof(Value))]
+            public string Value { get; set; }
+        }
+
+        [Fact]
+        public async Task ASecureValueIsStoredEncryptedAndTheItemKeepsItsPlainValue()
+        {
+            var repository = new GenericLocalStorageRepository<SecureRow>();
+            await repository.DeleteAllRecordsAsync();
+            var row = new SecureRow { Value = "SN-0042" };
+            await repository.SaveAsync(row);
+
+            Assert.Equal("SN-0042", row.Value);
+            var stored = await repository.ExecuteScalarAsync<string>("SELECT Value FROM SecureRow");
+            Assert.NotEqual("SN-0042", stored);
+            Assert.Equal("SN-0042", Soltenor.Resolve<ICryptoToolsService>().Decrypt(stored));
+        }
     }
 }
