@@ -28,7 +28,8 @@ namespace NorroLix.Tests
                 new[] { testType.TestDALREBEXMinConformanceProbability, testType.TestDALREBEXMaxConformanceProbability },
                 model, DALREBEXLoader.LoadClassifierFile(Shipped(testType.TestDALREBEXClassifierFile)), EModeDALREBEX.ANALYSIS);
 
-            // The cassette turned 3 degrees about the frame's centre, 5 % nearer and moved by (10, -6) pixels.
+            // The cassette turned 3 degrees about the frame's centre, 5 % nearer and moved by (10, -6) pixels
+            // (Matrix takes its values column by column).
             double c = 1.05 * Math.Cos(3 * Math.PI / 180), s = 1.05 * Math.Sin(3 * Math.PI / 180);
             var known = new Matrix(new[] { c, s, 0, -s, c, 0, 330 - c * 320 + s * 240, 234 - s * 320 - c * 240, 1 }, 3);
             var homography = fitter.GetInitialTransform(size, model).Copy();
