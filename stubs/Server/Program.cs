@@ -313,9 +313,15 @@ namespace NorroLix.Server
         {
             var principal = Principal(request);
             var user = _settings.Users.FirstOrDefault(u => u.Name == principal);
+            if (principal == null)
+            {
+                // Nobody signed in (the app checks its version status as it comes to the foreground): the builds only.
+                return Results.Json(new { UserData = new { EulaAccepted = false, _settings.MinimumBuild, _settings.LatestBuild } });
+            }
+
             if (user == null)
             {
-                return Error(principal == null ? 401 : 403, "no user profile");
+                return Error(403, "no user profile");
             }
 
             lock (Lock)

@@ -20,7 +20,8 @@ namespace NorroLix.Tests
             await repository.SaveAsync(new BaseLocation { Name = "Ward 4", SerialNumber = "SN-0042", Description = "Cold tap" });
             await repository.SaveAsync(new BaseLocation { Name = "Kitchen", SerialNumber = "SN-0007", Description = "Hot tap" });
 
-            Assert.Equal(2, await repository.ExecuteScalarAsync<int>("SELECT COUNT(*) FROM BaseLocation"));
+            // Only these two: the user data download of a sign-in may add the user's sites meanwhile.
+            Assert.Equal(2, await repository.ExecuteScalarAsync<int>("SELECT COUNT(*) FROM BaseLocation WHERE SerialNumber LIKE ?", "SN-%"));
             Assert.Equal("SN-0042", await repository.ExecuteScalarAsync<string>("SELECT SerialNumber FROM BaseLocation WHERE Name = ?", "Ward 4"));
 
             await repository.DeleteAllRecordsAsync();
