@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Forms.Platform.Android's ExportRendererAttribute: names the renderer of a Forms element type,
 // as Xamarin.Forms' handler registrar reads it. Attach plays the platform's part: an element added to the
-// application's pages gets the renderer its type is exported with.
+// application's pages gets the renderer its type is exported with, and loses it (disposed) when it leaves them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -41,6 +41,16 @@ namespace Xamarin.Forms
                 : Activator.CreateInstance(export.RendererType);
             _renderers[element] = renderer;
             export.RendererType.GetMethod("SetElement").Invoke(renderer, new object[] { element });
+        }
+
+        /// <summary>An element that left the application's pages has its renderer disposed, as the platform does.</summary>
+        internal static void Detach(Element element)
+        {
+            if (_renderers.TryGetValue(element, out var renderer))
+            {
+                _renderers.Remove(element);
+                (renderer as IDisposable)?.Dispose();
+            }
         }
     }
 }

@@ -20,6 +20,7 @@ namespace Xamarin.Forms.Platform.Android
             _application = application;
             Xamarin.Forms.Application.SetCurrentApplication(application);
             application.DescendantAdded += (sender, e) => ExportRendererAttribute.Attach(e.Element);
+            application.DescendantRemoved += (sender, e) => ExportRendererAttribute.Detach(e.Element);
         }
 
         protected override void OnStart()

@@ -81,9 +81,22 @@ namespace Xamarin.Forms.Platform.Android
 
         public TNativeView Control { get; private set; }
 
+        /// <summary>The control becomes the renderer's child view, as in Xamarin.Forms.</summary>
         protected void SetNativeControl(TNativeView control)
         {
             Control = control;
+            AddView(control);
+        }
+
+        /// <summary>A disposed renderer takes its control out, so the control leaves the window.</summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && Control != null)
+            {
+                RemoveView(Control);
+            }
+
+            base.Dispose(disposing);
         }
 
         /// <summary>Makes the native control for a first element, as each Forms renderer does.</summary>

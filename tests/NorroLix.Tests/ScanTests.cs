@@ -16,7 +16,7 @@ namespace NorroLix.Tests
 
         public ScanTests(ITestOutputHelper output) => _out = output;
 
-        [Fact(Skip = "Open: each passes run alone (dotnet test --filter ScanTests), but in the whole suite's shared app the scan after other tests does not reach its result page in a minute, and later tests find a dialog left open")]
+        [Fact]
         public void ACassetteWithBothLinesGivesTheInterpretersLineScores()
         {
             var page = ScanUntil(MakeImage("both", cassette: true, cLine: true), "Scan complete");
@@ -27,7 +27,7 @@ namespace NorroLix.Tests
             RunningApp.Restart();
         }
 
-        [Fact(Skip = "Open: each passes run alone (dotnet test --filter ScanTests), but in the whole suite's shared app the scan after other tests does not reach its result page in a minute, and later tests find a dialog left open")]
+        [Fact]
         public void ACassetteWithoutTheControlLineIsInvalid()
         {
             var page = ScanUntil(MakeImage("noc", cassette: true, cLine: false), "== Invalid result ==");
@@ -37,7 +37,7 @@ namespace NorroLix.Tests
             RunningApp.Restart();
         }
 
-        [Fact(Skip = "Open: each passes run alone (dotnet test --filter ScanTests), but in the whole suite's shared app the scan after other tests does not reach its result page in a minute, and later tests find a dialog left open")]
+        [Fact]
         public void WithNoCassetteInViewTheDetectorKeepsSearching()
         {
             ToScanPage(MakeImage("none", cassette: false, cLine: false));

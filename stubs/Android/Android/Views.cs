@@ -205,6 +205,11 @@ namespace Android.Views
             return Id == id ? this : null;
         }
 
+        /// <summary>The view has left the window (its parent removed it).</summary>
+        protected internal virtual void OnDetachedFromWindow()
+        {
+        }
+
         public class ViewDetachedFromWindowEventArgs : EventArgs
         {
             public ViewDetachedFromWindowEventArgs(View detachedView)
@@ -242,6 +247,23 @@ namespace Android.Views
         public virtual void OnViewAdded(View child)
         {
             ChildViewAdded?.Invoke(this, new ChildViewAddedEventArgs(this, child));
+        }
+
+        /// <summary>Takes the child out: it and the views it holds leave the window.</summary>
+        public void RemoveView(View child)
+        {
+            if (_children.Remove(child))
+            {
+                child.OnDetachedFromWindow();
+            }
+        }
+
+        protected internal override void OnDetachedFromWindow()
+        {
+            foreach (View child in _children)
+            {
+                child.OnDetachedFromWindow();
+            }
         }
 
         internal override View FindById(int id)

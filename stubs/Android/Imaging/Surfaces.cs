@@ -1,6 +1,7 @@
 // Stand-in for Mono.Android's camera preview surface and its holder (Android.Views), the frame layout that holds it,
 // the preview pixel format names and the alert dialog builder, as 032 and 034 use them. There is no screen: the
-// holder tells its callbacks at once that the surface exists; the dialog prints its title and message.
+// holder tells its callbacks that the surface exists once the view is laid out, and that it is destroyed when the
+// view leaves the window; the dialog prints its title and message.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -57,13 +58,30 @@ namespace Android.Views
         {
         }
 
+        /// <summary>As on Android, the surface goes with the view: its holder's callbacks hear it is destroyed.</summary>
+        protected internal override void OnDetachedFromWindow()
+        {
+            ((SurfaceHolder)Holder).Destroy();
+        }
+
         private sealed class SurfaceHolder : Java.Lang.Object, ISurfaceHolder
         {
+            private readonly List<ISurfaceHolderCallback> _callbacks = new List<ISurfaceHolderCallback>();
+            private bool _created;
+            private bool _destroyed;
+
             /// <summary>The surface comes up after the view is laid out: on the main thread's next turn.</summary>
             public void AddCallback(ISurfaceHolderCallback callback)
             {
+                _callbacks.Add(callback);
                 (Android.App.ActivityHost.MainThread ?? (a => a()))(() =>
                 {
+                    if (_destroyed)
+                    {
+                        return;
+                    }
+
+                    _created = true;
                     callback.SurfaceCreated(this);
                     callback.SurfaceChanged(this, Android.Graphics.Format.Rgb565, 640, 480);
                 });
@@ -71,6 +89,22 @@ namespace Android.Views
 
             public void SetType(SurfaceType type)
             {
+            }
+
+            /// <summary>A view that leaves before it was laid out never gets its surface.</summary>
+            internal void Destroy()
+            {
+                _destroyed = true;
+                if (!_created)
+                {
+                    return;
+                }
+
+                _created = false;
+                foreach (ISurfaceHolderCallback callback in _callbacks)
+                {
+                    callback.SurfaceDestroyed(this);
+                }
             }
         }
     }
