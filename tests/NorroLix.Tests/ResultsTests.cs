@@ -63,7 +63,7 @@ namespace NorroLix.Tests
         }
 
         [Fact]
-        public async Task HistoryListsTheUsersResultsFiltersSortsAndDeletesAfterConfirming()
+        public async Task HistoryListsTheUsersResultsUploadsThemOnPullFiltersSortsAndDeletesAfterConfirming()
         {
             var repository = Soltenor.ResolveFirst<IResultRepository<ApplicationResultModel>>();
             await repository.DeleteAllResultsAsync();
@@ -76,6 +76,18 @@ namespace NorroLix.Tests
             var vm = RunningApp.OnMainThread(() => (ResultHistoryViewModel)Application.Current.MainPage.Navigation.NavigationStack.Concat(Detail()).Last(p => p.BindingContext is ResultHistoryViewModel).BindingContext);
             SpinWaitFor(() => !vm.IsLoading);
             Assert.Equal(new[] { newer.Id, older.Id }, vm.FilteredResults.Select(i => i.Model.Id));
+
+            // Pulling the list down uploads the user's pending results (036's refresh runs at most once in its
+            // delay, so it may take another pull) and reloads the list; another user's result stays pending.
+            SpinWaitFor(() =>
+            {
+                RunningApp.OnMainThread(() => { vm.PullRefreshCommand.Execute(null); return true; });
+                SpinWaitFor(() => !vm.IsBusy);
+                System.Threading.Thread.Sleep(500);
+                return !repository.GetByIdAsync(newer.Id).Result.IsPending;
+            });
+            Assert.False((await repository.GetByIdAsync(older.Id)).IsPending);
+            Assert.True((await repository.GetByIdAsync(otherUsers.Id)).IsPending);
 
             // Filter "result" (filteroptions.json: Interpretations) = negative, sort oldest first (sortoptions.json).
             RunningApp.OnMainThread(() =>
