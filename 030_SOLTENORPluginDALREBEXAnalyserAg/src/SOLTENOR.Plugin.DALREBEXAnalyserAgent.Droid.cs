@@ -269,11 +269,10 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyserAgent.Droid
                 // The counter check, progress and score arrays are all sized from this value.
                 _numFramesAnalyzed = _resHandler.TestType.FramesToCapture.Value;
 
-                // Setup runs only on a call whose detection has no homography. A frame that
-                // already carries a homography leaves _started false and is not analysed. A
-                // cancelled token also blocks setup until SetAnalysisAgentCancellationToken
-                // supplies a fresh source.
-                if (_cts.IsCancellationRequested || w_homography != null)
+                // Setup runs on the first call whose detection has a homography; a frame without
+                // one has nothing to analyse. A cancelled token also blocks setup until
+                // SetAnalysisAgentCancellationToken supplies a fresh source.
+                if (_cts.IsCancellationRequested || w_homography == null)
                 {
                     return result;
                 }

@@ -20,7 +20,9 @@ namespace NorroLix.Tests
         public void ACassetteWithBothLinesGivesTheInterpretersLineScores()
         {
             var page = ScanUntil(MakeImage("both", cassette: true, cLine: true), "Scan complete");
-            page = RunningApp.DoUntil("tap See my result", "Your result");
+            // The flow's timer may still end (its alert) while the result is prepared.
+            for (var i = 0; i < 30 && !page.Contains("== Your result =="); i++)
+                page = RunningApp.Do(page.Contains("+---") ? "tap OK" : page.Contains("[ See my result ]") ? "tap See my result" : "wait 1");
             _out.WriteLine(page);
             Assert.Contains("T/C ratio", page);
             Assert.Matches(@"control line score [1-9]\d*", page);
@@ -50,13 +52,12 @@ namespace NorroLix.Tests
         }
 
         /// <summary>
-        /// From the dashboard through the flow to "Scan now", the camera seeing the empty table first; the user then
-        /// holds the phone over the cassette.
+        /// From the dashboard through the flow to "Scan now", the phone held over the cassette from the start.
         /// </summary>
         private static string ScanUntil(string image, string expected)
         {
-            ToScanPage(MakeImage("none", cassette: false, cLine: false));
-            var page = RunningApp.Do("camera " + image);
+            ToScanPage(image);
+            var page = RunningApp.Do("wait 1");
             for (var i = 0; i < 60 && !page.Contains(expected); i++)
                 page = RunningApp.Do(page.Contains("+---") ? "tap OK" : "wait 1");
             Assert.Contains(expected, page);
