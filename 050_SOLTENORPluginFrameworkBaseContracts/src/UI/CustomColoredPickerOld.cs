@@ -1,33 +1,9 @@
-using Xamarin.Forms;
-
 namespace SOLTENOR.PluginFramework.BaseContracts
 {
     /// <summary>
-    /// The earlier coloured picker, drawn by the old renderer: Placeholder in PlaceholderColor
-    /// while the first item is selected; the underline shows only with ShowUnderline.
+    /// The earlier coloured picker that 046's old renderer draws; it has the same properties as CustomColoredPicker.
     /// </summary>
-    public class CustomColoredPickerOld : Picker
+    public class CustomColoredPickerOld : CustomColoredPicker
     {
-        public static readonly BindableProperty ShowUnderlineProperty = BindableProperty.Create(nameof(ShowUnderline), typeof(bool), typeof(CustomColoredPickerOld), false);
-        public static readonly BindableProperty PlaceholderColorProperty = BindableProperty.Create(nameof(PlaceholderColor), typeof(Color), typeof(CustomColoredPickerOld), Color.Gray);
-        public static readonly BindableProperty PlaceholderProperty = BindableProperty.Create(nameof(Placeholder), typeof(string), typeof(CustomColoredPickerOld), null);
-
-        public bool ShowUnderline
-        {
-            get { return (bool)GetValue(ShowUnderlineProperty); }
-            set { SetValue(ShowUnderlineProperty, value); }
-        }
-
-        public Color PlaceholderColor
-        {
-            get { return (Color)GetValue(PlaceholderColorProperty); }
-            set { SetValue(PlaceholderColorProperty, value); }
-        }
-
-        public string Placeholder
-        {
-            get { return (string)GetValue(PlaceholderProperty); }
-            set { SetValue(PlaceholderProperty, value); }
-        }
     }
 }
