@@ -28,6 +28,7 @@ namespace SOLTENOR.Plugin.DALREBEXDetector.Droid
     object _homography;
     bool _latestImageValid;
     bool _started;
+    readonly object _passLock = new object();
 
 
     EvrimexImage _image;
@@ -158,7 +159,8 @@ namespace SOLTENOR.Plugin.DALREBEXDetector.Droid
       if(_cts != null)
         _cts.Cancel();
       _dalrebexFitter = null;
-      _started = false;
+      lock (_passLock)
+        _started = false;
       _imageCapture.Finished();
       _offsetSet = false;
 
@@ -170,7 +172,8 @@ namespace SOLTENOR.Plugin.DALREBEXDetector.Droid
       if (_cts != null)
         _cts.Cancel();
       _dalrebexFitter = null;
-      _started = false;
+      lock (_passLock)
+        _started = false;
       _imageCapture.Abort();
       _offsetSet = false;
 
@@ -253,6 +256,13 @@ namespace SOLTENOR.Plugin.DALREBEXDetector.Droid
 
             _latestImage = _image;
 
+            // Finished and Abort take this lock: a pass that ends after them leaves the result alone,
+            // which is being saved by then.
+            lock (_passLock)
+            {
+              if (!_started)
+                break;
+
             // Only a successful fit publishes the frame; any other result clears the homography so
             // stale geometry is never handed out.
             if (res == EResultDALREBEX.Success)
@@ -276,6 +286,7 @@ namespace SOLTENOR.Plugin.DALREBEXDetector.Droid
               _homography = null;
               _latestImageValid = false;
               _analysisAgent.ResultDALREBEX = EResultDALREBEX.Unknown;
+            }
             }
 
             // Every strip is reset to the checking state after each frame, so status icons reflect

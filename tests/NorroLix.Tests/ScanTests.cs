@@ -85,8 +85,8 @@ namespace NorroLix.Tests
                 RunningApp.Do("tap Next");
             RunningApp.Do("tap Start the timer");
             RunningApp.Do("camera " + image);
-            RunningApp.DoUntil("tap Scan now", "== Scan test ==");
-            RunningApp.Do("wait 2");
+            // A scan may end before the first page after the tap: each test waits for its own outcome.
+            RunningApp.Do("tap Scan now");
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 // Stand-in for Mono.Android's Android.Hardware.Camera (API 1) as 031 and 034 use it. There is no camera here: the
 // preview frames are the image file named by Camera.FrameFile (the host sets it from the text screen's "camera FILE";
 // else the environment variable NORROLIX_CAMERA_FILE), decoded, scaled to the preview size and turned into NV21.
+// As on Android, the preview and auto-focus callbacks run on the app's main thread, one at a time.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -14,6 +15,8 @@ namespace Android.Hardware
         private readonly Parameters _parameters = new Parameters();
         private IPreviewCallback _previewCallback;
         private Timer _timer;
+        private bool _previewing;
+        private int _framePosted;
 
         private Camera()
         {
@@ -106,18 +109,21 @@ namespace Android.Hardware
         public void StartPreview()
         {
             _timer?.Dispose();
+            _previewing = true;
             _timer = new Timer(_ => DeliverFrame(), null, 100, 100);
         }
 
+        /// <summary>A frame not yet handed to the callback is dropped, as Android drops it.</summary>
         public void StopPreview()
         {
+            _previewing = false;
             _timer?.Dispose();
             _timer = null;
         }
 
         public void AutoFocus(IAutoFocusCallback cb)
         {
-            ThreadPool.QueueUserWorkItem(_ => cb.OnAutoFocus(true, this));
+            OnMainThread(() => cb.OnAutoFocus(true, this));
         }
 
         public void Release()
@@ -126,17 +132,33 @@ namespace Android.Hardware
             _previewCallback = null;
         }
 
+        /// <summary>
+        /// Reads a frame on the timer's thread and hands it to the main thread, where the callback set at that
+        /// moment gets it; no new frame is read while one waits there.
+        /// </summary>
         private void DeliverFrame()
         {
-            IPreviewCallback cb = _previewCallback;
             string file = FrameFile ?? Environment.GetEnvironmentVariable("NORROLIX_CAMERA_FILE");
-            Bitmap image = file == null ? null : BitmapFactory.DecodeFile(file);
-            if (cb == null || image == null)
+            if (_previewCallback == null || file == null || Interlocked.Exchange(ref _framePosted, 1) == 1)
             {
                 return;
             }
 
-            cb.OnPreviewFrame(ToNv21(image, _parameters.PreviewSize.Width, _parameters.PreviewSize.Height), this);
+            Bitmap image = BitmapFactory.DecodeFile(file);
+            byte[] frame = image == null ? null : ToNv21(image, _parameters.PreviewSize.Width, _parameters.PreviewSize.Height);
+            OnMainThread(() =>
+            {
+                Volatile.Write(ref _framePosted, 0);
+                if (_previewing && frame != null)
+                {
+                    _previewCallback?.OnPreviewFrame(frame, this);
+                }
+            });
+        }
+
+        private static void OnMainThread(Action action)
+        {
+            (Android.App.ActivityHost.MainThread ?? (a => a()))(action);
         }
 
         /// <summary>The image scaled (nearest) to w x h: the Y plane, then V/U interleaved per 2 x 2 block.</summary>

@@ -102,15 +102,17 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         /// <summary>
-        /// Runs queued work until none has come for a moment (at most a few seconds, as timers keep
-        /// coming), showing each page that has become visible on the way.
+        /// Runs queued work until none has come for a moment (at most a few seconds, as timers and
+        /// camera frames keep coming), showing the pages that came or left after each piece of work,
+        /// as navigation does.
         /// </summary>
         private static void Settle()
         {
             var clock = Stopwatch.StartNew();
             while (clock.Elapsed < TimeSpan.FromSeconds(3) && !HeadlessPlatform.QuitRequested)
             {
-                if (!HeadlessPlatform.Loop.RunOne(TimeSpan.FromMilliseconds(150)) && !ShowVisiblePages())
+                var ran = HeadlessPlatform.Loop.RunOne(TimeSpan.FromMilliseconds(150));
+                if (!ShowVisiblePages() && !ran)
                 {
                     return;
                 }
