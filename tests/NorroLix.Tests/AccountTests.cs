@@ -52,7 +52,8 @@ namespace NorroLix.Tests
             RunningApp.OnMainThread(() => { Soltenor.ResolveFirst<IKeyStore>().SetAlternativeBehaviour("lastAcceptedEula", string.Empty); return 0; });
             RunningApp.Do("type Username demo");
             RunningApp.Do("type Password demo123");
-            RunningApp.DoUntil("tap Log in", "[ Accept ]");
+            // The agreement in the device's language, loaded from the server's document address.
+            Assert.Contains("End User Licence Agreement", RunningApp.DoUntil("tap Log in", "[ Accept ]"));
 
             var page = RunningApp.Do("tap Decline");
             Assert.Contains("You need to accept the licence agreement to use NorroLix.", page);

@@ -36,6 +36,8 @@ namespace NorroLix.Tests
             _out.WriteLine(page);
             Assert.Contains("The control line did not appear", page);
             Assert.DoesNotContain("Scan complete", page);
+            // The page's button says what it does.
+            RunningApp.DoUntil("tap Contact us", "E-mail us");
             RunningApp.Restart();
         }
 

@@ -9,6 +9,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Xamarin.Forms;
@@ -22,6 +24,8 @@ namespace Xamarin.Forms.Platform.Android
         private static readonly List<Dialog> _dialogs = new List<Dialog>();
         private static bool _subscribed;
         private static List<Page> _visiblePages = new List<Page>();
+        private static readonly ConditionalWeakTable<WebView, Tuple<string, List<string>>> _loaded = new ConditionalWeakTable<WebView, Tuple<string, List<string>>>();
+        private static readonly HttpClient _http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 
         /// <summary>The image file the camera stand-in takes its frames from (set by "camera FILE").</summary>
         public static string CameraFile
@@ -466,7 +470,11 @@ namespace Xamarin.Forms.Platform.Android
                     }
                     else if (web.Source is UrlWebViewSource url)
                     {
-                        items.Add(new Item("  <" + url.Url + ">", url.Url, web));
+                        var loaded = Load(web, url.Url);
+                        foreach (var line in loaded ?? new List<string> { "<" + url.Url + ">" })
+                        {
+                            items.Add(new Item("  " + line, loaded == null ? url.Url : line, web));
+                        }
                     }
                     return;
             }
@@ -478,6 +486,26 @@ namespace Xamarin.Forms.Platform.Android
             {
                 AddView(child, tap, items);
             }
+        }
+
+        /// <summary>The lines of the page a web view loads from its address (a GET, once per address); null when the load failed.</summary>
+        private static List<string> Load(WebView web, string url)
+        {
+            if (!_loaded.TryGetValue(web, out var page) || page.Item1 != url)
+            {
+                List<string> lines;
+                try
+                {
+                    lines = HtmlLines(_http.GetStringAsync(url).GetAwaiter().GetResult()).ToList();
+                }
+                catch (Exception)
+                {
+                    lines = null;
+                }
+                page = Tuple.Create(url, lines);
+                _loaded.AddOrUpdate(web, page);
+            }
+            return page.Item2;
         }
 
         /// <summary>The text a web view shows of its HTML: a line for each block, without the head and tags.</summary>

@@ -3,6 +3,7 @@
 // the back stack, single-top delivery, no-history activities and results to the starting activity.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using Android.Content;
@@ -42,6 +43,12 @@ namespace Android.App
             Type launcher = appAssembly.GetTypes().FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true)
                 ?? throw new ActivityNotFoundException($"No activity with MainLauncher = true in {appAssembly.GetName().Name}");
             Application.Instance.AppPackageName = appAssembly.GetName().Name;
+            // A phone always has a language: the one the environment names (LANG, LC_ALL), else English.
+            if (CultureInfo.CurrentCulture.Equals(CultureInfo.InvariantCulture))
+            {
+                CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("en-US");
+                CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = CultureInfo.DefaultThreadCurrentCulture;
+            }
             // The app's private files folder is the device's, as Android gives each app its own. .NET 8+
             // reads "Personal" as HOME/Documents and answers "" (the working folder) while it is missing.
             System.Environment.SetEnvironmentVariable("HOME", HostData.SubDirectory("files"));
