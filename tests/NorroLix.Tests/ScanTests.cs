@@ -85,7 +85,7 @@ namespace NorroLix.Tests
             page = RunningApp.Do("tap No, save");
             if (page.Contains("Almost ready"))
                 RunningApp.Do("tap Next");
-            RunningApp.Do("tap Start the timer");
+            RunningApp.DoUntil("tap Start the timer", "[ Scan now ]");
             RunningApp.Do("camera " + image);
             // A scan may end before the first page after the tap: each test waits for its own outcome.
             RunningApp.Do("tap Scan now");
