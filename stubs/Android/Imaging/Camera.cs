@@ -15,7 +15,6 @@ namespace Android.Hardware
         private readonly Parameters _parameters = new Parameters();
         private IPreviewCallback _previewCallback;
         private Timer _timer;
-        private bool _previewing;
         private int _framePosted;
 
         private Camera()
@@ -109,21 +108,19 @@ namespace Android.Hardware
         public void StartPreview()
         {
             _timer?.Dispose();
-            _previewing = true;
             _timer = new Timer(_ => DeliverFrame(), null, 100, 100);
         }
 
         /// <summary>A frame not yet handed to the callback is dropped, as Android drops it.</summary>
         public void StopPreview()
         {
-            _previewing = false;
             _timer?.Dispose();
             _timer = null;
         }
 
         public void AutoFocus(IAutoFocusCallback cb)
         {
-            OnMainThread(() => cb.OnAutoFocus(true, this));
+            Android.App.ActivityHost.OnMainThread(() => cb.OnAutoFocus(true, this));
         }
 
         public void Release()
@@ -146,19 +143,14 @@ namespace Android.Hardware
 
             Bitmap image = BitmapFactory.DecodeFile(file);
             byte[] frame = image == null ? null : ToNv21(image, _parameters.PreviewSize.Width, _parameters.PreviewSize.Height);
-            OnMainThread(() =>
+            Android.App.ActivityHost.OnMainThread(() =>
             {
                 Volatile.Write(ref _framePosted, 0);
-                if (_previewing && frame != null)
+                if (_timer != null && frame != null)
                 {
                     _previewCallback?.OnPreviewFrame(frame, this);
                 }
             });
-        }
-
-        private static void OnMainThread(Action action)
-        {
-            (Android.App.ActivityHost.MainThread ?? (a => a()))(action);
         }
 
         /// <summary>The image scaled (nearest) to w x h: the Y plane, then V/U interleaved per 2 x 2 block.</summary>

@@ -74,7 +74,7 @@ namespace Android.Views
             public void AddCallback(ISurfaceHolderCallback callback)
             {
                 _callbacks.Add(callback);
-                (Android.App.ActivityHost.MainThread ?? (a => a()))(() =>
+                Android.App.ActivityHost.OnMainThread(() =>
                 {
                     if (_destroyed)
                     {

@@ -127,7 +127,7 @@ namespace Xamarin.Forms.Platform.Android
 
     internal sealed class HeadlessPlatformServices : IPlatformServices
     {
-        private static readonly HttpClient _http = new HttpClient();
+        internal static readonly HttpClient Http = new HttpClient();
 
         public bool IsInvokeRequired => !HeadlessPlatform.Loop.IsUiThread;
 
@@ -192,7 +192,7 @@ namespace Xamarin.Forms.Platform.Android
 
         public async Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken)
         {
-            var response = await _http.GetAsync(uri, cancellationToken).ConfigureAwait(false);
+            var response = await Http.GetAsync(uri, cancellationToken).ConfigureAwait(false);
             if (!response.IsSuccessStatusCode)
             {
                 return null;

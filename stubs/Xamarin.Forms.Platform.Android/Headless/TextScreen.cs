@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -25,7 +24,6 @@ namespace Xamarin.Forms.Platform.Android
         private static bool _subscribed;
         private static List<Page> _visiblePages = new List<Page>();
         private static readonly ConditionalWeakTable<WebView, Tuple<string, List<string>>> _loaded = new ConditionalWeakTable<WebView, Tuple<string, List<string>>>();
-        private static readonly HttpClient _http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 
         /// <summary>The image file the camera stand-in takes its frames from (set by "camera FILE").</summary>
         public static string CameraFile
@@ -496,7 +494,8 @@ namespace Xamarin.Forms.Platform.Android
                 List<string> lines;
                 try
                 {
-                    lines = HtmlLines(_http.GetStringAsync(url).GetAwaiter().GetResult()).ToList();
+                    using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+                    lines = HtmlLines(HeadlessPlatformServices.Http.GetStringAsync(url, timeout.Token).GetAwaiter().GetResult()).ToList();
                 }
                 catch (Exception)
                 {

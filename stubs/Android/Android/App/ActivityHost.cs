@@ -24,6 +24,12 @@ namespace Android.App
         /// </summary>
         public static Action<Action> MainThread { get; set; }
 
+        /// <summary>Hands the step to the main thread (see MainThread).</summary>
+        internal static void OnMainThread(Action step)
+        {
+            (MainThread ?? (a => a()))(step);
+        }
+
         /// <summary>The activity at the top of the back stack, or null when none is open.</summary>
         public static Activity Current
         {
@@ -125,7 +131,7 @@ namespace Android.App
                 _running = true;
             }
 
-            (MainThread ?? (a => a()))(Drain);
+            OnMainThread(Drain);
         }
 
         private static void Drain()

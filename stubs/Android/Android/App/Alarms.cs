@@ -134,7 +134,7 @@ namespace Android.App
                 timer.Dispose();
             }
 
-            (ActivityHost.MainThread ?? (a => a()))(operation.Send);
+            ActivityHost.OnMainThread(operation.Send);
         }
     }
 }
