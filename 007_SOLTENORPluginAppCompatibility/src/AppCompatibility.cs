@@ -151,9 +151,9 @@ namespace SOLTENOR.Plugin.AppCompatibility
                 return true;
             }
 
-            // ForceUpdates sends every build, even one at or above the minimum, down the forced
-            // update and block path.
-            if (IsMinimumBuild && !forceUpdates)
+            // ForceUpdates sends every build below the latest, even one at or above the minimum,
+            // down the forced update and block path.
+            if (IsMinimumBuild && (!forceUpdates || IsLatestBuild))
             {
                 // Meeting the minimum clears any earlier version block before the device check
                 // runs, so a later failed check does not block the user again.
