@@ -107,11 +107,15 @@ namespace SOLTENOR.Plugin.Eula
             var baseUri = resource.GetResource("API-Base", string.Empty);
             var endpoint = resource.GetResource("StaticEulaUserAcceptedEndpoint", string.Empty);
 
-            // With no endpoint nothing is posted, and the overlay stays on and the page stays
-            // open.
+            // With no endpoint nothing is posted; the overlay is cleared and the page closes.
             if (endpoint.Equals(String.Empty))
             {
                 Soltenor.Resolve<ILoggerService>().Print("Accepted EULA - Task Skipped. No endpoint defined.");
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    this.IsLoading = false;
+                });
+                this.Close(this);
             }
             else
             {
