@@ -62,6 +62,8 @@ namespace SOLTENOR.Plugin.RalvaRix
             // are dropped because the in-app timer takes over again.
             _enteredForeground = _messenger.Subscribe<SOLTENORApplicationForegroundMessage>(obj =>
             {
+                if (StageLeft())
+                    return;
                 if (inBackground)
                 {
                     inBackground = false;
@@ -80,6 +82,8 @@ namespace SOLTENOR.Plugin.RalvaRix
             // one alerttime before expiry and one at expiry.
             _enteredBackground = _messenger.Subscribe<SOLTENORApplicationBackgroundMessage>(obj =>
             {
+                if (StageLeft())
+                    return;
                 if (!inBackground)
                 {
                     inBackground = true;
@@ -107,6 +111,20 @@ namespace SOLTENOR.Plugin.RalvaRix
         public override void Previous()
         {
             Soltenor.Resolve<INDXMessenger>().Publish(new ChoreographyMessage(this, NavigationState.Previous, MessageId, null));
+        }
+
+        /// <summary>
+        /// Once the flow has moved off this stage (Next, or "Start again?" answered yes), the
+        /// countdown and the foreground and background handlers of this page are released.
+        /// </summary>
+        bool StageLeft()
+        {
+            if (RalvaRixController.stage == 3)
+                return false;
+            _timer.Unsubscribe(timerAction);
+            _messenger.Unsubscribe<SOLTENORApplicationForegroundMessage>(_enteredForeground);
+            _messenger.Unsubscribe<SOLTENORApplicationBackgroundMessage>(_enteredBackground);
+            return true;
         }
 
         public void ShowUIStage(Guid messageID, LateralFlowTestInterpretedResult model)
@@ -204,6 +222,8 @@ namespace SOLTENOR.Plugin.RalvaRix
 
             timerAction = new Action(() =>
             {
+                if (StageLeft())
+                    return;
 
                 // Each tick subtracts the timer interval instead of rereading the clock, so missed
                 // ticks leave the display too high until RestartTimer recomputes it.
