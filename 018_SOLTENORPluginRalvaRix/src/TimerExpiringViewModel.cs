@@ -57,6 +57,8 @@ namespace SOLTENOR.Plugin.RalvaRix
             //Subscribe to screen going to the foreground and background to pause when moving between them
             _enteredForeground = _messenger.Subscribe<SOLTENORApplicationForegroundMessage>((obj) =>
             {
+                if (StageLeft())
+                    return;
                 if (inBackground)
                 {
                     inBackground = false;
@@ -75,6 +77,8 @@ namespace SOLTENOR.Plugin.RalvaRix
 
             _enteredBackground = _messenger.Subscribe<SOLTENORApplicationBackgroundMessage>((obj) =>
             {
+                if (StageLeft())
+                    return;
                 if (!inBackground)
                 {
                     inBackground = true;
@@ -138,6 +142,20 @@ namespace SOLTENOR.Plugin.RalvaRix
         public override void Previous()
         {
             Soltenor.Resolve<INDXMessenger>().Publish(new ChoreographyMessage(this, NavigationState.Previous, TimerExpiringViewModel.MessageId, LateralFlowTestInterpretedResultModel));
+        }
+
+        /// <summary>
+        /// Once the flow has moved off this stage (Next, or "Start again?" answered yes), the
+        /// countdown and the foreground and background handlers of this page are released.
+        /// </summary>
+        bool StageLeft()
+        {
+            if (RalvaRixController.stage == 5)
+                return false;
+            _timer.Unsubscribe(timerAction);
+            _messenger.Unsubscribe<SOLTENORApplicationForegroundMessage>(_enteredForeground);
+            _messenger.Unsubscribe<SOLTENORApplicationBackgroundMessage>(_enteredBackground);
+            return true;
         }
 
         new public void ShowUIStage(Guid messageID)
@@ -271,6 +289,8 @@ namespace SOLTENOR.Plugin.RalvaRix
             var userwarned = false;
             timerAction = () =>
             {
+                if (StageLeft())
+                    return;
                 // The countdown decrements by the timer's tick, and foreground restarts re-sync it
                 // against the stored start.
                 TimeLeft -= _timer.Tick;
