@@ -103,7 +103,7 @@ namespace SOLTENOR.Plugin.LateralFlowEmailResult
             IDeviceCommunicationAgent deviceCommunicationAgent = Soltenor.ResolveFirst<IDeviceCommunicationAgent>();
 
                 // With the CSV option on, a sheet is always attached next to any image files; with
-                // it off, images written above are not attached.
+                // it off, only images written above are attached.
                 if (resources.GetResource<bool>("DoesResultShareIncludeCSV", false))
                 {
                     IResultToCSVManager csvManager;
@@ -129,8 +129,8 @@ namespace SOLTENOR.Plugin.LateralFlowEmailResult
                 }
                 else
                 {
-                    // No attachment list is passed here.
-                    deviceCommunicationAgent.EmailOrSMS(emailString, null, subject, semiMessage, false, false, null);
+                    // Only image files, if any, are attached here.
+                    deviceCommunicationAgent.EmailOrSMS(emailString, null, subject, semiMessage, false, strFilePaths.Count > 0, strFilePaths.Count > 0 ? strFilePaths : null);
                 }
 
 
