@@ -79,7 +79,7 @@ namespace SOLTENOR.Plugin.LateralFlowInterpreterAgent.CLineInterpOnly
             }
             
             // We'll still try working out the pooled results even in this mode, just in case folks want to look at the output of the algorithm 
-            if (criticals.FindAll(x => x.Classification.Equals(_config.Strips[0].InvalidClassification)).Count > 0)
+            if (criticals.FindAll(x => object.Equals(x.Classification, _config.Strips[0].InvalidClassification)).Count > 0)
             {
                 // The outcome is invalid when any entry in criticals carries strip 0's invalid
                 // classification; otherwise it is strip 0's first default classification and
