@@ -227,16 +227,19 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
                 if (i == 0)
                 {
                     var title = Provider.GetText("MULTIPLE_RESULTS_START_FIRST_RESULT_TITLE");
-                    // The opening prompt reads the first sample's BellelixResult, so that value
-                    // must be non-null here.
-                    var message = String.Format(Provider.GetText("MULTIPLE_RESULTS_START_FIRST_RESULT_MESSAGE"), NumberOfTests, resultModel.BellelixResult.SampleName);
+                    // The opening prompt names the first sample; without its BellelixResult the
+                    // name is left blank.
+                    var message = String.Format(Provider.GetText("MULTIPLE_RESULTS_START_FIRST_RESULT_MESSAGE"), NumberOfTests, resultModel.BellelixResult?.SampleName);
                     var confirm = Provider.GetText("MULTIPLE_RESULTS_START_FIRST_RESULT_CONFIRM");
                     await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(title, message, confirm);
                 }
 
                 // Passing false skips the save and page display inside GetNewResult, because this
                 // method saves and shows each result in the loop below.
-                await GetNewResult(resultModel, false);
+                if (!await GetNewResult(resultModel, false))
+                {
+                    return;
+                }
                 Soltenor.Resolve<INDXMessenger>().Publish<SOLTENORResultDisplayedMessage>(new SOLTENORResultDisplayedMessage(this));
                 MultiResult.Add(Result);
 
@@ -251,7 +254,7 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
                     if (Result.Interpretations[0].Classification == Classifications)
                     {
                         var title = String.Format(Provider.GetText("MULTIPLE_RESULTS_GV_IS_OFF_SCALE_TITLE"), resultModel.BellelixResult.SampleName);
-                        var message = String.Format(Provider.GetText("MULTIPLE_RESULTS_GV_IS_OFF_SCALE_NEXT_TEST_MESSAGE"), ResultList[i].BellelixResult.SampleName, ResultList[i + 1].BellelixResult.SampleName);
+                        var message = String.Format(Provider.GetText("MULTIPLE_RESULTS_GV_IS_OFF_SCALE_NEXT_TEST_MESSAGE"), ResultList[i].BellelixResult.SampleName, ResultList[i + 1].BellelixResult?.SampleName);
                         var confirm = Provider.GetText("MULTIPLE_RESULTS_GV_IS_OFF_SCALE_CONFIRMATION");
                         await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(title, message, confirm);
                     }
@@ -260,7 +263,7 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
                     else
                     {
                         var title = String.Format(Provider.GetText("MULTIPLE_RESULTS_START_NEXT_RESULT_TITLE"), resultModel.BellelixResult.SampleName);
-                        var message = String.Format(Provider.GetText("MULTIPLE_RESULTS_START_NEXT_RESULT_MESSAGE"), ResultList[i + 1].BellelixResult.SampleName);
+                        var message = String.Format(Provider.GetText("MULTIPLE_RESULTS_START_NEXT_RESULT_MESSAGE"), ResultList[i + 1].BellelixResult?.SampleName);
                         var confirm = Provider.GetText("MULTIPLE_RESULTS_START_NEXT_RESULT_CONFIRM");
                         await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(title, message, confirm);
                     }
