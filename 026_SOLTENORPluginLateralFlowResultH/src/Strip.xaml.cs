@@ -41,7 +41,7 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
 
             // This runs to Count - 1 because the constructor already added a page. With 0 or 1
             // strips no page is added.
-            for (int i = 0; i < numStrips - 1; i++)
+            for (int i = carousel.Children.Count - 1; i < numStrips - 1; i++)
             {
                 var page = new ContentPage { AutomationId = "StripDetailPage-ContentPage-StripDetailPage-" + i };
                 carousel.Children.Add(page);
@@ -156,7 +156,7 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
                 stackLayout.Children.Add(tLine);
             }
             layout.Children.Add(stackLayout, Constraint.Constant(0), Constraint.Constant(0),
-                        Constraint.RelativeToParent((parent) => { return parent.Height; }), Constraint.RelativeToParent((parent) => { return parent.Width; }));
+                        Constraint.RelativeToParent((parent) => { return parent.Width; }), Constraint.RelativeToParent((parent) => { return parent.Height; }));
 
 
 
