@@ -70,7 +70,7 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
         /// <summary>
         /// When MultiResult is true, Result is replaced by the entry at ResultNumber, after the
         /// constructor has already built StripDetail from the handler's single Result, so the strip
-        /// list is not rebuilt here.
+        /// list is rebuilt here from the new Result.
         /// </summary>
         public void Init(bool PostResult, bool MultiResult, int ResultNumber)
         {
@@ -78,6 +78,22 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
             if (MultiResult)
             {
                 Result = ResultHandler.MultiResult[ResultNumber];
+                StripDetail.Clear();
+                LateralFlowTestResult lftResult = (LateralFlowTestResult)Result;
+                StripDetailVisible = lftResult.TestStrips != null;
+                if (lftResult.TestStrips != null)
+                {
+                    LateralFlowTestInterpretedResult intResult = (LateralFlowTestInterpretedResult)Result;
+                    for (int stripNumber = 0; stripNumber < lftResult.TestStrips.Count; stripNumber++)
+                    {
+                        StripDetail.Add(new StripInterpretation
+                        {
+                            Base64Img = lftResult.TestStrips[stripNumber].StripImageBase64,
+                            Interpretation = intResult.Interpretations[stripNumber],
+                            TestType = intResult.Interpretations[stripNumber].Name
+                        });
+                    }
+                }
             }
         }
 
