@@ -29,13 +29,15 @@ namespace SOLTENOR.Plugin.Locations
                 var remoteStorage = Soltenor.ResolveFirst<IRemoteStorage>();
                 string json = await remoteStorage.ReadString(url);
                 LocationJsonModel locationModel = JsonConvert.DeserializeObject<LocationJsonModel>(json);
+                if (locationModel?.Locations == null)
+                    throw new InvalidOperationException("Response contains no locations list.");
 
                 var repo = Soltenor.ResolveFirst<IGenericLocalStorage<BaseLocation>>();
                 // All local rows are deleted before the new list is saved, so a failure while
                 // saving leaves local storage partly filled.
                 await repo.DeleteAllRecordsAsync();
-                // A response without a "locations" property leaves the list null, and the loop
-                // throws; the catch turns that into false after the delete has already run.
+                // A response without a "locations" property is rejected above, so the catch
+                // turns it into false before the delete runs.
                 foreach (var item in locationModel.Locations)
                 {
                     await repo.SaveAsync(item);
