@@ -85,7 +85,9 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyser
 
             // A fresh completion source per poll, because SetResult can only be called once on
             // each.
-            _tcs = new TaskCompletionSource<bool>();
+            var tcs = new TaskCompletionSource<bool>();
+            _tcs = tcs;
+            var cts = _cts;
 
             Task.Run(async () =>
             {
@@ -93,7 +95,7 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyser
                 {
                     while (true)
                     {
-                        if (_cts.IsCancellationRequested)
+                        if (cts.IsCancellationRequested)
                         {
                             break;
                         }
@@ -101,14 +103,14 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyser
                         latestAnalysis = await _analysisAgent.GetAnalysis(resHandler);
 
                         // Results that arrive after cancellation are dropped rather than stored.
-                        if (!_cts.IsCancellationRequested)
+                        if (!cts.IsCancellationRequested)
                         {
                             // Null results or ones neither OK nor done keep the loop polling.
                             if (latestAnalysis != null && (latestAnalysis.IsAnalysisOk || latestAnalysis.IsCollectionDone))
                             {
                                 _latestAnalysis = latestAnalysis;
                                 _latestAnalysisValid = true;
-                                _tcs.SetResult(true);
+                                tcs.SetResult(true);
                             }
                             else
                             {
@@ -123,6 +125,14 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyser
                 {
 
                 }
+                catch (Exception e)
+                {
+                    tcs.TrySetException(e);
+                }
+                finally
+                {
+                    tcs.TrySetCanceled();
+                }
             }, _cts.Token);
         }
 
@@ -134,7 +144,10 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyser
                 // progress is not interrupted by this.
                 _cts.Cancel();
             }
-            _analysisAgent.Finished();
+            if (_analysisAgent != null)
+            {
+                _analysisAgent.Finished();
+            }
             _started = false;
             // Clearing this flag means a stored result is not returned by the next run.
             _latestAnalysisValid = false;
@@ -147,7 +160,10 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyser
             {
                 _cts.Cancel();
             }
-            _analysisAgent.Abort();
+            if (_analysisAgent != null)
+            {
+                _analysisAgent.Abort();
+            }
             _started = false;
             _latestAnalysisValid = false;
             _logger.Log(LogLevel.Debug, "DALREBEXAnalyser: Aborted");
