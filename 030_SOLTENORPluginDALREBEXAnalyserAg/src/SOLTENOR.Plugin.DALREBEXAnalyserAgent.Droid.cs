@@ -38,6 +38,7 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyserAgent.Droid
         private IImageCapture<EvrimexImage> _imageCapture;
         private bool _started;
         private int[] _counter;
+        private int[] _enqueuedFrames;
         private int _numFramesAnalyzed;
         private bool _allFramesAnalyzed;
         private int _numStrips;
@@ -203,6 +204,7 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyserAgent.Droid
                 _listStripProfiles.Add(new List<float[]>());
             }
 
+            _enqueuedFrames = new int[_numStrips];
             for (int i = 0; i < _numStrips; i++)
             {
                 _counter[i] = 0;
@@ -513,13 +515,13 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyserAgent.Droid
                                 }
                             }
 
-                            if (_counter[i] < _numFramesAnalyzed)
+                            if (_enqueuedFrames[i] < _numFramesAnalyzed)
                             {
                                 LateralFlowAnalysisAction action = new LateralFlowAnalysisAction
                                 {
                                     IdxStrip = i,
                                     Profile = prof,
-                                    Iteration = _counter[i],
+                                    Iteration = _enqueuedFrames[i]++,
                                     Action = (num, idx, pro) => DoPolynomialAnalysis(num, idx, pro)
                                 };
                                 _queueAnalysis.Enqueue(action);
