@@ -126,9 +126,9 @@ namespace SOLTENOR.Plugin.DALREBEXDetector.Droid
         GetAnotherDetection(resHandler);
       }
 
-      // Waits only when no valid frame is ready; a frame already found by the previous background
-      // run is returned without waiting.
-      if (_latestImage == null || !_latestImageValid)
+      // Waits when no valid frame is ready or the previous background run has not yet signalled; a
+      // frame already found and signalled by that run is returned without waiting.
+      if (_latestImage == null || !_latestImageValid || !_tcs.Task.IsCompleted)
       {
         _cts = new CancellationTokenSource();
         await _tcs.Task;
