@@ -169,9 +169,9 @@ namespace SOLTENOR.Plugin.GartaRen
             {
                 _timerEnabled = true;
                 _timerEndDateTime = expiry;
-                // The warning time is measured forward from now, while TimeLeft compares remaining
+                // The warning time is measured back from the end time, while TimeLeft compares remaining
                 // time against the span itself.
-                _timerWarningDateTime = Clock.UtcNow.Add(_timerWarningSpan);
+                _timerWarningDateTime = _timerEndDateTime.Subtract(_timerWarningSpan);
                 TimerManager.StartTimer(_tick, TimerAction);
             }
             else
