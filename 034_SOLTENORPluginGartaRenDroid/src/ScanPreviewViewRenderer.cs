@@ -40,6 +40,7 @@ namespace SOLTENOR.Plugin.GartaRen.Droid
 		{
 			Logger.Print("PreviewRenderer: CaptureImage called");
             _captureImageCallback = callback;
+            _captureRequestCount++;
             if (_camera != null)
             {
                 _camera.SetPreviewCallback(this);
@@ -90,6 +91,8 @@ namespace SOLTENOR.Plugin.GartaRen.Droid
                 
         public override bool OnTouchEvent( MotionEvent e)
         {
+            if (_camera == null)
+                return base.OnTouchEvent(e);
             // Marks focusing until OnAutoFocus reports success.
             Soltenor.ResolveFirst<IImageCapture<EvrimexImage>>().IsFocusing = true;
             var cp = _camera.GetParameters();
@@ -118,6 +121,11 @@ namespace SOLTENOR.Plugin.GartaRen.Droid
 		{
 			base.OnElementChanged(e);
             this.ScanPreviewView = e.NewElement;
+            if (e.NewElement == null)
+            {
+                SurfaceDestroyed(_surfaceHolder);
+                return;
+            }
 
             ScanPreviewView.RequiresTouchToFocus = true;
             _viewModel = ScanPreviewView.BindingContext as ImageCaptureViewModel;
@@ -172,7 +180,7 @@ namespace SOLTENOR.Plugin.GartaRen.Droid
 
             if(isTorchRequired)
             {
-                var torchMode = cp.SupportedFlashModes.Count(X => X.Contains("torch"));
+                var torchMode = cp.SupportedFlashModes?.Count(X => X.Contains("torch")) ?? 0;
                 if( torchMode <= 0 )
                 {
                     Device.BeginInvokeOnMainThread(() => _alert.Show());
@@ -283,12 +291,17 @@ namespace SOLTENOR.Plugin.GartaRen.Droid
 
             if (success)
             {
-                // After the first successful focus, continuous focus holds the image; failure
-                // retries indefinitely.
+                // After the first successful focus, continuous focus holds the image where supported
+                // and macro is not required; failure retries indefinitely.
                 Soltenor.ResolveFirst<IImageCapture<EvrimexImage>>().IsFocusing = false; 
                 var cp = _camera.GetParameters();
-                cp.FocusMode = "continuous-picture";
-                _camera.SetParameters(cp);
+                var focusModes = cp.SupportedFocusModes;
+                if (focusModes != null && focusModes.Contains("continuous-picture")
+                    && !_viewModel.ResultHandler.TestType.CameraMacroFocusRequired)
+                {
+                    cp.FocusMode = "continuous-picture";
+                    _camera.SetParameters(cp);
+                }
             }
             else
             {
@@ -316,8 +329,10 @@ namespace SOLTENOR.Plugin.GartaRen.Droid
             JalmeTix.Imaging.ImageBasics.ROI roi = new JalmeTix.Imaging.ImageBasics.ROI(0,0,_width,_height);
 
             var nimage = new JalmeTix.Imaging.Android.EvrimexImage(data,roi,_width,_height);          
+            var requestCount = _captureRequestCount;
             _captureImageCallback( nimage);
-            _camera.SetPreviewCallback(null);
+            if (requestCount == _captureRequestCount)
+                _camera.SetPreviewCallback(null);
         }
 
         /// <summary>
@@ -368,6 +383,7 @@ namespace SOLTENOR.Plugin.GartaRen.Droid
         private Android.App.AlertDialog.Builder _alert;
 
         private Action<EvrimexImage> _captureImageCallback;
+        private int _captureRequestCount;
 
         private ImageCaptureViewModel _viewModel;
         
