@@ -2471,9 +2471,9 @@ namespace SOLTENOR.Plugin.Questionnaire
 
                     if (reg.IsMatch(UserAge) == true)
                     {
-                        // A digit string beyond the Int32 range makes Convert.ToInt32 throw before
-                        // the range check is reached.
-                        var intage = Convert.ToInt32(UserAge);
+                        // A digit string beyond the Int32 range is treated as 0, so the range
+                        // check below rejects it.
+                        var intage = int.TryParse(UserAge, out var parsedAge) ? parsedAge : 0;
                         // Both 0 and ages from 100 upward are rejected.
                         if (intage < 100 && intage != 0)
                         {
