@@ -193,13 +193,14 @@ namespace SOLTENOR.Plugin.RemoteStorage
                                         }
                                     }
                                             
+                                    try
+                                    {
                                     if (Result.BarcodeJson != null)
                                     {
-                                        // Unlike TestStripsJson, failures in these
-                                        // deserialisations are not caught here. They are thrown
-                                        // before the try below, so they reach the caller and end
-                                        // this run, and the results after this one in the list are
-                                        // not tried.
+                                        // Unlike TestStripsJson, a failure in these
+                                        // deserialisations skips the upload of this result; it is
+                                        // logged, stays pending, and the loop moves on to the next
+                                        // result.
                                         var barcode = JsonConvert.DeserializeObject<List<string>>(Result.BarcodeJson);
                                         tempResult.Barcode = barcode;
                                     }
@@ -232,6 +233,12 @@ namespace SOLTENOR.Plugin.RemoteStorage
                                     {
                                         var resultdata = JsonConvert.DeserializeObject<QuestionnaireData>(Result.QuestionnaireDataJson);
                                         tempResult.QuestionnaireData = resultdata;
+                                    }
+                                    }
+                                    catch (Exception e)
+                                    {
+                                        Logger.Print("Result data is invalid.  Exception: " + e);
+                                        continue;
                                     }
 
                                     try
