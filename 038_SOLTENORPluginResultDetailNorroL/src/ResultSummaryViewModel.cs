@@ -59,6 +59,7 @@ namespace SOLTENOR.Plugin.ResultDetail.NorroLix
             {
                 Results.Add(r);
             }
+            IsLoading = false;
                        
         }
         
