@@ -46,10 +46,20 @@ namespace SOLTENOR.Plugin.ResultHistory.Basic
                     Task.Run(async () =>
                     {
                         _isRefreshing = true;
-                        // If RunTask throws, the flag is never cleared and later reconnects no
-                        // longer refresh.
-                        await Soltenor.ResolveFirst<IRefreshResultTask>().RunTask();
-                        _isRefreshing = false;
+                        // The flag is cleared even if RunTask throws, so later reconnects still
+                        // refresh.
+                        try
+                        {
+                            await Soltenor.ResolveFirst<IRefreshResultTask>().RunTask();
+                        }
+                        catch (Exception ex)
+                        {
+                            Soltenor.Resolve<ILoggerService>().LogAndPrint(LogLevel.Info, $"Result History Menu Item Refresh Task Error: {ex}");
+                        }
+                        finally
+                        {
+                            _isRefreshing = false;
+                        }
                     });
                 }
             });
