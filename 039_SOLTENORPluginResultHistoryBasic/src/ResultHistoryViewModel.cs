@@ -502,17 +502,17 @@ namespace SOLTENOR.Plugin.ResultHistory.Basic
 
                         if (prop.PropertyType.Equals(typeof(DateTime)))
                         {
-                            // Dates are cut to their first ten characters of ToString(), so all
+                            // Dates are reduced to their short date text, so all
                             // results from the same day appear as one filter value. The exact text
                             // depends on the current culture's date format.
-                            Output = (Output).ToString().Substring(0, 10);
+                            Output = ((DateTime)Output).ToShortDateString();
                         }
 
                         if (prop.Name == "Interpretations")
                         {
                             // For Interpretations only the Classification of the first entry is
-                            // used as the filter value. An empty collection would throw on [0].
-                            Output = (Output as ObservableCollection<LateralFlowInterpretation>)[0].Classification;
+                            // used as the filter value. An empty or missing collection gives no value.
+                            Output = (Output as ObservableCollection<LateralFlowInterpretation>)?.FirstOrDefault()?.Classification;
                         }
 
                         // Values are added only once, so each distinct value shows a single time
@@ -541,6 +541,12 @@ namespace SOLTENOR.Plugin.ResultHistory.Basic
                 ResultList.Add(new ResultHistoryListItem(Result));
             }
             return ResultList;
+        }
+
+        private static object GetJsonSortValue<T>(string json, PropertyInfo property) where T : class
+        {
+            var parsed = json == null ? null : JsonConvert.DeserializeObject<T>(json);
+            return parsed == null ? null : property.GetValue(parsed);
         }
 
         /// <summary>
@@ -586,10 +592,10 @@ namespace SOLTENOR.Plugin.ResultHistory.Basic
 
                             if (Propert.PropertyType.Equals(typeof(DateTime)))
                             {
-                                // Dates are compared by their first ten characters of ToString().
+                                // Dates are compared by their short date text.
                                 // That must match the text GetFilterFields put into
                                 // FilterFieldList, or nothing will equal fieldText.
-                                Output = (Output).ToString().Substring(0, 10);
+                                Output = ((DateTime)Output).ToShortDateString();
                             }
 
                             if (Propert.Name == "Interpretations")
@@ -597,10 +603,10 @@ namespace SOLTENOR.Plugin.ResultHistory.Basic
                                 // The Interpretations value is reduced to its first entry's
                                 // Classification, in the same way as in GetFilterFields, so the
                                 // two lists compare like with like.
-                                Output = (Output as ObservableCollection<LateralFlowInterpretation>)[0].Classification;
+                                Output = (Output as ObservableCollection<LateralFlowInterpretation>)?.FirstOrDefault()?.Classification;
                             }
 
-                            if (Output.ToString().Equals(fieldText))
+                            if (Output != null && Output.ToString().Equals(fieldText))
                             {
                                 FilteredResults.Add(new ResultHistoryListItem(result));
                             }
@@ -642,12 +648,12 @@ namespace SOLTENOR.Plugin.ResultHistory.Basic
                 {
                     // Every key lookup deserializes BellelixResultJson again, so the sort cost
                     // grows with the JSON parsing work.
-                    SortedResults = FilteredResults.OrderByDescending(x => sortProp.GetValue(JsonConvert.DeserializeObject<BellelixResult>(x.Model.BellelixResultJson)) ).ToList();
+                    SortedResults = FilteredResults.OrderByDescending(x => GetJsonSortValue<BellelixResult>(x.Model.BellelixResultJson, sortProp) ).ToList();
 
                 }
                 else
                 {
-                    SortedResults = FilteredResults.OrderBy(x => sortProp.GetValue(JsonConvert.DeserializeObject<BellelixResult>(x.Model.BellelixResultJson)) ).ToList();
+                    SortedResults = FilteredResults.OrderBy(x => GetJsonSortValue<BellelixResult>(x.Model.BellelixResultJson, sortProp) ).ToList();
                 }
             }
             if (baseSort.ClassType.Equals("ColourTestResult"))
@@ -659,12 +665,12 @@ namespace SOLTENOR.Plugin.ResultHistory.Basic
                 {
                     // The sort key is read from the parsed SVTResultJson, and it is parsed again
                     // on every lookup.
-                    SortedResults = FilteredResults.OrderByDescending( x => sortProp.GetValue( JsonConvert.DeserializeObject<ColourTestResult>( x.Model.SVTResultJson ) ) ).ToList();
+                    SortedResults = FilteredResults.OrderByDescending( x => GetJsonSortValue<ColourTestResult>( x.Model.SVTResultJson, sortProp ) ).ToList();
 
                 }
                 else
                 {
-                    SortedResults = FilteredResults.OrderBy( x => sortProp.GetValue( JsonConvert.DeserializeObject<ColourTestResult>( x.Model.SVTResultJson ) ) ).ToList();
+                    SortedResults = FilteredResults.OrderBy( x => GetJsonSortValue<ColourTestResult>( x.Model.SVTResultJson, sortProp ) ).ToList();
 
                 }
             }
@@ -803,15 +809,20 @@ namespace SOLTENOR.Plugin.ResultHistory.Basic
         /// </summary>
         private async Task DoPullRefreshCommand()
         {
-            // IsBusy is cleared only if the refresh and the reload both finish without throwing.
+            // IsBusy is cleared whether or not the refresh and the reload finish without throwing.
             IsBusy = true;
-            var refreshResults = Soltenor.ResolveFirst<IRefreshResultTask>();
-            // The server refresh runs first, so the reload that follows reads the newly stored
-            // results.
-            await refreshResults.RunTask();
-            await LoadTestResults();
-
-            IsBusy = false;
+            try
+            {
+                var refreshResults = Soltenor.ResolveFirst<IRefreshResultTask>();
+                // The server refresh runs first, so the reload that follows reads the newly stored
+                // results.
+                await refreshResults.RunTask();
+                await LoadTestResults();
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
     }
 }
