@@ -308,6 +308,7 @@ namespace SOLTENOR.Plugin.ResultModelManager
                     IQueryModel queryModel = currentArgument as IQueryModel;
 
                     string argumentsForSql = string.Empty;
+                    int placeholderIndex = newArgs.Count;
                     for (int j = 0; j < queryModel.QueryValues.Count; j++)
                     {
                         if (j != queryModel.QueryValues.Count - 1)
@@ -318,9 +319,13 @@ namespace SOLTENOR.Plugin.ResultModelManager
                         newArgs.Add(queryModel.QueryValues[j]);
                     }
                     Regex reg = new Regex(@"\?");
-                    // Regex.Replace with count i + 1 replaces the first i + 1 "?" marks, not only
-                    // the i-th one. This lines up only when earlier arguments were left alone.
-                    sqlQuery = reg.Replace(sqlQuery, argumentsForSql, i + 1);
+                    // Only the "?" that belongs to this argument is replaced; earlier arguments
+                    // already account for placeholderIndex marks in the rewritten query.
+                    int position = -1;
+                    for (int k = 0; k <= placeholderIndex; k++)
+                        position = sqlQuery.IndexOf('?', position + 1);
+                    if (position >= 0)
+                        sqlQuery = reg.Replace(sqlQuery, argumentsForSql, 1, position);
                 }
                 else
                 {
