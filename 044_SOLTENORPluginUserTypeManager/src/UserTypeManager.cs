@@ -55,9 +55,9 @@ namespace SOLTENOR.Plugin.UserTypeManager
             }
             set
             {
-                // A null value throws here; the profile setter passes User_GivenName straight
-                // through, so a profile without a given name fails at this point.
-                keystore.SetKey(userGivenNameKey, value.ToString());
+                // The profile setter passes User_GivenName straight through; a profile without a
+                // given name stores an empty name, as the key store cannot encrypt null.
+                keystore.SetKey(userGivenNameKey, value ?? string.Empty);
             }
         }
 
