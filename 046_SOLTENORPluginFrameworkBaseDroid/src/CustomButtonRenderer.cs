@@ -74,20 +74,22 @@ namespace SOLTENOR.PluginFramework.Base.Droid
         }
 
         /// <summary>
-        /// Paints a gradient over the whole canvas and then, if both colours are set, swaps in a
+        /// If both colours are set, paints a gradient over the whole canvas and swaps in a
         /// gradient drawable background before drawing the children.
         /// </summary>
         protected override void DispatchDraw(Canvas canvas)
         {
-            var shader = new LinearGradient(0, 0, Width, 0, StartColor.ToAndroid(), EndColor.ToAndroid(), Shader.TileMode.Mirror);
-
-            var paint = new Paint { Dither = true, };
-            paint.SetShader(shader);
-            canvas.DrawPaint(paint);
-
             // Color.Default on either end means no gradient background is applied.
             if (StartColor != Xamarin.Forms.Color.Default && EndColor != Xamarin.Forms.Color.Default)
+            {
+                var shader = new LinearGradient(0, 0, Width, 0, StartColor.ToAndroid(), EndColor.ToAndroid(), Shader.TileMode.Mirror);
+
+                var paint = new Paint { Dither = true, };
+                paint.SetShader(shader);
+                canvas.DrawPaint(paint);
+
                 UpdateGradientBackground();
+            }
 
             base.DispatchDraw(canvas);
         }
