@@ -30,6 +30,8 @@ namespace SOLTENOR.PluginFramework.Base.Droid
             base.OnElementChanged(e);
 
             var args = e.NewElement as SOLTENORCustomButtonOld;
+            if (args == null)
+                return;
 
             // CustomFontStyle holds the file name and extension under "Fonts/"; if the font fails
             // to load, this is logged and the default font is kept.
