@@ -13,8 +13,8 @@ namespace SOLTENOR.PluginFramework.Base.Droid
         }
 
         /// <summary>
-        /// Only the first attach subscribes. When the view later detaches from the window, the
-        /// renderer disposes itself.
+        /// Only the first attach subscribes. When the view later detaches from the window while it
+        /// no longer has an element, the renderer disposes itself.
         /// </summary>
         protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.CarouselPage> e)
         {
@@ -25,6 +25,9 @@ namespace SOLTENOR.PluginFramework.Base.Droid
 
             this.ViewDetachedFromWindow += (s, en) =>
             {
+                if (Element != null)
+                    return;
+
                 this.Dispose(true);
 
                 GC.Collect();
