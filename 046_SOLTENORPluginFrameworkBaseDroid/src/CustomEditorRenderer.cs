@@ -26,7 +26,7 @@ namespace SOLTENOR.PluginFramework.Base.Droid
         {
             base.OnElementChanged(e);
             SOLTENORCustomEditor customEditor = e.NewElement as SOLTENORCustomEditor;
-            if (customEditor.CustomFontStyle != null && customEditor.CustomFontStyle != string.Empty)
+            if (customEditor != null && customEditor.CustomFontStyle != null && customEditor.CustomFontStyle != string.Empty)
             {
                 try
                 {
