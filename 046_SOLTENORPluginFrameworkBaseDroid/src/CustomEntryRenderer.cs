@@ -94,11 +94,26 @@ namespace SOLTENOR.PluginFramework.Base.Droid
 
         /// <summary>
         /// This is fire-and-forget, so the icon appears after loading finishes, and any exception
-        /// goes uncaught to the caller's context.
+        /// is logged here.
         /// </summary>
         private async void GetBitmapSource(StreamImageSource source)
         {
+            try
+            {
+                await SetIconAsync(source);
+            }
+            catch (System.Exception exc)
+            {
+                Logger.Print("Could not set icon because " + exc.Message);
+            }
+        }
+
+        private async Task SetIconAsync(StreamImageSource source)
+        {
             _bitmap = await GetBitmap(source);
+
+            if (_bitmap == null || Control == null || Control.MeasuredHeight <= 0)
+                return;
 
             // The icon is scaled to a square the height of the control; the control has to be
             // measured already, since a height of 0 gives an invalid size.
