@@ -45,7 +45,8 @@ namespace SOLTENOR.PluginFramework.Base.Droid
 
                 Control.SetTextColor(Android.Graphics.Color.Black);
                 // Hiding the underline works by replacing this background colour with transparent.
-                Control.SetBackgroundColor(custom.BackgroundColor.ToAndroid());
+                if (!custom.ShowUnderline)
+                    Control.SetBackgroundColor(custom.BackgroundColor.ToAndroid());
 
                 if (custom.CustomFontStyle != null)
                 {
@@ -79,10 +80,13 @@ namespace SOLTENOR.PluginFramework.Base.Droid
         private async void GetBitmapSource(StreamImageSource source)
         {
             _bitmap = await GetBitmap(source);
+            if (_bitmap == null || Control == null)
+                return;
 
             // Scaled to a square the size of the control height, so the icon matches the field
-            // height; this relies on the control having been measured by then.
-            Android.Graphics.Bitmap bitmapResized = Android.Graphics.Bitmap.CreateScaledBitmap(_bitmap, Control.MeasuredHeight, Control.MeasuredHeight, false);
+            // height; before the control is measured, the bitmap's own height is used.
+            int size = Control.MeasuredHeight > 0 ? Control.MeasuredHeight : _bitmap.Height;
+            Android.Graphics.Bitmap bitmapResized = Android.Graphics.Bitmap.CreateScaledBitmap(_bitmap, size, size, false);
             Drawable icon1 = new BitmapDrawable(this.Resources, bitmapResized);
 
             Control.SetCompoundDrawablesWithIntrinsicBounds(null, null, icon1, null);
