@@ -51,6 +51,7 @@ namespace SOLTENOR.PluginFramework.Base.Droid
             if (page == null)
             {
                 Mvx.Error("Cannot find to page to close for {0}", viewModel.GetType().Name);
+                return;
             }
 
             await _baseUI.PresentationHelpers.ClosePage(page, true);
