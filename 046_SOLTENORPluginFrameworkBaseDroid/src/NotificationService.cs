@@ -33,8 +33,8 @@ namespace SOLTENOR.PluginFramework.Base.Droid
         private static readonly Dictionary<Guid, int> NotificationsDictionary = new Dictionary<Guid, int>();
         /// <summary>
         /// Static because the nested receiver is created by Android, not by this class, and reads
-        /// the resource proxy through this field; a NotificationService must have been constructed
-        /// first.
+        /// the resource proxy through this field; the receiver resolves it itself when no
+        /// NotificationService has been constructed in the process.
         /// </summary>
         private static IResourceProxy _resourceProxy;
         private AlarmManager _manager;
@@ -137,6 +137,7 @@ namespace SOLTENOR.PluginFramework.Base.Droid
             {
 
                 //get the notification channel id
+                _resourceProxy = _resourceProxy ?? Soltenor.ResolveFirst<IResourceProxy>();
                 var channelId = _resourceProxy.GetResource<string>("AndroidNotificationChannel", "DefaultChannelID");
 
 
