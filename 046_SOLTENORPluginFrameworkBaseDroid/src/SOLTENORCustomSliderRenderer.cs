@@ -74,8 +74,9 @@ namespace SOLTENOR.PluginFramework.Base.Droid
         private void Control_StopTrackingTouch(object sender, SeekBar.StopTrackingTouchEventArgs e)
         {
             var slider = Element as SOLTENORCustomSlider;
-            // Assumes the native bar runs from 0 to 1000. A progress of 250 gives 0.25.
-            float scaled = (float)this.Control.Progress / 1000f;
+            // Assumes the native bar runs from 0 to 1000. A progress of 250 gives the value a quarter
+            // of the way from Minimum to Maximum.
+            float scaled = (float)(Element.Minimum + (Element.Maximum - Element.Minimum) * this.Control.Progress / 1000.0);
             if (slider.StopTrackingTouchEvent != null)
             {
                 // The value is pushed to the element only when a StopTrackingTouchEvent handler is
