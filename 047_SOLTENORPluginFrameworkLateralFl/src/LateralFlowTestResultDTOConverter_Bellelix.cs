@@ -14,9 +14,6 @@ namespace SOLTENOR.PluginFramework.LateralFlowContracts
     {
         public LateralFlowTestResultDTOConverter_Bellelix()
         {
-            var endpoint = new BaseAPIEndpoint();
-			Soltenor.RegisterSingleton<IAPIEndpoint>(endpoint);
-			endpoint.Endpoint = "testEndpoint";
         }
 
         public LateralFlowTestInterpretedResult FromDTO(LateralFlowTestResultDTOBellelix dto)
