@@ -57,7 +57,7 @@ namespace SOLTENOR.PluginFramework.LateralFlowContracts
                         }
                         builder.Append(properties[i].Name);
                         builder.Append(",");
-                        builder.Append(value.ToString());
+                        builder.Append(EscapeCsv(value.ToString()));
                         builder.Append("\n");
                     }
                     else
@@ -108,7 +108,7 @@ namespace SOLTENOR.PluginFramework.LateralFlowContracts
                         {
                             builder.Append(",");
                         }
-                        builder.Append(list[i].ToString());
+                        builder.Append(EscapeCsv(list[i].ToString()));
                         if (i == list.Count - 1)
                         {
                             builder.Append("\n");
@@ -123,6 +123,13 @@ namespace SOLTENOR.PluginFramework.LateralFlowContracts
             }
             return builder.ToString();
              
+        }
+
+        private static string EscapeCsv(string text)
+        {
+            if (text == null || text.IndexOfAny(new[] { ',', '"', '\n', '\r' }) < 0)
+                return text;
+            return "\"" + text.Replace("\"", "\"\"") + "\"";
         }
 
         /// <summary>
