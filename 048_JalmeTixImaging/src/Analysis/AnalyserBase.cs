@@ -515,7 +515,7 @@ namespace JalmeTix.Imaging.Analysis
 			}
 			// For an odd kernel, this gives exactly lProfile outputs. Example: length 5 with
 			// kernel 3 gives i = 1 to 5, that is 5 values.
-			for (int i = m; i < wProfile - lKernel / 2; i++) {
+			for (int i = m; i < m + lProfile; i++) {
 				float tmp = 0;
 				for (int k = 0; k < lKernel; k++) {
 					tmp += gaussKernel [k] * wrapped [i - m + k];
