@@ -146,7 +146,7 @@ namespace JalmeTix.Imaging.Analysis
 		/// <param name="profile">Profile</param>
 		/// <returns>The model.</returns>
 		public EResultProfileFit FitModel (float[] profile) {
-			return FitModel (profile, ResetParameters);
+			return FitModel (profile, (double[]) ResetParameters.Clone ());
 		}
 
 		/// <summary>
