@@ -108,9 +108,9 @@ namespace JalmeTix.Imaging.PointModel
 
                     while (root.Feature >= 0)
                     {
-                        // The feature is rounded to an integer before the comparison, unlike the
-                        // classifier path, which compares the full value.
-                        if (Convert.ToInt32(vector[i*unitVectorSize + root.Feature]) <= root.Threshold)
+                        // The feature is compared with its full value, as in the
+                        // classifier path.
+                        if (Convert.ToDouble(vector[i*unitVectorSize + root.Feature]) <= root.Threshold)
                         {
                             root = root.Children[0];
                         }
