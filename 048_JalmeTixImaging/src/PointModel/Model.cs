@@ -93,7 +93,7 @@ namespace JalmeTix.Imaging.PointModel
                       bar = DivProfile >= 1,
                       quu = StepSearch >= 1,
                       kaz = SearchLimits.Length == 2,
-                      kazz = SearchLimits[1] > 0,
+                      kazz = SearchLimits[1] > 0 && SearchLimits[1] != int.MaxValue && SearchLimits[0] != int.MinValue,
                       farr = MinFitPerc >= 0,
                       baz = Method != null;
 
