@@ -519,11 +519,12 @@ namespace JalmeTix.Imaging.PointModel
 					Point2DF modelNorm = new Point2DF(_model.PointCollection[i].Normal[0], _model.PointCollection[i].Normal[1]);
 					// The length of normTransformed never matters: only its direction is used,
 					// through Atan2 here and the normalised cosine in IsInlier.
-					double normFactor = (float)Math.Sqrt(modelNorm.X * modelNorm.X + modelNorm.Y * modelNorm.Y) * EPS;
-					Point2DF normalPoint = new Point2DF(x + modelNorm.X / (float)(normFactor), y + modelNorm.Y / (float)normFactor);
-					float normX = (float)((normalPoint.X * H[0, 0] + normalPoint.Y * H[0, 1] + H[0, 2]) / (normalPoint.X * H[2, 0] + normalPoint.Y * H[2, 1] + H[2, 2]));
-					float normY = (float)((normalPoint.X * H[1, 0] + normalPoint.Y * H[1, 1] + H[1, 2]) / (normalPoint.X * H[2, 0] + normalPoint.Y * H[2, 1] + H[2, 2]));
-					Point2DF normTransformed = new Point2DF(normX - imX, normY - imY);
+					double normFactor = Math.Sqrt(modelNorm.X * modelNorm.X + modelNorm.Y * modelNorm.Y);
+					Point2DF normalPoint = new Point2DF(modelNorm.X / (float)(normFactor), modelNorm.Y / (float)normFactor);
+					double w = x * H[2, 0] + y * H[2, 1] + H[2, 2];
+					float normX = (float)(((H[0, 0] - imX * H[2, 0]) * normalPoint.X + (H[0, 1] - imX * H[2, 1]) * normalPoint.Y) / w);
+					float normY = (float)(((H[1, 0] - imY * H[2, 0]) * normalPoint.X + (H[1, 1] - imY * H[2, 1]) * normalPoint.Y) / w);
+					Point2DF normTransformed = new Point2DF(normX, normY);
 
 					float phi = (float)Math.Atan2(normTransformed.Y, normTransformed.X);
 					int dist = _distMap[yt * _size.Width + xt];
