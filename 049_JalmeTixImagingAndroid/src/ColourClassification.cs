@@ -227,7 +227,7 @@ namespace JalmeTix.Imaging.Android
                 int dim2 = strippedImage.Data.GetLength(1);
                 // The vector length is fixed by _size, not by the sampled area. This loop only
                 // fills it when numSamplesRows * numSamplesCols * 3 is at most 2352. Any smaller
-                // area leaves zeros at the end.
+                // area leaves zeros at the end; samples of a larger area past its end are dropped.
                 float[] inputVector = new float[3 * _size.Width * _size.Height];
                 int counter = 0;
                 for (int c = 0; c < dim1; c++)
@@ -238,7 +238,8 @@ namespace JalmeTix.Imaging.Android
                         {
                             // The vector is filled row by row, with the channels of each pixel
                             // interleaved (r0c0 R,G,B, then r0c1 ...).
-                            inputVector[counter + chan] = strippedImage.Data[c, r, chan];
+                            if (counter + chan < inputVector.Length)
+                                inputVector[counter + chan] = strippedImage.Data[c, r, chan];
                         }
                         counter += numChannels;
                     }
