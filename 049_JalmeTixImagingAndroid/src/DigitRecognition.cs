@@ -248,7 +248,7 @@ namespace JalmeTix.Imaging.Android
             int binHeight = _cellSize.Height;
             int binWidth = _cellSize.Width;
             // Integer division drops any partial cell; with a 20-pixel width and 8-pixel cells,
-            // the 2 columns left over index past the cell array.
+            // the 4 columns left over are not counted in any cell histogram.
             int binsRows = numRows / binHeight;
             int binsCols = numCols / binWidth;
             int cellsRows = _cellsBlock.Height;
@@ -290,6 +290,10 @@ namespace JalmeTix.Imaging.Android
                     float orient = orientation[rowPos + j];
                     int idx_j = j / binWidth;
                     int idx_i = i / binHeight;
+                    if (idx_i >= binsRows || idx_j >= binsCols)
+                    {
+                        continue;
+                    }
                     for (int k = 0; k < _numOrientations; k++)
                     {
                         if (orient == bucketOrientations[k])
