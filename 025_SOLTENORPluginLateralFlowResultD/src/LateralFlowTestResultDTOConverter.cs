@@ -14,15 +14,8 @@ namespace SOLTENOR.Plugin.LateralFlowResultDTO
     /// </summary>
     public class LateralFlowTestResultDTOConverter : IDTOConverter<LateralFlowTestInterpretedResult, ILateralFlowTestDTO>
     {
-        /// <summary>
-        /// Each construction registers a fresh endpoint singleton. The endpoint value is set after
-        /// registration, on the same instance that was registered.
-        /// </summary>
         public LateralFlowTestResultDTOConverter()
         {
-            BaseAPIEndpoint baseAPIEndpoint = new BaseAPIEndpoint();
-            Soltenor.RegisterSingleton<IAPIEndpoint>(baseAPIEndpoint);
-            baseAPIEndpoint.Endpoint = "testEndpoint";
         }
         
         public LateralFlowTestInterpretedResult FromDTO(ILateralFlowTestDTO dto)

@@ -10,10 +10,6 @@ namespace SOLTENOR.PluginFramework.LateralFlowContracts
     {
         public BiocideTestDTOConverter()
         {
-            // Constructing the converter registers a singleton endpoint as a side effect.
-            IAPIEndpoint endpoint =  new BaseAPIEndpoint();
-            Soltenor.RegisterSingleton<IAPIEndpoint>(endpoint);
-            endpoint.Endpoint = "testEndpoint";
         }
 
         public LateralFlowTestInterpretedResult FromDTO(BiocideTestDTO dto)

@@ -14,11 +14,6 @@ namespace SOLTENOR.PluginFramework.LateralFlowContracts
     {
         public LateralFlowTestResultDTOConverter()
         {
-            // Each new converter registers a fresh endpoint as the IAPIEndpoint singleton,
-            // replacing whatever was registered before.
-            var endpoint = new BaseAPIEndpoint();
-			Soltenor.RegisterSingleton<IAPIEndpoint>(endpoint);
-			endpoint.Endpoint = "testEndpoint";
         }
 
         public LateralFlowTestInterpretedResult FromDTO(LateralFlowTestResultDTO dto)

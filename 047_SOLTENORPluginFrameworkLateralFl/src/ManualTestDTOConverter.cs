@@ -11,9 +11,6 @@ namespace SOLTENOR.PluginFramework.LateralFlowContracts
     {
         public ManualTestDTOConverter()
         {
-            var endpoint = new BaseAPIEndpoint();
-			Soltenor.RegisterSingleton<IAPIEndpoint>(endpoint);
-			endpoint.Endpoint = "testEndpoint";
         }
 
         public LateralFlowTestInterpretedResult FromDTO(ManualTestDTO dto)
