@@ -59,6 +59,7 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
             if (MultiResult)
             {
                 Result = ResultHandler.MultiResult[ResultNumber];
+                StripDetailVisible = Result.TestStrips != null;
             }
         }
 
