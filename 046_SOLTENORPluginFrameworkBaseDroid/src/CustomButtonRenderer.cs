@@ -39,6 +39,8 @@ namespace SOLTENOR.PluginFramework.Base.Droid
             base.OnElementChanged(e);
 
             var button = e.NewElement as SOLTENORCustomButton;
+            if (button == null)
+                return;
 
             var shader = new PaintDrawable(button.BackgroundColor.ToAndroid());
             // The corner radius is multiplied by 4 for this background. A CornerRadius of 5 gives

@@ -63,26 +63,26 @@ namespace SOLTENOR.PluginFramework.Base.Droid
         protected override void DispatchDraw(Android.Graphics.Canvas canvas)
         {
 
-            // The gradient spans the full width horizontally, and Mirror tiling repeats it
-            // reflected past the edges.
-            Android.Graphics.LinearGradient lgrad = new Android.Graphics.LinearGradient(
-                0, 0, Width, 0,
-                StartColor.ToAndroid(),
-                EndColor.ToAndroid(),
-                Android.Graphics.Shader.TileMode.Mirror);
-
-            Android.Graphics.Paint paint = new Android.Graphics.Paint
-            {
-                Dither = true
-            };
-            paint.SetShader(lgrad);
-
-            canvas.DrawPaint(paint);
-
-            // Color.Default on either end means no gradient is set, so the background drawable is
-            // left alone.
+            // Color.Default on either end means no gradient is set, so neither the gradient nor the
+            // background drawable is applied.
             if (StartColor != Xamarin.Forms.Color.Default && EndColor != Xamarin.Forms.Color.Default)
             {
+                // The gradient spans the full width horizontally, and Mirror tiling repeats it
+                // reflected past the edges.
+                Android.Graphics.LinearGradient lgrad = new Android.Graphics.LinearGradient(
+                    0, 0, Width, 0,
+                    StartColor.ToAndroid(),
+                    EndColor.ToAndroid(),
+                    Android.Graphics.Shader.TileMode.Mirror);
+
+                Android.Graphics.Paint paint = new Android.Graphics.Paint
+                {
+                    Dither = true
+                };
+                paint.SetShader(lgrad);
+
+                canvas.DrawPaint(paint);
+
                 UpdateGradientBackground();
             }
 

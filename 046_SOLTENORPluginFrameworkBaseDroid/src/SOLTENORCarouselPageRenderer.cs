@@ -30,9 +30,9 @@ namespace SOLTENOR.PluginFramework.Base.Droid
         {
             base.OnElementChanged(e);
 
-            // Disposes the renderer as soon as it leaves the window, so it must not be reused
-            // after being detached.
-            this.ViewDetachedFromWindow += (s, en) => { this.Dispose(true); GC.Collect(); };
+            // Disposes the renderer when it leaves the window after its page has been removed
+            // from its parent; a temporary detach keeps it for reuse.
+            this.ViewDetachedFromWindow += (s, en) => { if (this.Element?.Parent == null) { this.Dispose(true); GC.Collect(); } };
         }
 
         public override bool DispatchTouchEvent(MotionEvent e)
