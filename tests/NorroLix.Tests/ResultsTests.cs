@@ -70,12 +70,16 @@ namespace NorroLix.Tests
             var older = await SaveNewResult("negative", 0.1, DateTime.Now.AddHours(-2));
             var newer = await SaveNewResult("positive", 0.6, DateTime.Now.AddHours(-1));
             var otherUsers = await SaveNewResult("positive", 0.7, DateTime.Now, "someone-else");
+            // A result without an interpretation is listed, and the "result" filter passes it by.
+            var uninterpreted = await SaveNewResult("negative", 0.1, DateTime.Now.AddHours(-3));
+            uninterpreted.Interpretations = new ObservableCollection<LateralFlowInterpretation>();
+            await repository.UpdateAsync(uninterpreted);
 
             RunningApp.OnMainThread(() => { Soltenor.ResolveFirst<IResultHistoryStart>().StartViewModel(); return true; });
             var page = RunningApp.DoUntil("wait 1", "Result history");
             var vm = RunningApp.OnMainThread(() => (ResultHistoryViewModel)Application.Current.MainPage.Navigation.NavigationStack.Concat(Detail()).Last(p => p.BindingContext is ResultHistoryViewModel).BindingContext);
             SpinWaitFor(() => !vm.IsLoading);
-            Assert.Equal(new[] { newer.Id, older.Id }, vm.FilteredResults.Select(i => i.Model.Id));
+            Assert.Equal(new[] { newer.Id, older.Id, uninterpreted.Id }, vm.FilteredResults.Select(i => i.Model.Id));
 
             // Pulling the list down uploads the user's pending results (036's refresh runs at most once in its
             // delay, so it may take another pull) and reloads the list; another user's result stays pending.

@@ -64,6 +64,8 @@ namespace NorroLix.Tests
             Assert.Contains("Please enter an age from 1 to 99.", page);
             page = RunningApp.Do("tap OK");
             Assert.Contains("field: []", page);
+            page = RunningApp.Do("type txtUserAge 99999999999");
+            Assert.Contains("Please enter an age from 1 to 99.", page);
             RunningApp.Restart();
         }
 
