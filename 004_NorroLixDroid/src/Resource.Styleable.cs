@@ -1,4 +1,4 @@
-// The field declarations of the Styleable arrays whose values Resource.2.Designer.cs assigns.
+// The field declarations of the Styleable arrays whose values Resource.StyleableValues.cs assigns.
 namespace NorroLix.Droid
 {
     public partial class Resource
