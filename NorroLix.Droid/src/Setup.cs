@@ -22,7 +22,7 @@ namespace NorroLix.Droid
             return new NorroLix.Core.App();
         }
 
-        /// <summary>The lateral-flow services of 047 that no plug-in registers: the test-configuration loader,
+        /// <summary>The lateral-flow services of SOLTENOR.PluginFramework.LateralFlowContracts that no plug-in registers: the test-configuration loader,
         /// which the test flow and the scan resolve, and the CSV writer that sharing a result resolves.</summary>
         protected override void InitializeLastChance()
         {

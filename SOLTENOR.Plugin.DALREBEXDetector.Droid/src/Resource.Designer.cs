@@ -2,7 +2,7 @@ namespace SOLTENOR.Plugin.DALREBEXDetector.Droid
 {
     /// <summary>
     /// The library's resource ids, as a Xamarin.Android library project has them: the drawables live in the app
-    /// (004), whose Resource.UpdateIdValues gives these fields the app's ids.
+    /// (NorroLix.Droid), whose Resource.UpdateIdValues gives these fields the app's ids.
     /// </summary>
     public partial class Resource
     {

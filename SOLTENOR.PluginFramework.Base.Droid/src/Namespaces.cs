@@ -1,4 +1,4 @@
-// Namespaces that 046's files import and that hold nothing these files use.
+// Namespaces that SOLTENOR.PluginFramework.Base.Droid's files import and that hold nothing these files use.
 namespace SOLTENOR.PluginFramework.Droids.Base
 {
     internal static class NamespaceMarker

@@ -1,4 +1,4 @@
-// Stand-in for Emgu CV's FastDetector as 049 uses it: FAST 9-16 corners (a pixel whose circle of 16 at radius 3
+// Stand-in for Emgu CV's FastDetector as JalmeTix.Imaging.Android uses it: FAST 9-16 corners (a pixel whose circle of 16 at radius 3
 // holds 9 contiguous pixels all brighter or all darker than it by the threshold), scored and optionally reduced to
 // 3 x 3 local maxima, on a grey byte image. Done in managed code.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for Emgu CV's Image<TColor, TDepth> as 049 uses it: a rows x cols x channels array (Data), the luminance
+// Stand-in for Emgu CV's Image<TColor, TDepth> as JalmeTix.Imaging.Android uses it: a rows x cols x channels array (Data), the luminance
 // bytes (Bytes), building from an Android bitmap, resizing, colour conversion and saving to a PNG/JPEG file.
 using System;
 using System.Drawing;

@@ -1,4 +1,4 @@
-// Stand-in for Emgu CV's Matrix<T> and Mat as 049 uses them: a rows x cols array with an indexer, a column and its
+// Stand-in for Emgu CV's Matrix<T> and Mat as JalmeTix.Imaging.Android uses them: a rows x cols array with an indexer, a column and its
 // sum, and the copy of a computed result into a matrix.
 using System;
 

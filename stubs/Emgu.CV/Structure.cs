@@ -1,5 +1,5 @@
 // Stand-in for Emgu CV's colour types, term criteria and key points (Emgu.CV.Structure), the enums of Emgu.CV.CvEnum
-// and the array interfaces, as 049 uses them. Written from its callers; the work is done in managed code.
+// and the array interfaces, as JalmeTix.Imaging.Android uses them. Written from its callers; the work is done in managed code.
 using System.Drawing;
 
 namespace Emgu.CV
@@ -74,7 +74,7 @@ namespace Emgu.CV.CvEnum
 
 namespace Emgu.CV.Util
 {
-    /// <summary>Placeholder: 049 imports this namespace but uses nothing from it.</summary>
+    /// <summary>Placeholder: JalmeTix.Imaging.Android imports this namespace but uses nothing from it.</summary>
     internal static class UtilNamespace
     {
     }

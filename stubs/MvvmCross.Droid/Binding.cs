@@ -1,5 +1,5 @@
 // Stand-in for MvvmCross 5's Android binding and activity event-source types (not served by any
-// registry here). Only 046's MvxAndroidActivity and EventSourceAndroidActivity name them, and nothing
+// registry here). Only SOLTENOR.PluginFramework.Base.Droid's MvxAndroidActivity and EventSourceAndroidActivity name them, and nothing
 // creates those activities, so these are the declarations they compile against, with plain behaviour.
 using System;
 using Android.App;

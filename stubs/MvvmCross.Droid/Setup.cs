@@ -142,7 +142,7 @@ namespace MvvmCross.Droid.Views
     {
     }
 
-    /// <summary>The base presenter: this app's presenter (046) overrides every step, so the base has
+    /// <summary>The base presenter: this app's presenter (SOLTENOR.PluginFramework.Base.Droid) overrides every step, so the base has
     /// no Android views of its own to show and says so.</summary>
     public class MvxAndroidViewPresenter : IMvxAndroidViewPresenter
     {

@@ -1,7 +1,7 @@
 // Stand-in for the NorroLix servers (the API server and the hub), which are not to be had: one local
-// HTTP service on 127.0.0.1 for every call the app makes through 036 RemoteStorage: the token
-// endpoint (009), the EULA and its acceptance (016), locations (027), app compatibility (007), the
-// user profile download (044), the results upload (036) and the result data link (038). It answers
+// HTTP service on 127.0.0.1 for every call the app makes through SOLTENOR.Plugin.RemoteStorage RemoteStorage: the token
+// endpoint (SOLTENOR.Plugin.Authentication.Remote), the EULA and its acceptance (SOLTENOR.Plugin.Eula), locations (SOLTENOR.Plugin.Locations), app compatibility (SOLTENOR.Plugin.AppCompatibility), the
+// user profile download (SOLTENOR.Plugin.UserTypeManager), the results upload (SOLTENOR.Plugin.RemoteStorage) and the result data link (SOLTENOR.Plugin.ResultDetail.NorroLix). It answers
 // from what it is sent and what it keeps (see Store); it is seeded from server.json and arguments.
 // Start: dotnet run --project stubs/Server -- --port 5080 [--data FILE]
 namespace NorroLix.Server

@@ -29,7 +29,7 @@ namespace Xamarin.Essentials
 
         /// <summary>
         /// The build: Android gives the integer versionCode here; the entry assembly's major version
-        /// plays it (1 for 1.0.0.0, as 004's manifest has versionCode 1).
+        /// plays it (1 for 1.0.0.0, as NorroLix.Droid's manifest has versionCode 1).
         /// </summary>
         public static string BuildString => (App?.GetName().Version ?? new Version(1, 0, 0, 0)).Major.ToString();
     }

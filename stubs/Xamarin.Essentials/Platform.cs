@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Essentials.Platform: the Android activity hooks 046's activity calls. The
+// Stand-in for Xamarin.Essentials.Platform: the Android activity hooks SOLTENOR.PluginFramework.Base.Droid's activity calls. The
 // Android types are taken as object so that this stand-in does not depend on the Android one.
 namespace Xamarin.Essentials
 {

@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms.Platform.Android's renderer bases that 046 and 004 derive from. A renderer keeps its
+// Stand-in for Xamarin.Forms.Platform.Android's renderer bases that SOLTENOR.PluginFramework.Base.Droid and NorroLix.Droid derive from. A renderer keeps its
 // Forms element and its native control; the stand-in's screen is the headless text screen, so the control is
 // state only.
 using System;

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace NorroLix.Tests
 {
-    /// <summary>IBasicDashboardStart is provided by 013 and by 018, loaded in that order.</summary>
+    /// <summary>IBasicDashboardStart is provided by SOLTENOR.Plugin.Dashboard.FourPanel and by SOLTENOR.Plugin.RalvaRix, loaded in that order.</summary>
     public class ContractResolutionTests
     {
         public ContractResolutionTests() => RunningApp.Ensure();

@@ -25,7 +25,7 @@ namespace NorroLix.Tests
         [Fact]
         public void CreatesTheProviderOfThePluginNamed()
         {
-            // DashboardSelecterService asks for "<choice>Dashboard": 013's plug-in class is PanelDashboard.
+            // DashboardSelecterService asks for "<choice>Dashboard": SOLTENOR.Plugin.Dashboard.FourPanel's plug-in class is PanelDashboard.
             Assert.IsType<PanelDashboardStart>(Factory.Create<IBasicDashboardStart>("PanelDashboard"));
             Assert.IsType<RalvaRixController>(Factory.Create<IBasicDashboardStart>("RalvaRixPlugin"));
         }

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace NorroLix.Tests
 {
-    /// <summary>027's locations, as a calling part gets them from the registry: the download and the add-location page.</summary>
+    /// <summary>SOLTENOR.Plugin.Locations's locations, as a calling part gets them from the registry: the download and the add-location page.</summary>
     public class LocationsTests
     {
         [Fact]

@@ -82,7 +82,7 @@ namespace NorroLix.Tests
             }));
             RunningApp.DoUntil("wait 1", "Before you start", 20);
 
-            // 003's InstructionIntroPage has no back action of its own: the stage's cancel is its view model's Previous.
+            // NorroLix.Core's InstructionIntroPage has no back action of its own: the stage's cancel is its view model's Previous.
             RunningApp.OnMainThread(() =>
             {
                 var detail = (Xamarin.Forms.NavigationPage)Soltenor.Resolve<IRegionService>().ResolveRegion("Detail");

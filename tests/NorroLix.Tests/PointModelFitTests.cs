@@ -12,7 +12,7 @@ using Matrix = JalmeTix.Imaging.Algebra.Matrix;
 namespace NorroLix.Tests
 {
     /// <summary>
-    /// The point-model fit as 032's detector runs it: 049's PointModelFitter (048's base, the LM and distance map
+    /// The point-model fit as SOLTENOR.Plugin.DALREBEXDetector.Droid's detector runs it: JalmeTix.Imaging.Android's PointModelFitter (JalmeTix.Imaging's base, the LM and distance map
     /// reached through JNI) over the test's shipped model and classifier, from the initial transform, on a frame.
     /// </summary>
     public class PointModelFitTests
@@ -58,7 +58,7 @@ namespace NorroLix.Tests
         }
 
         /// <summary>
-        /// A camera frame (NV21, as 034's preview hands it over) of the cassette ScanTests draws (body 80..560 x
+        /// A camera frame (NV21, as SOLTENOR.Plugin.GartaRen.Droid's preview hands it over) of the cassette ScanTests draws (body 80..560 x
         /// 160..320, strip window 200..440 x 220..260), drawn under the homography h.
         /// </summary>
         private static EvrimexImage Frame(Size size, Matrix h)

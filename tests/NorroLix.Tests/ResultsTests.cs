@@ -81,7 +81,7 @@ namespace NorroLix.Tests
             SpinWaitFor(() => !vm.IsLoading);
             Assert.Equal(new[] { newer.Id, older.Id, uninterpreted.Id }, vm.FilteredResults.Select(i => i.Model.Id));
 
-            // Pulling the list down uploads the user's pending results (036's refresh runs at most once in its
+            // Pulling the list down uploads the user's pending results (SOLTENOR.Plugin.RemoteStorage's refresh runs at most once in its
             // delay, so it may take another pull) and reloads the list; another user's result stays pending.
             SpinWaitFor(() =>
             {

@@ -7,8 +7,8 @@ using Xunit.Abstractions;
 namespace NorroLix.Tests
 {
     /// <summary>
-    /// The scan as the test flow hands it over: the scan page (003 ImageCapturePage, 033's view model), 034's preview
-    /// fed by the camera from a made image, 032's detector and 030's analysis agent, then 026's result screens.
+    /// The scan as the test flow hands it over: the scan page (NorroLix.Core ImageCapturePage, SOLTENOR.Plugin.GartaRen's view model), SOLTENOR.Plugin.GartaRen.Droid's preview
+    /// fed by the camera from a made image, SOLTENOR.Plugin.DALREBEXDetector.Droid's detector and SOLTENOR.Plugin.DALREBEXAnalyserAgent.Droid's analysis agent, then SOLTENOR.Plugin.LateralFlowResultHandler's result screens.
     /// </summary>
     public class ScanTests
     {

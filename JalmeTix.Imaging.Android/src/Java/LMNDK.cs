@@ -1,6 +1,6 @@
 // The Java class com.jalmetix.lmndk.LMNDK (and its NDK library) that LMNDKOp binds through JNI. It does not ship;
 // this managed class plays it. Done for real where the callers show the model: the homography LM over the distance
-// map (048's LevenbergMarquardt + HuberFunction), the polynomial baseline fit and the Gaussian fit (048's LMA).
+// map (JalmeTix.Imaging's LevenbergMarquardt + HuberFunction), the polynomial baseline fit and the Gaussian fit (JalmeTix.Imaging's LMA).
 // STAND-IN, not the maker's algorithm (its callers do not show it): the MFA fit and interpolation (the model profile
 // at value p5, interpolated between the model's values, scaled by p0 + offset p1 + slope p3, shifted by p2 and
 // stretched by p4 about the centre, fitted by weighted LM over the unmasked samples) and the profile alignment (the

@@ -3,10 +3,10 @@ namespace SOLTENOR.PluginFramework.BaseContracts
     /// <summary>
     /// How the app signs in. The parts name the same two methods differently, so the names of one
     /// method share its value:
-    /// no user sign-in, results belong to the device: Basic (010) = Public (036 RemoteStorage) =
-    /// Device (036 upload tasks) = DEVICE_ID (026) = NoAuthenticationMethod (039);
-    /// a user's username/password token grant: Remote (009) = SSO (010) = OAuth (036 RemoteStorage) =
-    /// User (036 upload tasks) = USERNAME_PASSWORD (026) = Oauth2_0 (039).
+    /// no user sign-in, results belong to the device: Basic (SOLTENOR.Plugin.BaseUI.MasterDetail) = Public (SOLTENOR.Plugin.RemoteStorage RemoteStorage) =
+    /// Device (SOLTENOR.Plugin.RemoteStorage upload tasks) = DEVICE_ID (SOLTENOR.Plugin.LateralFlowResultHandler) = NoAuthenticationMethod (SOLTENOR.Plugin.ResultHistory.Basic);
+    /// a user's username/password token grant: Remote (SOLTENOR.Plugin.Authentication.Remote) = SSO (SOLTENOR.Plugin.BaseUI.MasterDetail) = OAuth (SOLTENOR.Plugin.RemoteStorage RemoteStorage) =
+    /// User (SOLTENOR.Plugin.RemoteStorage upload tasks) = USERNAME_PASSWORD (SOLTENOR.Plugin.LateralFlowResultHandler) = Oauth2_0 (SOLTENOR.Plugin.ResultHistory.Basic).
     /// </summary>
     public enum AuthenticationMethod
     {

@@ -2,13 +2,13 @@ namespace SOLTENOR.PluginFramework.BaseContracts
 {
     /// <summary>
     /// Outcome of a sign-in step. Below 200 sign-in goes on (0 success, 100-199 warnings); 200 and
-    /// above block it: "(int)status &gt;= 200" (008, 009), "&gt;= LOGIN_STATUS_ERROR" (010) and
-    /// "&gt;= Unauthorised" (028). Names that are one:
+    /// above block it: "(int)status &gt;= 200" (SOLTENOR.Plugin.Authentication.Base, SOLTENOR.Plugin.Authentication.Remote), "&gt;= LOGIN_STATUS_ERROR" (SOLTENOR.Plugin.BaseUI.MasterDetail) and
+    /// "&gt;= Unauthorised" (SOLTENOR.Plugin.Login.Standard). Names that are one:
     /// None = Success = success = LOGIN_STATUS_OK = APP_VERSION_OK (no error: the login pages show
-    /// no alert for None (028) or success (003), and 010 passes LOGIN_STATUS_OK and tests a
+    /// no alert for None (SOLTENOR.Plugin.Login.Standard) or success (NorroLix.Core), and SOLTENOR.Plugin.BaseUI.MasterDetail passes LOGIN_STATUS_OK and tests a
     /// refresh's Success against it);
     /// Unauthorised = Unauthorized;
-    /// VersionNotSupported (008) = LOGIN_STATUS_VERSION_CONTROL_FAILED (010).
+    /// VersionNotSupported (SOLTENOR.Plugin.Authentication.Base) = LOGIN_STATUS_VERSION_CONTROL_FAILED (SOLTENOR.Plugin.BaseUI.MasterDetail).
     /// The names are text keys ("{status}_TITLE") and the status handed to a third-party app.
     /// </summary>
     public enum AuthenticationStatus

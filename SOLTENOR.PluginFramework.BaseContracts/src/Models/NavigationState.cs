@@ -1,7 +1,7 @@
 namespace SOLTENOR.PluginFramework.BaseContracts
 {
     /// <summary>
-    /// Step asked of the test flow. Forward (018 intro and carousel) is Next, Previous (018, 035) is
+    /// Step asked of the test flow. Forward (SOLTENOR.Plugin.RalvaRix intro and carousel) is Next, Previous (SOLTENOR.Plugin.RalvaRix, SOLTENOR.Plugin.Questionnaire) is
     /// Back: the flow controller handles Next, Back and Reset.
     /// </summary>
     public enum NavigationState

@@ -1,7 +1,7 @@
 namespace SOLTENOR.PluginFramework.BaseContracts
 {
     /// <summary>
-    /// State of SessionData. VALID (010) and Authenticated (036) are one: a signed-in session that
+    /// State of SessionData. VALID (SOLTENOR.Plugin.BaseUI.MasterDetail) and Authenticated (SOLTENOR.Plugin.RemoteStorage) are one: a signed-in session that
     /// has not expired.
     /// </summary>
     public enum SessionStatus

@@ -2,9 +2,9 @@ namespace SOLTENOR.PluginFramework.BaseContracts
 {
     /// <summary>
     /// Role of the signed-in user, stored by name and read back with Enum.TryParse (NONE when that
-    /// fails). 044 sets NONE, OPERATOR and SUPERVISOR (server role "QC_USER"). ENTERPRISE (026),
-    /// Kiosk (039) and SuperAdmin (003) are one: the role allowed the results CSV file, which
-    /// 044 maps from no server role.
+    /// fails). SOLTENOR.Plugin.UserTypeManager sets NONE, OPERATOR and SUPERVISOR (server role "QC_USER"). ENTERPRISE (SOLTENOR.Plugin.LateralFlowResultHandler),
+    /// Kiosk (SOLTENOR.Plugin.ResultHistory.Basic) and SuperAdmin (NorroLix.Core) are one: the role allowed the results CSV file, which
+    /// SOLTENOR.Plugin.UserTypeManager maps from no server role.
     /// </summary>
     public enum UserType
     {

@@ -8,7 +8,7 @@ namespace Android.Animation
 
 namespace Android.Text
 {
-    /// <summary>Placeholder: 046 NotificationService.cs imports this namespace and uses nothing from it.</summary>
+    /// <summary>Placeholder: SOLTENOR.PluginFramework.Base.Droid NotificationService.cs imports this namespace and uses nothing from it.</summary>
     internal static class Placeholder
     {
     }

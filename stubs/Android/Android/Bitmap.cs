@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Bitmap and BitmapFactory, as 046 uses them: an ARGB pixel buffer that is scaled and
+// Stand-in for Mono.Android's Bitmap and BitmapFactory, as SOLTENOR.PluginFramework.Base.Droid uses them: an ARGB pixel buffer that is scaled and
 // rotated for real. Decoding and encoding image files are in Imaging/Bitmaps.cs.
 using System;
 using System.IO;

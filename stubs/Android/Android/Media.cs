@@ -50,7 +50,7 @@ namespace Android.Media
 
 namespace Android.Media.Session
 {
-    /// <summary>Placeholder: 046 DeviceEssentialsService.cs imports this namespace and uses nothing from it.</summary>
+    /// <summary>Placeholder: SOLTENOR.PluginFramework.Base.Droid DeviceEssentialsService.cs imports this namespace and uses nothing from it.</summary>
     internal static class Placeholder
     {
     }

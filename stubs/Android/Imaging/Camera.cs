@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.Hardware.Camera (API 1) as 031 and 034 use it. There is no camera here: the
+// Stand-in for Mono.Android's Android.Hardware.Camera (API 1) as SOLTENOR.Plugin.DALREBEXCameraInformation.Droid and SOLTENOR.Plugin.GartaRen.Droid use it. There is no camera here: the
 // preview frames are the image file named by Camera.FrameFile (the host sets it from the text screen's "camera FILE";
 // else the environment variable NORROLIX_CAMERA_FILE), decoded, scaled to the preview size and turned into NV21.
 // As on Android, the preview and auto-focus callbacks run on the app's main thread, one at a time.

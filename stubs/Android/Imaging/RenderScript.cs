@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.Renderscripts.RenderScript: the context that 049 hands to its image ops. There
+// Stand-in for Mono.Android's Android.Renderscripts.RenderScript: the context that JalmeTix.Imaging.Android hands to its image ops. There
 // is no RenderScript runtime here; the ops that take it do their work in managed code.
 using Android.Content;
 

@@ -1,5 +1,5 @@
 // Stand-in for Mono.Android's camera preview surface and its holder (Android.Views), the frame layout that holds it,
-// the preview pixel format names and the alert dialog builder, as 032 and 034 use them. There is no screen: the
+// the preview pixel format names and the alert dialog builder, as SOLTENOR.Plugin.DALREBEXDetector.Droid and SOLTENOR.Plugin.GartaRen.Droid use them. There is no screen: the
 // holder tells its callbacks that the surface exists once the view is laid out, and that it is destroyed when the
 // view leaves the window; the dialog prints its title and message.
 using System;

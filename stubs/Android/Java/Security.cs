@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Java.Security, Javax.Crypto and Android.Security.Keystore as 021's key store uses
+// Stand-in for Mono.Android's Java.Security, Javax.Crypto and Android.Security.Keystore as SOLTENOR.Plugin.KeyStore.Droid's key store uses
 // them: AES keys generated into the "AndroidKeyStore" (kept in the stand-in device's data folder) and AES-GCM
 // done with .NET's AesGcm, the tag appended to the cipher text as Java does.
 using System;
@@ -87,7 +87,7 @@ namespace Java.Security.Spec
 
 namespace Java.Text
 {
-    /// <summary>Placeholder: 021 KeyStore.cs imports this namespace and uses nothing from it.</summary>
+    /// <summary>Placeholder: SOLTENOR.Plugin.KeyStore.Droid KeyStore.cs imports this namespace and uses nothing from it.</summary>
     internal static class Placeholder
     {
     }
@@ -95,7 +95,7 @@ namespace Java.Text
 
 namespace Java.Util
 {
-    /// <summary>Placeholder: 021 KeyStore.cs imports this namespace and uses nothing from it.</summary>
+    /// <summary>Placeholder: SOLTENOR.Plugin.KeyStore.Droid KeyStore.cs imports this namespace and uses nothing from it.</summary>
     internal static class Placeholder
     {
     }

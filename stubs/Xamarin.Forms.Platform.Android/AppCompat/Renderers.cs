@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms.Platform.Android.AppCompat's renderer bases that 046 derives from.
+// Stand-in for Xamarin.Forms.Platform.Android.AppCompat's renderer bases that SOLTENOR.PluginFramework.Base.Droid derives from.
 using System.Threading.Tasks;
 using global::Android.Content;
 

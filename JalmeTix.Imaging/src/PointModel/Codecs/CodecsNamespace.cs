@@ -1,7 +1,7 @@
 namespace JalmeTix.Imaging.PointModel.Codecs
 {
     /// <summary>
-    /// Placeholder: 049 imports this namespace but uses nothing from it.
+    /// Placeholder: JalmeTix.Imaging.Android imports this namespace but uses nothing from it.
     /// </summary>
     internal static class CodecsNamespace
     {

@@ -126,7 +126,7 @@ namespace Android.Support.V4.Content
 
 namespace Android.Support.V4.View
 {
-    /// <summary>Placeholder: 046 CustomBoxViewRenderer.cs imports this namespace and uses nothing from it.</summary>
+    /// <summary>Placeholder: SOLTENOR.PluginFramework.Base.Droid CustomBoxViewRenderer.cs imports this namespace and uses nothing from it.</summary>
     internal static class Placeholder
     {
     }
