@@ -400,7 +400,7 @@ namespace SOLTENOR.Plugin.Questionnaire
         public async void SaveQuestionResponsesAction()
         {
 
-            var action = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(QuestionnaireAnswerReviewTitle,QuestionnaireAnswerReviewMessage, QuestionnaireAnswerReviewYesButton, QuestionnaireAnswerReviewNoButton);
+            var action = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(QuestionnaireAnswerReviewTitle,QuestionnaireAnswerReviewMessage, QuestionnaireAnswerReviewSaveButton, QuestionnaireAnswerReviewKeepEditingButton);
             if (action){
                 _timer.Unsubscribe(timerAction);
                 _timer.ClearTimers();
@@ -2209,8 +2209,8 @@ namespace SOLTENOR.Plugin.Questionnaire
 
         public string QuestionnaireAnswerReviewTitle => Soltenor.Resolve<ILanguageProvider>().GetText("QUESTIONNAIRE_REVIEW_ALERT_TITLE");
         public string QuestionnaireAnswerReviewMessage => Soltenor.Resolve<ILanguageProvider>().GetText("QUESTIONNAIRE_REVIEW_ALERT_MESSAGE");
-        public string QuestionnaireAnswerReviewYesButton => Soltenor.Resolve<ILanguageProvider>().GetText("QUESTIONNAIRE_REVIEW_ALERT_NO_BUTTON");
-        public string QuestionnaireAnswerReviewNoButton => Soltenor.Resolve<ILanguageProvider>().GetText("QUESTIONNAIRE_REVIEW_ALERT_YES_BUTTON");
+        public string QuestionnaireAnswerReviewSaveButton => Soltenor.Resolve<ILanguageProvider>().GetText("QUESTIONNAIRE_REVIEW_ALERT_NO_BUTTON");
+        public string QuestionnaireAnswerReviewKeepEditingButton => Soltenor.Resolve<ILanguageProvider>().GetText("QUESTIONNAIRE_REVIEW_ALERT_YES_BUTTON");
 
         //preScanFlowTimerPrompt
         public string AlertTitle => Soltenor.Resolve<ILanguageProvider>().GetText("QUESTIONNAIRE_TIMER_ALERT_TITLE");
