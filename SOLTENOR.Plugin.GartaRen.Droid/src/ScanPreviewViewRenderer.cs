@@ -109,10 +109,10 @@ namespace SOLTENOR.Plugin.GartaRen.Droid
             base.OnElementPropertyChanged(sender,e);
             if( e.PropertyName == "FlashSwitchState")
             {
-                var sspv = sender as ScanPreviewView;
-                if( (sspv!= null) && sspv.FlashSwitchEnabled)
+                var scanPreviewView = sender as ScanPreviewView;
+                if( (scanPreviewView!= null) && scanPreviewView.FlashSwitchEnabled)
                 {
-                    SetFlashState((sender as ScanPreviewView).FlashSwitchState);
+                    SetFlashState(scanPreviewView.FlashSwitchState);
 				}
             }
         }           
@@ -195,7 +195,7 @@ namespace SOLTENOR.Plugin.GartaRen.Droid
 			}
 			// The preview size comes from the camera information service, not from the device list
 			// logged above.
-			var optimalSize = (Camera.Size)(object)Soltenor.ResolveFirst<ICameraInformation>().OptimalResolution;
+			var optimalSize = (Camera.Size)Soltenor.ResolveFirst<ICameraInformation>().OptimalResolution;
             _width = optimalSize.Width;
             _height = optimalSize.Height;
             cp.SetPreviewSize(_width,_height);

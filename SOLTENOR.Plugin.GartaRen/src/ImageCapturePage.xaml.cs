@@ -21,8 +21,8 @@ namespace SOLTENOR.Plugin.GartaRen
         private SOLTENORSubscriptionToken _enteredBackground;
 
         private bool inBackground;
-        private bool flashPress;
-        private bool flash;
+        private bool flashWasOff;
+        private bool savedFlashState;
 
         /// <summary>
         /// Builds the capture page, subscribes to app background and foreground messages so the
@@ -31,8 +31,8 @@ namespace SOLTENOR.Plugin.GartaRen
         public ImageCapturePage()
         {
             InitializeComponent();
-            ILanguageProvider instance = Soltenor.Resolve<ILanguageProvider>();
-            base.Title = instance.GetText("IMAGE_CAPTURE_TITLE");
+            ILanguageProvider languageProvider = Soltenor.Resolve<ILanguageProvider>();
+            base.Title = languageProvider.GetText("IMAGE_CAPTURE_TITLE");
             _messenger = Soltenor.Resolve<INDXMessenger>();
 
             EnableBackButtonOverride = true;
@@ -55,15 +55,15 @@ namespace SOLTENOR.Plugin.GartaRen
                     var imageCaptureViewModel = BindingContext as ImageCaptureViewModel;
 
                     // Remembers the flash state before the preview switch is turned off;
-                    // flashPress is set true exactly when the flash was off.
-                    flash = imageCaptureViewModel.FlashState;
-                    if (flash == false)
+                    // flashWasOff is set true exactly when the flash was off.
+                    savedFlashState = imageCaptureViewModel.FlashState;
+                    if (savedFlashState == false)
                     {
-                        flashPress = true;
+                        flashWasOff = true;
                     }
                     else
                     {
-                        flashPress = false;
+                        flashWasOff = false;
                     }
 
                     // Only the preview switch is turned off here; the view model's FlashState
@@ -83,11 +83,11 @@ namespace SOLTENOR.Plugin.GartaRen
                     var scanPreviewContentView = ((RelativeLayout)FindByName("ScanPreviewContent")).Children[0] as ScanPreviewView;
                     var imageCaptureViewModel = BindingContext as ImageCaptureViewModel;
 
-                    // flashPress true means the flash was off before backgrounding, so that off
+                    // flashWasOff true means the flash was off before backgrounding, so that off
                     // state is restored; otherwise the flash is turned back on.
-                    if (flashPress)
+                    if (flashWasOff)
                     {
-                        imageCaptureViewModel.FlashState = flash;
+                        imageCaptureViewModel.FlashState = savedFlashState;
                         scanPreviewContentView.FlashSwitchState = imageCaptureViewModel.FlashState;
                     }
                     else
@@ -136,21 +136,21 @@ namespace SOLTENOR.Plugin.GartaRen
             IResultHandler resultHandler = (BindingContext as ImageCaptureViewModel).ResultHandler;
             ICameraInformation cameraInformation = Soltenor.ResolveFirst<ICameraInformation>();
             double aspectRatio = cameraInformation.AspectRatio;
-            RelativeLayout name = (RelativeLayout)FindByName("ScanPreviewContent");
+            RelativeLayout scanPreviewContent = (RelativeLayout)FindByName("ScanPreviewContent");
             ScanPreviewView scanPreviewView = new ScanPreviewView();
             scanPreviewView.FlashSwitchEnabled = resultHandler.TestType.EnableFlashToggle;
-            name.Children.Add(scanPreviewView, Constraint.RelativeToParent(delegate (RelativeLayout parent)
+            scanPreviewContent.Children.Add(scanPreviewView, Constraint.RelativeToParent(delegate (RelativeLayout parent)
             {
                 double width = parent.Width;
-                double num = aspectRatio * (double)parent.Height;
+                double previewWidth = aspectRatio * parent.Height;
                 
-                if (num <= width)
+                if (previewWidth <= width)
                 {
                     return 0.0;
                 }
 
-                return (num - width) / 2.0 * -1.0;
-            }), Constraint.Constant(0.0), Constraint.RelativeToParent((RelativeLayout l) => aspectRatio * (double)l.Height), Constraint.RelativeToParent((RelativeLayout l) => l.Height));
+                return (previewWidth - width) / 2.0 * -1.0;
+            }), Constraint.Constant(0.0), Constraint.RelativeToParent((RelativeLayout l) => aspectRatio * l.Height), Constraint.RelativeToParent((RelativeLayout l) => l.Height));
         }
 
         /// <summary>

@@ -408,7 +408,7 @@ namespace SOLTENOR.Plugin.Questionnaire
                 _messenger.Unsubscribe<SOLTENORApplicationForegroundMessage>(_enteredForeground);
                 _messenger.Unsubscribe<SOLTENORApplicationBackgroundMessage>(_enteredBackground);
 
-                // This hands the shared result m to the next stage together with the stored
+                // This hands the shared result, sharedResult, to the next stage together with the stored
                 // message id.
                 Next();
             }
@@ -438,34 +438,34 @@ namespace SOLTENOR.Plugin.Questionnaire
         /// </summary>
         public void AddingToDictionary(string key, string value)
         {
-            if (m.QuestionnaireData == null)
+            if (sharedResult.QuestionnaireData == null)
             {
-                m.QuestionnaireData = new QuestionnaireData();
-                m.QuestionnaireData.test = "HautoSkinTest";
-                m.QuestionnaireData.version = "1";
-                m.QuestionnaireData.lang = langProv.TwoLetterLocale;
-                m.QuestionnaireData.device_id = devInfo.DeviceID;
+                sharedResult.QuestionnaireData = new QuestionnaireData();
+                sharedResult.QuestionnaireData.test = "HautoSkinTest";
+                sharedResult.QuestionnaireData.version = "1";
+                sharedResult.QuestionnaireData.lang = langProv.TwoLetterLocale;
+                sharedResult.QuestionnaireData.device_id = devInfo.DeviceID;
             }
 
-            if (m.QuestionnaireData.questions == null)
+            if (sharedResult.QuestionnaireData.questions == null)
             {
-                m.QuestionnaireData.questions = new Dictionary<string, string>();
+                sharedResult.QuestionnaireData.questions = new Dictionary<string, string>();
             }
 
             // A null, empty or blank value removes an existing answer. Deselecting an option
             // therefore takes the answer out of what goes to the next stage.
-            if (m.QuestionnaireData.questions.ContainsKey(key) && String.IsNullOrWhiteSpace(value))
+            if (sharedResult.QuestionnaireData.questions.ContainsKey(key) && String.IsNullOrWhiteSpace(value))
             {
-                m.QuestionnaireData.questions.Remove(key);
+                sharedResult.QuestionnaireData.questions.Remove(key);
             }
-            else if (m.QuestionnaireData.questions.ContainsKey(key))
+            else if (sharedResult.QuestionnaireData.questions.ContainsKey(key))
             {
-                m.QuestionnaireData.questions.Remove(key);
-                m.QuestionnaireData.questions.Add(key, value);
+                sharedResult.QuestionnaireData.questions.Remove(key);
+                sharedResult.QuestionnaireData.questions.Add(key, value);
             }
             else
             {
-                m.QuestionnaireData.questions.Add(key, value);
+                sharedResult.QuestionnaireData.questions.Add(key, value);
             }
         }
 
@@ -3232,7 +3232,7 @@ namespace SOLTENOR.Plugin.Questionnaire
         {
             MessageId = messageID;
             // ShowViewModel builds a separate instance to show. Only static state, MessageId and
-            // m, carries across to it.
+            // sharedResult, carries across to it.
             ShowViewModel<QuestionnaireViewModel>();
         }
 
@@ -3247,7 +3247,7 @@ namespace SOLTENOR.Plugin.Questionnaire
         /// Answers written by AddingToDictionary survive the instance switch made by ShowViewModel,
         /// and Next hands them on.
         /// </summary>
-        static LateralFlowTestInterpretedResult m = new LateralFlowTestInterpretedResult();
+        static LateralFlowTestInterpretedResult sharedResult = new LateralFlowTestInterpretedResult();
 
         /// <summary>
         /// The messenger is resolved at call time. The payload is the static result, not a copy.
@@ -3256,12 +3256,12 @@ namespace SOLTENOR.Plugin.Questionnaire
         {
             // The next stage receives the same static result object that AddingToDictionary
             // filled.
-            Soltenor.Resolve<INDXMessenger>().Publish(new ChoreographyMessage(this, NavigationState.Next, MessageId, m));
+            Soltenor.Resolve<INDXMessenger>().Publish(new ChoreographyMessage(this, NavigationState.Next, MessageId, sharedResult));
         }
 
         /// <summary>
         /// Going back ends the timer, clears the running flag and navigates with no result. The
-        /// answers gathered so far stay in the static m.
+        /// answers gathered so far stay in the static sharedResult.
         /// </summary>
         public async void Previous()
         {

@@ -194,10 +194,10 @@ namespace SOLTENOR.Plugin.RalvaRix
         {
             timeStarted = DateTime.Parse(keystore.GetKey(timerTimeStartedKey));//time when App started(the start of the functionality RalvaRix flow)
 
-            DateTime timestarted = DateTime.Now.ToUniversalTime();
+            DateTime now = DateTime.Now.ToUniversalTime();
             // Elapsed time is the stored start minus now, taken in UTC, so the stored start time
             // is expected to be in UTC as well.
-            TimeSpan timerTimeLeft = defaultTimeSpan + (timeStarted - timestarted);//The timer starts at the left time when the app resumes
+            TimeSpan timerTimeLeft = defaultTimeSpan + (timeStarted - now);//The timer starts at the left time when the app resumes
             if (timerTimeLeft.TotalSeconds > 0)
             {
                 IsTimerRunning = true;
@@ -213,8 +213,8 @@ namespace SOLTENOR.Plugin.RalvaRix
         {
             timeStarted = DateTime.Parse(keystore.GetKey(timerTimeStartedKey));//time when App started(the start of the functionality RalvaRix flow)
 
-            DateTime timestarted = DateTime.Now.ToUniversalTime();
-            TimeLeft = defaultTimeSpan + (timeStarted - timestarted);//The timer starts at the left time when the app resumes
+            DateTime now = DateTime.Now.ToUniversalTime();
+            TimeLeft = defaultTimeSpan + (timeStarted - now);//The timer starts at the left time when the app resumes
 
             bool UserWarned = false;
             bool timerRunning = true;
@@ -279,8 +279,8 @@ namespace SOLTENOR.Plugin.RalvaRix
         {
             timeStarted = DateTime.Parse(keystore.GetKey(timerTimeStartedKey));//time when App started(the start of the functionality RalvaRix flow)
 
-            DateTime timestarted = DateTime.Now.ToUniversalTime();
-            TimeLeft = defaultTimeSpan + (timeStarted - timestarted);//The timer starts at the left time when the app resumes
+            DateTime now = DateTime.Now.ToUniversalTime();
+            TimeLeft = defaultTimeSpan + (timeStarted - now);//The timer starts at the left time when the app resumes
 
             // TimeSpan.Seconds is only the seconds part of the value, not its total.
             if (TimeLeft.Seconds < 0)

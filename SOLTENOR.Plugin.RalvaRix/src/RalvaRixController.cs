@@ -15,7 +15,7 @@ namespace SOLTENOR.Plugin.RalvaRix
 	/// </summary>
 	public class RalvaRixController : IRalvaRixController, IBasicDashboardStart, IThirdPartyEntryPoint
 	{
-		SOLTENORSubscriptionToken _signatureReturnedToken;
+		SOLTENORSubscriptionToken _choreographyToken;
 
 		IResultHandler resultHandler;
 		IPMFInfoLoaderService _infoLoader;
@@ -100,11 +100,11 @@ namespace SOLTENOR.Plugin.RalvaRix
 		/// </summary>
 		private void LoadStage(int stageToLoad)
 		{
-			_signatureReturnedToken = null;
+			_choreographyToken = null;
 			var choreographyMessageID = Guid.NewGuid();
 
 			//Load view, sub to the messenger
-			if (_signatureReturnedToken == null) { _signatureReturnedToken = _messenger.Subscribe<ChoreographyMessage>(obj =>
+			if (_choreographyToken == null) { _choreographyToken = _messenger.Subscribe<ChoreographyMessage>(obj =>
 			{
 				//Only care bout my messages
 				if (obj.MessageID == choreographyMessageID)
@@ -149,8 +149,8 @@ namespace SOLTENOR.Plugin.RalvaRix
 								}
 
 								//if not final element, increment
-								_messenger.Unsubscribe<ChoreographyMessage>(_signatureReturnedToken);
-								_signatureReturnedToken = null;
+								_messenger.Unsubscribe<ChoreographyMessage>(_choreographyToken);
+								_choreographyToken = null;
 								incrementStage();
 							}
 							break;
@@ -172,11 +172,11 @@ namespace SOLTENOR.Plugin.RalvaRix
 									var resourceProxy = Soltenor.ResolveFirst<IResourceProxy>();
 									// Falls back to "Panel" when the resource is absent, which
 									// opens "PanelDashboard".
-									string buttonName = resourceProxy.GetResource<string>("DashboardChoice", "Panel");
-									buttonName += "Dashboard";
+									string dashboardName = resourceProxy.GetResource<string>("DashboardChoice", "Panel");
+									dashboardName += "Dashboard";
 
 									//Bring the user back to the main panel
-									Soltenor.Resolve<IPluginFactoryGeneric>().CreateByNameOrDefault<IBasicDashboardStart>(buttonName).Start();
+									Soltenor.Resolve<IPluginFactoryGeneric>().CreateByNameOrDefault<IBasicDashboardStart>(dashboardName).Start();
 									return;
 								}
 							}
@@ -196,15 +196,15 @@ namespace SOLTENOR.Plugin.RalvaRix
 							}
 
 							// Only stage 1 reaches here, so stepping back lands on stage 0.
-							_messenger.Unsubscribe<ChoreographyMessage>(_signatureReturnedToken);
-							_signatureReturnedToken = null;
+							_messenger.Unsubscribe<ChoreographyMessage>(_choreographyToken);
+							_choreographyToken = null;
 							decrementStage();
 
 							break;
 
 						case NavigationState.Reset:
-							_messenger.Unsubscribe<ChoreographyMessage>(_signatureReturnedToken);
-							_signatureReturnedToken = null;
+							_messenger.Unsubscribe<ChoreographyMessage>(_choreographyToken);
+							_choreographyToken = null;
 							resetStage();
 							break;
 					}
@@ -237,7 +237,6 @@ namespace SOLTENOR.Plugin.RalvaRix
 			// Creates the handler by its full type name. The handler supplies the test type used
 			// to load the configuration.
 			IResultHandler rh = new GenericFactory().Create<IResultHandler>("SOLTENOR.Plugin.LateralFlowResultHandler.LateralFlowResultHandler");
-			ITestType t = rh.TestType;
 
 			//Load testConfigurtion file
 			_infoLoader = Soltenor.Resolve<IPMFInfoLoaderService>();

@@ -40,7 +40,7 @@ namespace SOLTENOR.Plugin.RalvaRix
         public TimerExpiringViewModel()
         {
             resourceProxy = Soltenor.ResolveFirst<IResourceProxy>();            
-            var fiveWarning = resourceProxy.GetResource<Double>("NorroLixWarningTimer", 30);
+            var warningSeconds = resourceProxy.GetResource<Double>("NorroLixWarningTimer", 30);
             keystore = Soltenor.ResolveFirst<IKeyStore>();
             langProv = Soltenor.Resolve<ILanguageProvider>();
             _timer = Soltenor.ResolveFirst<ITimer>();
@@ -103,13 +103,13 @@ namespace SOLTENOR.Plugin.RalvaRix
             // Expects TimerViewModel to have already stored the start time under this key. The
             // value is UTC text read back with DateTime.Parse.
             timeStarted = DateTime.Parse(keystore.GetKey(timerTimeStartedKey));
-            var toDay = DateTime.Now.ToUniversalTime();
+            var now = DateTime.Now.ToUniversalTime();
             // Remaining time is the configured length minus the time elapsed since the stored
             // start. With 120 s configured and 50 s elapsed, 70 s remain. If the value is zero or
             // negative, no tick subscription is made.
-            var TimeLeft = defaultTimeSpan + (timeStarted - toDay);
+            var remaining = defaultTimeSpan + (timeStarted - now);
 
-            if(TimeLeft.TotalSeconds > 0)
+            if(remaining.TotalSeconds > 0)
             {
                 IsTimerRunning = true;
                 StartTimerCommandAction();
@@ -278,11 +278,11 @@ namespace SOLTENOR.Plugin.RalvaRix
 
         public void StartTimerCommandAction()
         {
-            var fiveWarning = resourceProxy.GetResource<Double>("NorroLixWarningTimer", 30);
+            var warningSeconds = resourceProxy.GetResource<Double>("NorroLixWarningTimer", 30);
             // The start time is read again here because this method can also run without Init.
             timeStarted = DateTime.Parse(keystore.GetKey(timerTimeStartedKey));
-            var toDay = DateTime.Now.ToUniversalTime();
-            TimeLeft = defaultTimeSpan+ (timeStarted - toDay);
+            var now = DateTime.Now.ToUniversalTime();
+            TimeLeft = defaultTimeSpan+ (timeStarted - now);
 
             // Local to each start, so the warning alert is shown at most once per call of this
             // method.
@@ -297,13 +297,13 @@ namespace SOLTENOR.Plugin.RalvaRix
 
                 // These settings are read on every tick, so changes take effect while the timer is
                 // running.
-                var time = resourceProxy.GetResource<int>("PreScanFlowTimerVibrateSeconds");
+                var vibrateSeconds = resourceProxy.GetResource<int>("PreScanFlowTimerVibrateSeconds");
                 var vibrate = resourceProxy.GetResource<bool>("PreScanFlowTimerVibrateActivated");
                 var soundenable = resourceProxy.GetResource<bool>("PrescanFlowPlaysSound");
 
                 if (vibrate)
                 {
-                    if (TimeLeft.TotalSeconds <= time)
+                    if (TimeLeft.TotalSeconds <= vibrateSeconds)
                     {
                         //Vibrate Phone if Setting Allows it
                         Soltenor.ResolveFirst<IDeviceCommunicationAgent>().VibratePhone();
@@ -312,7 +312,7 @@ namespace SOLTENOR.Plugin.RalvaRix
 
                 // Warning threshold in seconds, read from the same resource as alerttime but as a
                 // double.
-                if (TimeLeft.TotalSeconds <= fiveWarning && !userwarned)
+                if (TimeLeft.TotalSeconds <= warningSeconds && !userwarned)
                 {
                     userwarned = true;
                     notifyTime();
@@ -346,8 +346,8 @@ namespace SOLTENOR.Plugin.RalvaRix
         public async Task RestartTimer()
         {
             timeStarted = DateTime.Parse(keystore.GetKey(timerTimeStartedKey));
-            var toDay = DateTime.Now.ToUniversalTime();
-            TimeLeft = defaultTimeSpan + (timeStarted - toDay);
+            var now = DateTime.Now.ToUniversalTime();
+            TimeLeft = defaultTimeSpan + (timeStarted - now);
 
             // This tests only the seconds component. A negative span with a whole-minute value,
             // such as exactly −60 s, has Seconds equal to 0 and would resubscribe instead of

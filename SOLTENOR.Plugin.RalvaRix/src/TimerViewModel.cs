@@ -100,20 +100,20 @@ namespace SOLTENOR.Plugin.RalvaRix
 
         public void Init()
         {
-            var toDay = DateTime.Now.ToUniversalTime();
+            var now = DateTime.Now.ToUniversalTime();
             // The start time is stored as UTC text so later stages and foreground restarts can
             // rebuild TimeLeft from it.
-            keystore.SetKey(timerTimeStartedKey, toDay.ToString());
+            keystore.SetKey(timerTimeStartedKey, now.ToString());
             StartTimer();           
         }
 
         public void StartTimer()
         {
-            var fiveWarning = resourceProxy.GetResource<Double>("NorroLixWarningTimer", 30);
+            var warningSeconds = resourceProxy.GetResource<Double>("NorroLixWarningTimer", 30);
             timeStarted = DateTime.Parse(keystore.GetKey(timerTimeStartedKey));
             IsTimerRunning = true;
-            var toDay = DateTime.Now.ToUniversalTime();
-            TimeLeft = defaultTimeSpan + (timeStarted - toDay);
+            var now = DateTime.Now.ToUniversalTime();
+            TimeLeft = defaultTimeSpan + (timeStarted - now);
 
             // Local to each start, so the warning alert is shown at most once per call of
             // StartTimer.
@@ -122,20 +122,20 @@ namespace SOLTENOR.Plugin.RalvaRix
             {
                 TimeLeft -= _timer.Tick;
 
-                var time = resourceProxy.GetResource<int>("PreScanFlowTimerVibrateSeconds");
+                var vibrateSeconds = resourceProxy.GetResource<int>("PreScanFlowTimerVibrateSeconds");
                 var vibrate = resourceProxy.GetResource<bool>("PreScanFlowTimerVibrateActivated");
                 var soundenable = resourceProxy.GetResource<bool>("PrescanFlowPlaysSound");
 
                 if (vibrate)
                 {
-                    if (TimeLeft.TotalSeconds <= time)
+                    if (TimeLeft.TotalSeconds <= vibrateSeconds)
                     {
                         //Vibrate Phone if Setting Allows it
                         Soltenor.ResolveFirst<IDeviceCommunicationAgent>().VibratePhone();
                     }
                 }
 
-                if (TimeLeft.TotalSeconds <= fiveWarning && !userwarned)
+                if (TimeLeft.TotalSeconds <= warningSeconds && !userwarned)
                 {
                     userwarned = true;
                     notifyTime();
@@ -182,8 +182,8 @@ namespace SOLTENOR.Plugin.RalvaRix
         public async Task RestartTimer()
         {
             timeStarted = DateTime.Parse(keystore.GetKey(timerTimeStartedKey));
-            var toDay = DateTime.Now.ToUniversalTime();
-            TimeLeft = defaultTimeSpan + (timeStarted - toDay);
+            var now = DateTime.Now.ToUniversalTime();
+            TimeLeft = defaultTimeSpan + (timeStarted - now);
 
             // This tests only the seconds component. A negative span with a whole-minute value,
             // such as exactly −60 s, has Seconds equal to 0 and would resubscribe instead of
@@ -294,10 +294,10 @@ namespace SOLTENOR.Plugin.RalvaRix
         {
             get
             {
-                double fiveWarning = resourceProxy.GetResource<Double>("NorroLixWarningTimer", 30);
+                double warningSeconds = resourceProxy.GetResource<Double>("NorroLixWarningTimer", 30);
                 // Time until the warning point. With 100 s left and a 30 s warning, this gives 70
                 // s. It never goes below zero.
-                var timeLeft = TimeLeft - TimeSpan.FromSeconds(fiveWarning);
+                var timeLeft = TimeLeft - TimeSpan.FromSeconds(warningSeconds);
                 if (timeLeft <= TimeSpan.Zero)
                 {
                     return TimeSpan.Zero;

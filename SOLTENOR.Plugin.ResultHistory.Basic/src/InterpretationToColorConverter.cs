@@ -23,11 +23,11 @@ namespace SOLTENOR.Plugin.ResultHistory.Basic
 
             int binCount = 0;
             Color returnColor;
-            object tempColor, defaultColor;
+            object negativeColor, defaultColor;
 
             // Rebuilt on every conversion, so resource changes take effect on the next binding
             // update.
-            Dictionary<string, Color> bindColorDictionary = new Dictionary<string, Color>();
+            Dictionary<string, Color> binColorDictionary = new Dictionary<string, Color>();
 
             // Read BinCount
             if (Xamarin.Forms.Application.Current.Resources.TryGetValue("BinCount", out object count)) { binCount = (int)count; }
@@ -42,15 +42,15 @@ namespace SOLTENOR.Plugin.ResultHistory.Basic
                 {
                     // Two bins with the same text make Add throw, as does a negative text equal to
                     // a bin text.
-                    bindColorDictionary.Add((string)text, (Color)color);
+                    binColorDictionary.Add((string)text, (Color)color);
                 }
             }
 
             // Read BinColorNegative and BinTextNegative and add to dictionary
-            if (SOLTENOR.PluginFramework.SOLTENORApplicationCore.Application.Resources.TryGetValue("BinColorNegative", out tempColor)
+            if (SOLTENOR.PluginFramework.SOLTENORApplicationCore.Application.Resources.TryGetValue("BinColorNegative", out negativeColor)
                 && Xamarin.Forms.Application.Current.Resources.TryGetValue("BinTextNegative", out object negativeText))
             {
-                bindColorDictionary.Add((string)negativeText, (Color)tempColor);
+                binColorDictionary.Add((string)negativeText, (Color)negativeColor);
             }
 
             // Read the color for an invalid interpretation as default
@@ -61,7 +61,7 @@ namespace SOLTENOR.Plugin.ResultHistory.Basic
 
             // Update the return value to the value whatever the interpretation is 
             // If not found, return the default value
-            if (bindColorDictionary.TryGetValue(interpretationValue, out Color foundColor))
+            if (binColorDictionary.TryGetValue(interpretationValue, out Color foundColor))
             {
                 // Matching is exact and case-sensitive, so "positive" does not match a bin text of
                 // "Positive".

@@ -62,15 +62,15 @@ namespace SOLTENOR.Plugin.ResultHistory.Basic
             Results = new ObservableCollection<ApplicationResultModel>();
 
             // Sets JsonFileName to the value in resourceproxy
-            var JsonFileName0 = Soltenor.ResolveFirst<IResourceProxy>().GetResource<string>("FiltersFileName");
-            var JsonFileName1 = Soltenor.ResolveFirst<IResourceProxy>().GetResource<string>("SortsFilesName");
+            var filtersFileName = Soltenor.ResolveFirst<IResourceProxy>().GetResource<string>("FiltersFileName");
+            var sortsFileName = Soltenor.ResolveFirst<IResourceProxy>().GetResource<string>("SortsFilesName");
 
             // A missing sorts resource name falls back to "sortoptions.json". The filters name has
             // no such fallback.
-            if (string.IsNullOrEmpty(JsonFileName1))
+            if (string.IsNullOrEmpty(sortsFileName))
             {
                 Soltenor.Resolve<ILoggerService>().Print("--------RESULTHISTORYPAGE \"SortsFilesName\"  MISSING FROM FORMSAPP--------");
-                JsonFileName1 = "sortoptions.json";
+                sortsFileName = "sortoptions.json";
             }
 
             _filterList = new List<BaseFilter>();
@@ -79,14 +79,14 @@ namespace SOLTENOR.Plugin.ResultHistory.Basic
             // Initalizes filters based on filter json file.
             _runningAssembly = SOLTENORApplicationCore.Assembly;
             _assemblyName = _runningAssembly.GetName().Name;
-            using (StreamReader JsonReader = new StreamReader(_runningAssembly.GetManifestResourceStream(_assemblyName+".Resources."+JsonFileName0)))
+            using (StreamReader JsonReader = new StreamReader(_runningAssembly.GetManifestResourceStream(_assemblyName+".Resources."+filtersFileName)))
             {
                 _jsonFilterString = JsonReader.ReadToEnd();
                 // populate _filterList
                 FilterList = JsonConvert.DeserializeObject<List<BaseFilter>>(_jsonFilterString);
             }
 
-            Stream sortStream = _runningAssembly.GetManifestResourceStream(_assemblyName+".Resources."+JsonFileName1);
+            Stream sortStream = _runningAssembly.GetManifestResourceStream(_assemblyName+".Resources."+sortsFileName);
 
 
             // If the sorts resource is missing, the page uses two built-in Timestamp sorts, newest
@@ -353,7 +353,7 @@ namespace SOLTENOR.Plugin.ResultHistory.Basic
             // Manual and Biocide readings do not open a detail view.
             if (model.ReaderType == "Manual" || model.ReaderType == "Biocide") return;
 
-            var item = Soltenor.Resolve<IPluginFactoryGeneric>().Create<IResultHandler>("SOLTENOR.Plugin.LateralFlowResultHandler.LateralFlowResultHandler");
+            var resultHandler = Soltenor.Resolve<IPluginFactoryGeneric>().Create<IResultHandler>("SOLTENOR.Plugin.LateralFlowResultHandler.LateralFlowResultHandler");
 
             if (model.TestStripsJson != null)
             {
@@ -418,7 +418,7 @@ namespace SOLTENOR.Plugin.ResultHistory.Basic
             
             
 
-            item.DisplayResult(model);
+            resultHandler.DisplayResult(model);
         }
 
         /// <summary>
@@ -491,9 +491,7 @@ namespace SOLTENOR.Plugin.ResultHistory.Basic
                 var filterField = FilterList[SelectedFilter - 1].ResultField;
                 foreach (var result in Results)
                 {
-                    ApplicationResultModel newModel = new ApplicationResultModel();
-                    newModel = result;
-                    FieldInfo field = typeof(ApplicationResultModel).GetField(filterField);
+                    ApplicationResultModel newModel = result;
                     PropertyInfo prop = newModel.GetType().GetProperty(filterField);
 
                     if (prop != null)
@@ -583,14 +581,14 @@ namespace SOLTENOR.Plugin.ResultHistory.Basic
                     {
                         ApplicationResultModel newModel = new ApplicationResultModel();
                         newModel = result;
-                        PropertyInfo Propert = typeof(ApplicationResultModel).GetProperty(selectedFilter.ResultField);
-                        var Yo = Propert?.GetValue(newModel);
+                        PropertyInfo filterProperty = typeof(ApplicationResultModel).GetProperty(selectedFilter.ResultField);
+                        var value = filterProperty?.GetValue(newModel);
 
-                        if (Propert != null && Yo != null)
+                        if (filterProperty != null && value != null)
                         {
-                            object Output = Propert.GetValue(newModel);
+                            object Output = value;
 
-                            if (Propert.PropertyType.Equals(typeof(DateTime)))
+                            if (filterProperty.PropertyType.Equals(typeof(DateTime)))
                             {
                                 // Dates are compared by their short date text.
                                 // That must match the text GetFilterFields put into
@@ -598,7 +596,7 @@ namespace SOLTENOR.Plugin.ResultHistory.Basic
                                 Output = ((DateTime)Output).ToShortDateString();
                             }
 
-                            if (Propert.Name == "Interpretations")
+                            if (filterProperty.Name == "Interpretations")
                             {
                                 // The Interpretations value is reduced to its first entry's
                                 // Classification, in the same way as in GetFilterFields, so the

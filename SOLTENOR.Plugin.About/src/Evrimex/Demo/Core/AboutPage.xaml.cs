@@ -17,20 +17,20 @@ namespace SOLTENOR.Evrimex.Demo.Core
             {
                 try
                 {
-                    var test = Soltenor.ResolveFirst<IScheduledTests>();
+                    var scheduledTests = Soltenor.ResolveFirst<IScheduledTests>();
                     // Clears the main page's toolbar rather than this page's, so items another
                     // page placed there do not sit beside this one.
                     Application.Current.MainPage.ToolbarItems.Clear();
-                    var clear = new ToolbarItem();
-                    clear.Command = new Command(() =>
+                    var scheduledTestsItem = new ToolbarItem();
+                    scheduledTestsItem.Command = new Command(() =>
                     {
-                        test.OpenScheduledTests();
+                        scheduledTests.OpenScheduledTests();
                     });
-                    clear.Order = ToolbarItemOrder.Primary;
+                    scheduledTestsItem.Order = ToolbarItemOrder.Primary;
                     // Binds to the page's BindingContext, so the text stays empty unless that
                     // context exposes ScheduledTestsNumber.
-                    clear.SetBinding(MenuItem.TextProperty, "ScheduledTestsNumber");
-                    ToolbarItems.Add(clear);
+                    scheduledTestsItem.SetBinding(MenuItem.TextProperty, "ScheduledTestsNumber");
+                    ToolbarItems.Add(scheduledTestsItem);
                 }
                 catch (Exception) { Soltenor.Resolve<ILoggerService>().Print("Missing Scheduled Plugin."); }
             }
