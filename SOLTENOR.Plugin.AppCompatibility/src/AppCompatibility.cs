@@ -59,12 +59,12 @@ namespace SOLTENOR.Plugin.AppCompatibility
         /// </summary>
         public async Task<bool> GetAppCompatibilityData()
         {
-            var rproxy = Soltenor.ResolveFirst<IResourceProxy>();
-            var baseUrl = rproxy.GetResource<string>("Hub-Base");
-            var path = rproxy.GetResource<string>("AppCompat-Endpoint");
+            var resources = Soltenor.ResolveFirst<IResourceProxy>();
+            var baseUrl = resources.GetResource<string>("Hub-Base");
+            var path = resources.GetResource<string>("AppCompat-Endpoint");
             var resultsUrl = baseUrl + path;
 
-            IRemoteStorage agent = Soltenor.ResolveFirst<IRemoteStorage>();
+            IRemoteStorage remoteStorage = Soltenor.ResolveFirst<IRemoteStorage>();
             KeyValuePair<string, string> queryApp = new KeyValuePair<string, string>("app", _buildInformation.AppId);
             KeyValuePair<string, string> queryPhone = new KeyValuePair<string, string>("phone_model", _deviceInformation.DeviceMake + " " + _deviceInformation.DeviceModel);
             KeyValuePair<string, string> queryVersion = new KeyValuePair<string, string>("os_version", _deviceInformation.DeviceOS);
@@ -74,7 +74,7 @@ namespace SOLTENOR.Plugin.AppCompatibility
             var downloadSuccess = true;
             try
             {
-                AppCompatibilityDTO results = await agent.Read<AppCompatibilityDTO>(resultsUrl, queryApp, queryBuild, queryDeviceOS, queryVersion, queryPhone);
+                AppCompatibilityDTO results = await remoteStorage.Read<AppCompatibilityDTO>(resultsUrl, queryApp, queryBuild, queryDeviceOS, queryVersion, queryPhone);
                 // Only the last entry of results is used. This assumes count matches the length of
                 // results.
                 if (results.count > 0)

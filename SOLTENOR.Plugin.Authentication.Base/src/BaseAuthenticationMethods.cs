@@ -55,7 +55,7 @@ namespace SOLTENOR.Plugin.Authentication.Base
 
                     // Statuses numbered 200 or above end the checks at once and go back to the
                     // caller; lower values let later checks run.
-                    if ((int) result >= 200)
+                    if (result >= AuthenticationStatus.LOGIN_STATUS_ERROR)
                     {
                         return result;
                     }
@@ -86,7 +86,7 @@ namespace SOLTENOR.Plugin.Authentication.Base
 
                 // The same 200 threshold applies here: a deprecated version below it still lets
                 // sign-in continue after the alert, while a status at or above it stops it.
-                if ((int) result >= 200)
+                if (result >= AuthenticationStatus.LOGIN_STATUS_ERROR)
                 {
                     return result;
                 }

@@ -61,7 +61,7 @@ namespace SOLTENOR.Plugin.Authentication.Remote
 
             // Statuses numbered 200 or above count as hard failures, so the new session is never
             // installed; values below 200 still return but keep the login.
-            if ((int)startingCheckStatus >= 200)
+            if (startingCheckStatus >= AuthenticationStatus.LOGIN_STATUS_ERROR)
             {
                 KillSession();
                 return startingCheckStatus;
@@ -132,7 +132,7 @@ namespace SOLTENOR.Plugin.Authentication.Remote
                 if (CurrentSession.Valid == SessionStatus.InactiveSession)
                 {
                     var status = await PerformStartingChecks();
-                    if ((int)status >= 200)
+                    if (status >= AuthenticationStatus.LOGIN_STATUS_ERROR)
                     {
                         KillSession();
                         IBasicDashboardStart dashboard = await new DashboardSelecterService().GetDashboard();
@@ -175,8 +175,8 @@ namespace SOLTENOR.Plugin.Authentication.Remote
             IResourceProxy rp = Soltenor.ResolveFirst<IResourceProxy>();
 
             const string recordType = "Authentication";
-            var serviceCall = Soltenor.Resolve<ILoggerService>();
-            serviceCall.Print("-------------" + recordType + "---------------");
+            var logger = Soltenor.Resolve<ILoggerService>();
+            logger.Print("-------------" + recordType + "---------------");
 
             string clientId =  rp.GetResource("API-Client-ID", string.Empty);
             string clientSecret =  rp.GetResource("API-Client-Secret", string.Empty);
@@ -209,8 +209,8 @@ namespace SOLTENOR.Plugin.Authentication.Remote
             IResourceProxy rp = Soltenor.ResolveFirst<IResourceProxy>();
 
             const string recordType = "Authentication";
-            var serviceCall = Soltenor.Resolve<ILoggerService>();
-            serviceCall.Print("-------------" + recordType + "---------------");
+            var logger = Soltenor.Resolve<ILoggerService>();
+            logger.Print("-------------" + recordType + "---------------");
 
             string clientId = rp.GetResource("API-Client-ID", string.Empty);
             string clientSecret = rp.GetResource("API-Client-Secret", string.Empty);
@@ -344,8 +344,8 @@ namespace SOLTENOR.Plugin.Authentication.Remote
             IResourceProxy rp = Soltenor.ResolveFirst<IResourceProxy>();
 
             const string recordType = "Authentication";
-            var serviceCall = Soltenor.Resolve<ILoggerService>();
-            serviceCall.Print("-------------" + recordType + "---------------");
+            var logger = Soltenor.Resolve<ILoggerService>();
+            logger.Print("-------------" + recordType + "---------------");
 
 
             string clientId = rp.GetResource("API-Client-ID-Third-Party", string.Empty);

@@ -14,7 +14,7 @@ namespace SOLTENOR.Plugin.BaseUI.MasterDetail
         private ObservableCollection<IMenuItem> _menuItems = new ObservableCollection<IMenuItem>();
         private ILanguageProvider langProvider;
 
-        private SOLTENORSubscriptionToken _signatureReturnedToken;
+        private SOLTENORSubscriptionToken _isPresentedChangedToken;
 
         public MenuViewModel(IMenuItemsService menuItemsService)
         {
@@ -42,7 +42,7 @@ namespace SOLTENOR.Plugin.BaseUI.MasterDetail
 
             // User fields are refreshed only when the menu opens, because Appearing is the
             // IsPresented value from BasePage.
-            _signatureReturnedToken = messenger.SubscribeOnMainThread<SOLTENORIsPresentedChangedMessage>(message =>
+            _isPresentedChangedToken = messenger.SubscribeOnMainThread<SOLTENORIsPresentedChangedMessage>(message =>
             {
                 if (message.Appearing)
                 {

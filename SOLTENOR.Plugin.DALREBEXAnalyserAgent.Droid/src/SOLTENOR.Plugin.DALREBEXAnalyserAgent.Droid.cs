@@ -39,7 +39,7 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyserAgent.Droid
         private bool _started;
         private int[] _counter;
         private int[] _enqueuedFrames;
-        private int _numFramesAnalyzed;
+        private int _framesToAnalyse;
         private bool _allFramesAnalyzed;
         private int _numStrips;
         private Analyser _analyser;
@@ -85,7 +85,7 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyserAgent.Droid
             _imageCapture = Soltenor.ResolveFirst<IImageCapture<EvrimexImage>>();
             Logger.Log(LogLevel.DEBUG, "DALREBEXAnalysisAgent: Image Capture Resolved");
 
-            _numFramesAnalyzed = Soltenor.ResolveFirst<IResourceProxy>().GetResource<int>("DALREBEXNumberFramesCaptured");
+            _framesToAnalyse = Soltenor.ResolveFirst<IResourceProxy>().GetResource<int>("DALREBEXNumberFramesCaptured");
             _analyser = new Analyser();
             _listStripProfiles = new List<List<float[]>>();
             _listTScore = new List<float[,]>();
@@ -128,7 +128,7 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyserAgent.Droid
                 // A strip only counts as complete once its accepted-frame counter reaches the
                 // target. Frames rejected before enqueueing, or failed MFA fits, do not advance
                 // it, so a strip that keeps failing keeps the loop running until cancellation.
-                if (array[i] < _numFramesAnalyzed)
+                if (array[i] < _framesToAnalyse)
                 {
                     return false;
                 }
@@ -177,7 +177,7 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyserAgent.Droid
                         action.Action(action.Number, action.Image, action.Homography);
                     }
 
-                } while (_savingCounter != _numFramesAnalyzed - 1);
+                } while (_savingCounter != _framesToAnalyse - 1);
                 _allFramesAnalyzed = true;
             }, _cts.Token);
         }
@@ -198,9 +198,9 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyserAgent.Droid
                 int nTlines = _resHandler.PointModel.StripInfoCollection[i].TestProfileRegion.Count;
                 // Each score array holds one row per test line and one column per frame.
                 // DoPolynomialAnalysis writes column Iteration, so Iteration must stay below
-                // _numFramesAnalyzed.
-                _listTScore.Add(new float[nTlines, _numFramesAnalyzed]);
-                _listTCRatio.Add(new float[nTlines, _numFramesAnalyzed]);
+                // _framesToAnalyse.
+                _listTScore.Add(new float[nTlines, _framesToAnalyse]);
+                _listTCRatio.Add(new float[nTlines, _framesToAnalyse]);
                 _listStripProfiles.Add(new List<float[]>());
             }
 
@@ -262,19 +262,19 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyserAgent.Droid
             ApplicationResultModel result = new ApplicationResultModel();
             result.IsAnalysisOk = false;
 
-            Matrix w_homography = (Matrix)data.Homography;
+            Matrix homography = (Matrix)data.Homography;
 
             if (!_started)
             {
                 _resHandler = resHandler;
                 // The test type's frame count replaces the resource value read in the constructor.
                 // The counter check, progress and score arrays are all sized from this value.
-                _numFramesAnalyzed = _resHandler.TestType.FramesToCapture.Value;
+                _framesToAnalyse = _resHandler.TestType.FramesToCapture.Value;
 
                 // Setup runs on the first call whose detection has a homography; a frame without
                 // one has nothing to analyse. A cancelled token also blocks setup until
                 // SetAnalysisAgentCancellationToken supplies a fresh source.
-                if (_cts.IsCancellationRequested || w_homography == null)
+                if (_cts.IsCancellationRequested || homography == null)
                 {
                     return result;
                 }
@@ -307,7 +307,7 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyserAgent.Droid
                 result.CollectionDataJson = json;
             }
 
-            if (w_homography != null)
+            if (homography != null)
             {
                 if (_collectionMode)
                 {
@@ -318,16 +318,16 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyserAgent.Droid
                         {
                             Number = _collectionCounter,
                             Image = data.Image,
-                            Homography = w_homography,
+                            Homography = homography,
                             Action = (num, img, h) => DoCollectData(num, img, h)
                         };
                         _queueCollection.Enqueue(action);
                         _collectionCounter++;
-                        ((ImageCaptureViewModel)_imageCapture.GetViewModel()).AnalyserProgress = (_collectionCounter + 1.0) / _numFramesAnalyzed;
-                        // Collection stops at _numFramesAnalyzed - 1 frames. For example, with 10
+                        ((ImageCaptureViewModel)_imageCapture.GetViewModel()).AnalyserProgress = (_collectionCounter + 1.0) / _framesToAnalyse;
+                        // Collection stops at _framesToAnalyse - 1 frames. For example, with 10
                         // frames configured, frames 0 to 8 are queued and the save-start message
                         // is published after the ninth.
-                        if (_collectionCounter == _numFramesAnalyzed - 1)
+                        if (_collectionCounter == _framesToAnalyse - 1)
                         {
                             _collectionDone = true;
                             Soltenor.Resolve<INDXMessenger>().Publish(new SOLTENORCollectionSaveStartMessage(this));
@@ -360,11 +360,11 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyserAgent.Droid
                                     nCols = _resHandler.TestType.ProfileExtractionInfo[i][1];
                                 }
                             }
-                            float[] profRaw = _analyser.ExtractProfile(data.Image.LuminanceArray, width, w_homography, _resHandler.PointModel.StripInfoCollection[i].StripCorners, nRows, nCols, _extractionMode);
+                            float[] profRaw = _analyser.ExtractProfile(data.Image.LuminanceArray, width, homography, _resHandler.PointModel.StripInfoCollection[i].StripCorners, nRows, nCols, _extractionMode);
                             prof = _analyser.SmoothProfile(profRaw, _gaussK);
                             // A strip that already has its full count of accepted frames is still
                             // extracted and smoothed, but nothing more is queued for it.
-                            if (_counter[i] < _numFramesAnalyzed)
+                            if (_counter[i] < _framesToAnalyse)
                             {
                                 LateralFlowAnalysisAction action = new LateralFlowAnalysisAction
                                 {
@@ -376,7 +376,7 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyserAgent.Droid
                                 _queueAnalysis.Enqueue(action);
                             }
                         }
-                        ((ImageCaptureViewModel)_imageCapture.GetViewModel()).AnalyserProgress = (double)_counter.Sum() / _numStrips / _numFramesAnalyzed;
+                        ((ImageCaptureViewModel)_imageCapture.GetViewModel()).AnalyserProgress = (double)_counter.Sum() / _numStrips / _framesToAnalyse;
 
                         //This flag tells app the results process has finished.  UI gets notified elsewhere.
                         if (_allFramesAnalyzed)
@@ -418,7 +418,7 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyserAgent.Droid
                                     baseline_f[j] = (float)baseline[j];
                                 }
                                 stripResult.Baseline = baseline_f;
-                                stripResult.StripImageBase64 = GetStripImageBase64(data.Image, i, w_homography);
+                                stripResult.StripImageBase64 = GetStripImageBase64(data.Image, i, homography);
                                 result.TestStrips.Add(stripResult);
                             }
                         }
@@ -432,7 +432,7 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyserAgent.Droid
                         {
                             // A strip that already has its target number of frames is marked
                             // Unknown and skipped, so it is neither re-checked nor re-queued.
-                            if (_counter[i] >= _numFramesAnalyzed)
+                            if (_counter[i] >= _framesToAnalyse)
                             {
                                 FaultyStrips[i] = FaultyStrip.Unknown;
                                 continue;
@@ -459,7 +459,7 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyserAgent.Droid
                                     nCols = _resHandler.TestType.ProfileExtractionInfo[i][1];
                                 }
                             }
-                            float[] prof = _analyser.ExtractProfile(data.Image.LuminanceArray, width, w_homography, _resHandler.PointModel.StripInfoCollection[i].StripCorners, nRows, nCols, _extractionMode);
+                            float[] prof = _analyser.ExtractProfile(data.Image.LuminanceArray, width, homography, _resHandler.PointModel.StripInfoCollection[i].StripCorners, nRows, nCols, _extractionMode);
                             // Control-line correction runs only when it is enabled for the test
                             // type and the strip's correction parameters report a valid setup. It
                             // replaces the profile with the fitted result.
@@ -476,7 +476,7 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyserAgent.Droid
 
                             if (_controlExposure)
                             {
-                                bool cexp = false;
+                                bool exposureOk = false;
                                 // Exposure bounds come from the test type only when exactly two
                                 // levels are given (lower, upper). Any other shape falls back to
                                 // 100 to 250.
@@ -484,17 +484,17 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyserAgent.Droid
                                 {
                                     int lowerBound = _resHandler.TestType.ProfileControlLevels[0];
                                     int upperBound = _resHandler.TestType.ProfileControlLevels[1];
-                                    cexp = _analyser.CheckProfileLevels(prof, _resHandler.PointModel.StripInfoCollection[i].BaselineProfileRegion, lowerBound, upperBound);
+                                    exposureOk = _analyser.CheckProfileLevels(prof, _resHandler.PointModel.StripInfoCollection[i].BaselineProfileRegion, lowerBound, upperBound);
                                 }
                                 else
                                 {
-                                    cexp = _analyser.CheckProfileLevels(prof, _resHandler.PointModel.StripInfoCollection[i].BaselineProfileRegion, 100, 250);
+                                    exposureOk = _analyser.CheckProfileLevels(prof, _resHandler.PointModel.StripInfoCollection[i].BaselineProfileRegion, 100, 250);
                                 }
 
                                 // A frame that fails exposure or baseline checks marks the whole
                                 // result Failed and is dropped without advancing the strip
                                 // counter.
-                                if (!cexp)
+                                if (!exposureOk)
                                 {
                                     ResultDALREBEX = EResultDALREBEX.Failed;
                                     FaultyStrips[i] = FaultyStrip.Faulty;
@@ -515,7 +515,7 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyserAgent.Droid
                                 }
                             }
 
-                            if (_enqueuedFrames[i] < _numFramesAnalyzed)
+                            if (_enqueuedFrames[i] < _framesToAnalyse)
                             {
                                 LateralFlowAnalysisAction action = new LateralFlowAnalysisAction
                                 {
@@ -531,7 +531,7 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyserAgent.Droid
                             ResultDALREBEX = EResultDALREBEX.Passed;
                             FaultyStrips[i] = FaultyStrip.None;
                         }
-                        ((ImageCaptureViewModel)_imageCapture.GetViewModel()).AnalyserProgress = (double)_counter.Sum() / _numStrips / _numFramesAnalyzed;
+                        ((ImageCaptureViewModel)_imageCapture.GetViewModel()).AnalyserProgress = (double)_counter.Sum() / _numStrips / _framesToAnalyse;
 
                         //This flag tells app the results process has finished.  UI gets notified elsewhere.
                         if (_allFramesAnalyzed)
@@ -580,7 +580,7 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyserAgent.Droid
 
                                 stripResult.Profile = analysisResult.Profile;
                                 stripResult.Baseline = analysisResult.Baseline;
-                                stripResult.StripImageBase64 = GetStripImageBase64(data.Image, i, w_homography);
+                                stripResult.StripImageBase64 = GetStripImageBase64(data.Image, i, homography);
                                 result.TestStrips.Add(stripResult);
                                 // The full image is encoded again for every strip when enabled.
                                 // Only the last encoding is kept.
@@ -676,12 +676,11 @@ namespace SOLTENOR.Plugin.DALREBEXAnalyserAgent.Droid
 
             var imageString = GetFullImageBase64(evrimexImage);
             var homogString = GetHomographyString(h);
-            int n = num;
             _collectionData.Add(new CollectionData
             {
-                ImageNumber = n,
+                ImageNumber = num,
                 Image = imageString,
-                Homography = homogString.ToString()
+                Homography = homogString
             });
             // This counter is what ends the collection dequeuing loop, so it must advance once for
             // every saved frame.

@@ -229,10 +229,10 @@ namespace SOLTENOR.Plugin.DALREBEXDetector.Droid
                 {
                   // Width and height are crossed because the overlay draws rotated by 90 degrees,
                   // so the screen height spans the image width.
-                  float _imageScaleW = (float)_overlayView.Height / _prevWidth;
-                  float _imageScaleH = (float)_overlayView.Width / _prevHeight;
+                  float imageScaleW = (float)_overlayView.Height / _prevWidth;
+                  float imageScaleH = (float)_overlayView.Width / _prevHeight;
 
-                  _overlayView.SetOffsets(0, 0, _imageScaleW, _imageScaleH, _initialHomography);
+                  _overlayView.SetOffsets(0, 0, imageScaleW, imageScaleH, _initialHomography);
                   _offsetSet = true;
                 }
 
@@ -384,12 +384,12 @@ namespace SOLTENOR.Plugin.DALREBEXDetector.Droid
       PostInvalidate();
     }
 
-    public void SetBestHomography(Matrix bestHomography, List<Point2D> bestEdges, EResultDALREBEX resDALREBEX, FaultyStrip[] faultStripsIdx)
+    public void SetBestHomography(Matrix bestHomography, List<Point2D> bestEdges, EResultDALREBEX resDALREBEX, FaultyStrip[] faultyStrips)
     {
       _resDALREBEX = resDALREBEX;
       _plotTransform = bestHomography;
       _plotBestEdges = bestEdges; 
-      _faultyStrips = faultStripsIdx;
+      _faultyStrips = faultyStrips;
       Invalidate();
     }
 

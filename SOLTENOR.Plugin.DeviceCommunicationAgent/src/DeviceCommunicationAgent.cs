@@ -37,10 +37,10 @@ namespace SOLTENOR.Plugin.DeviceCommunicationAgent
         /// </summary>
         public async Task EmailAsync(string toAddress, string subject = "", string message = "", bool isHtml = false, bool hasAttachment = false, string path = "")
         {
-            List<String> ad = new List<String>();
+            List<String> recipients = new List<String>();
             if (toAddress != null)
             {
-                ad.Add(toAddress);
+                recipients.Add(toAddress);
             }
 
 
@@ -52,7 +52,7 @@ namespace SOLTENOR.Plugin.DeviceCommunicationAgent
                 {
                     Subject = subject ?? string.Empty,
                     Body = message ?? string.Empty,
-                    To = ad
+                    To = recipients
                 });
                 // This runs once the composer returns and does not prove the user sent the mail.
                 _logger.LogAndPrint(LogLevel.INFORMATION, "Email sent successfully");

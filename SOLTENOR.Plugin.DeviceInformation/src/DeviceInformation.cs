@@ -55,15 +55,15 @@ namespace SOLTENOR.Plugin.DeviceInformation
                     {
                         // iOS keeps a generated GUID in the key store under "guid" so the same ID
                         // is returned on later runs; the first run creates and stores it.
-                        var iosGetId = Soltenor.ResolveFirst<IKeyStore>();
-                        if (iosGetId.HasKey("guid"))
+                        var keyStore = Soltenor.ResolveFirst<IKeyStore>();
+                        if (keyStore.HasKey("guid"))
                         {
-                            deviceID = iosGetId.GetKey("guid");
+                            deviceID = keyStore.GetKey("guid");
                         }
                         else
                         {
                             deviceID = Guid.NewGuid().ToString();
-                            iosGetId.SetKey("guid", deviceID);
+                            keyStore.SetKey("guid", deviceID);
                         }
                         break;
                     }

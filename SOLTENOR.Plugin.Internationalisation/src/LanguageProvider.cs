@@ -28,16 +28,16 @@ namespace SOLTENOR.Plugin.Internationalisation
 			twoLetterLocale = CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
 			// Full culture name such as "en-GB"; may be empty for the invariant culture, which
 			// gives no usable resource name.
-			fourLetterLocal = CultureInfo.CurrentCulture.Name;
+			fullLocale = CultureInfo.CurrentCulture.Name;
         }
 
         public string TwoLetterLocale { get { return twoLetterLocale; } }
 
         private static string twoLetterLocale { get; set; }
 
-        public string FourLetterLocale { get { return fourLetterLocal; } }
+        public string FourLetterLocale { get { return fullLocale; } }
 
-        private static string fourLetterLocal { get; set; }
+        private static string fullLocale { get; set; }
 
         /// <summary>
         /// Given a key ID return a translated string for the local current language
@@ -89,7 +89,7 @@ namespace SOLTENOR.Plugin.Internationalisation
             string assemblyName = assembly.GetName().Name;
 
             // First get the local for the 4 letter local ie. en-GB
-            string resourceString = assemblyName + ".Resources.Internationalisation.Content." + fourLetterLocal;
+            string resourceString = assemblyName + ".Resources.Internationalisation.Content." + fullLocale;
             // Manifest names are case-sensitive and used as is, e.g.
             // "App.Resources.Internationalisation.Content.en-GB".
             Stream resource = assembly.GetManifestResourceStream(resourceString);
@@ -177,9 +177,9 @@ namespace SOLTENOR.Plugin.Internationalisation
                 {
                     // Only the first semicolon splits key from value, so "KEY;a;b" gives value
                     // "a;b".
-                    var length = lines[i].IndexOf(';');
-                    var key = lines[i].Substring(0, length);
-                    var value = lines[i].Substring(length + 1);
+                    var separatorIndex = lines[i].IndexOf(';');
+                    var key = lines[i].Substring(0, separatorIndex);
+                    var value = lines[i].Substring(separatorIndex + 1);
                     output.Add(key, value);
                 }
             }
@@ -204,7 +204,7 @@ namespace SOLTENOR.Plugin.Internationalisation
             Style styleImage = null;
             String localeFallback = key + "." + twoLetterLocale;
             // Full locale is lower-cased, e.g. "logo.en-gb", so style keys must use lower case.
-            String locale = key + "." + fourLetterLocal.ToLower();
+            String locale = key + "." + fullLocale.ToLower();
             
             IResourceProxy resourceProxy = Soltenor.ResolveFirst<IResourceProxy>();
             // Test for locale versioned image.

@@ -106,11 +106,11 @@ namespace SOLTENOR.Plugin.KeyStore.Droid
         ISecretKey GetEncryptionSecretKey(string alias)
         {
             KeyGenerator keyGenerator = KeyGenerator.GetInstance(KeyProperties.KeyAlgorithmAes, keyStoreName);
-            KeyGenParameterSpec blockMode = new KeyGenParameterSpec.Builder(alias, KeyStorePurpose.Encrypt | KeyStorePurpose.Decrypt)
+            KeyGenParameterSpec keyGenSpec = new KeyGenParameterSpec.Builder(alias, KeyStorePurpose.Encrypt | KeyStorePurpose.Decrypt)
                 .SetBlockModes(KeyProperties.BlockModeGcm)
                 .SetEncryptionPaddings(KeyProperties.EncryptionPaddingNone)
                 .Build();
-            keyGenerator.Init(blockMode);
+            keyGenerator.Init(keyGenSpec);
             return keyGenerator.GenerateKey();
         }
 

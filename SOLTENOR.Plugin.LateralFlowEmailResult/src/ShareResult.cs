@@ -26,23 +26,19 @@ namespace SOLTENOR.Plugin.LateralFlowEmailResult
         /// <param name="result">Result.</param>
         void IShareResult<ApplicationResultModel>.Share(ApplicationResultModel result)
         {
-            // The assembly value is not used later in this method.
-            var assembly = GetType().GetTypeInfo().Assembly;
-            ApplicationResultModel _result = new ApplicationResultModel();
-            _result = result;
             var languageProvider = Soltenor.Resolve<ILanguageProvider>();
             var resources = Soltenor.ResolveFirst<IResourceProxy>();
             string subject = languageProvider.GetText("SHARE_EMAIL_TEMPLATE_SUBJECT");
             string message = languageProvider.GetText("SHARE_EMAIL_TEMPLATE_MESSAGE");
             string emailString = string.Empty;
-            string semiMessage = string.Empty;
+            string body = string.Empty;
             string strFilePath = string.Empty;
             List<string> strFilePaths = new List<string>();
             if (Soltenor.CanResolve<IEmailDTOPackage>())
             {
                 // When a text package is resolvable it supplies the whole body: each entry whose
                 // key contains "image" is an attachment and every other value becomes a paragraph.
-                Dictionary<string, string> mailDTOs= Soltenor.ResolveFirst<IEmailDTOPackage>().passEmail((LateralFlowTestInterpretedResult)_result);
+                Dictionary<string, string> mailDTOs= Soltenor.ResolveFirst<IEmailDTOPackage>().passEmail(result);
                 bool includeImage = resources.GetResource<bool>("DoesResultShareIncludeImage", false);
                 int imageIndex = 0;
                 foreach (KeyValuePair<string, string> item in mailDTOs)
@@ -68,36 +64,36 @@ namespace SOLTENOR.Plugin.LateralFlowEmailResult
                         }
                     } 
                     else
-                     semiMessage = semiMessage + item.Value + " \n \n";
+                     body = body + item.Value + " \n \n";
                 }
             }
             else{
                 // Without a package, the body is the template message followed by one translated
                 // line per interpretation.
-                semiMessage = message + "\n \n";
-                string intrpretFormat = languageProvider.GetText("SHARE_EMAIL_TEMPLATE_INTREPRETATION_LINE");
-                foreach (var interpretation in ((LateralFlowTestInterpretedResult)_result).Interpretations)
+                body = message + "\n \n";
+                string interpretationFormat = languageProvider.GetText("SHARE_EMAIL_TEMPLATE_INTREPRETATION_LINE");
+                foreach (var interpretation in result.Interpretations)
                 {
                     string classStr = languageProvider.GetText(interpretation.Classification);
-                    semiMessage = semiMessage +
-                        string.Format(intrpretFormat, interpretation.Name, classStr) + " \n \n";
+                    body = body +
+                        string.Format(interpretationFormat, interpretation.Name, classStr) + " \n \n";
                 }
             }
             // The ending text is appended on both paths, after every paragraph.
-            semiMessage = semiMessage + languageProvider.GetText("SHARE_EMAIL_TEMPLATE_ENDING");
+            body = body + languageProvider.GetText("SHARE_EMAIL_TEMPLATE_ENDING");
 
 
 
             //Resolve collection service
             bool hasEnabledCollection = Soltenor.ResolveFirst<IResourceProxy>()
                                                .GetResource<bool>("EmailEntryEnabled", false);
-            string phoneNumberEntered = Soltenor.ResolveFirst<IKeyStore>().GetKey("emailID");
+            string storedEmail = Soltenor.ResolveFirst<IKeyStore>().GetKey("emailID");
             // The stored address is used only when the entry option is on and the key holds a
             // non-empty value; otherwise the recipient stays empty.
-            bool condition = hasEnabledCollection && phoneNumberEntered != string.Empty && phoneNumberEntered != null;
+            bool condition = hasEnabledCollection && storedEmail != string.Empty && storedEmail != null;
             if (condition) //Check if entry mode has been reached
             {
-                emailString = phoneNumberEntered;
+                emailString = storedEmail;
             }
 
             IDeviceCommunicationAgent deviceCommunicationAgent = Soltenor.ResolveFirst<IDeviceCommunicationAgent>();
@@ -111,26 +107,26 @@ namespace SOLTENOR.Plugin.LateralFlowEmailResult
                     // result is converted to a DTO and written under the translated file name.
                     if (Soltenor.TryResolveFirst(out csvManager))
                     {
-                        csvManager.WriteShareResultCSVFile(_result);
+                        csvManager.WriteShareResultCSVFile(result);
                         strFilePaths.Add(csvManager.ShareResultCSVFilePath);
-                        deviceCommunicationAgent.EmailOrSMS(emailString, null, subject, semiMessage, false, true, strFilePaths);
+                        deviceCommunicationAgent.EmailOrSMS(emailString, null, subject, body, false, true, strFilePaths);
                     }
                     else
                     {
                       string fileName = languageProvider.GetText("SHARE_EMAIL_FILENAME") + ".csv";
-                      LateralFlowTestResultDTO testResult = new LateralFlowTestResultDTOConverter().ToDTO((LateralFlowTestInterpretedResult)_result);
+                      LateralFlowTestResultDTO testResult = new LateralFlowTestResultDTOConverter().ToDTO(result);
                       string csv = Soltenor.Resolve<IModelToCsvService>().ModelToCsv(testResult);
                       string strPath = Soltenor.Resolve<IDocumentsPathSourceService>().GetPublicFilePath(fileName);
                       Soltenor.Resolve<IFileService>().WriteAllText(strPath, csv);
                       strFilePaths.Add(strPath);
-                      deviceCommunicationAgent.EmailOrSMS(emailString, null, subject, semiMessage, false, true, strFilePaths);
+                      deviceCommunicationAgent.EmailOrSMS(emailString, null, subject, body, false, true, strFilePaths);
 
                     }
                 }
                 else
                 {
                     // Only image files, if any, are attached here.
-                    deviceCommunicationAgent.EmailOrSMS(emailString, null, subject, semiMessage, false, strFilePaths.Count > 0, strFilePaths.Count > 0 ? strFilePaths : null);
+                    deviceCommunicationAgent.EmailOrSMS(emailString, null, subject, body, false, strFilePaths.Count > 0, strFilePaths.Count > 0 ? strFilePaths : null);
                 }
 
 

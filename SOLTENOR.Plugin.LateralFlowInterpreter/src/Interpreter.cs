@@ -58,7 +58,7 @@ namespace SOLTENOR.Plugin.LateralFlowInterpreter
                         resultModel = await analyser.GetNewAnalysis(analAgent, resHandler);
 
 
-                    } while (!((LateralFlowTestResult)resultModel).IsCollectionDone && !interpreterAgent.InterpretResult(resultModel, resHandler));
+                    } while (!resultModel.IsCollectionDone && !interpreterAgent.InterpretResult(resultModel, resHandler));
                 },
                  _cts.Token);
             }

@@ -37,9 +37,7 @@ namespace SOLTENOR.Plugin.LateralFlowInterpreterAgent.CLineInterpOnly
             // read.
             _numStrips = _resultHandler.PointModel.StripInfoCollection.Count;
             _stripClassifications = new string[_numStrips]; // To hold classifictions for each strip
-            // Both this cast and the later LateralFlowTestResult cast require resultModel to be of
-            // those runtime types, or an InvalidCastException is thrown.
-            var resultCollection = ((LateralFlowTestInterpretedResult)resultModel).Interpretations;
+            var resultCollection = resultModel.Interpretations;
             
             // This 'test agent' is slightly odd. It doesn't apply any rules to TLine results.  Instead, it simply defines that the result should
             // be the same as the Control line, unless the Control Line is invalid.  Accordingly we don't attempt to calculate it.
@@ -55,7 +53,7 @@ namespace SOLTENOR.Plugin.LateralFlowInterpreterAgent.CLineInterpOnly
             for (int i = 0; i < _numStrips; i++)
             {
                 // Check for an invalid result mapping, and if the result is below the invalid threshold      
-                if ( (_config.Strips[i].InvalidClassification != null) && (((LateralFlowTestResult)resultModel).TestStrips[i].CLine.CScore < _config.Strips[i].InvalidThreshold))   // Check that we've been configured to handle Invalids in this way before applying
+                if ( (_config.Strips[i].InvalidClassification != null) && (resultModel.TestStrips[i].CLine.CScore < _config.Strips[i].InvalidThreshold))   // Check that we've been configured to handle Invalids in this way before applying
                 {
                     // Result is invalid - adjust the t Line Interpretation to be the same
                     interpretation.Classification = _config.Strips[i].InvalidClassification;

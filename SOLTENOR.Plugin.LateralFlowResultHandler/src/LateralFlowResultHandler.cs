@@ -250,8 +250,8 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
                 {
 
                     //Warn the user if the GV number is off the Analyzer Scale
-                    var Classifications = InterpreterConfiguration.Strips[0].Classifications[1];
-                    if (Result.Interpretations[0].Classification == Classifications)
+                    var offScaleClassification = InterpreterConfiguration.Strips[0].Classifications[1];
+                    if (Result.Interpretations[0].Classification == offScaleClassification)
                     {
                         var title = String.Format(Provider.GetText("MULTIPLE_RESULTS_GV_IS_OFF_SCALE_TITLE"), resultModel.BellelixResult.SampleName);
                         var message = String.Format(Provider.GetText("MULTIPLE_RESULTS_GV_IS_OFF_SCALE_NEXT_TEST_MESSAGE"), ResultList[i].BellelixResult.SampleName, ResultList[i + 1].BellelixResult?.SampleName);
@@ -273,8 +273,8 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
                 // announce.
                 if (ResultList[i].BellelixResult != null && i.Equals(NumberOfTests - 1))
                 {
-                    var Classifications = InterpreterConfiguration.Strips[0].Classifications[1];
-                    if (Result.Interpretations[0].Classification == Classifications)
+                    var offScaleClassification = InterpreterConfiguration.Strips[0].Classifications[1];
+                    if (Result.Interpretations[0].Classification == offScaleClassification)
                     {
                         var title = String.Format(Provider.GetText("MULTIPLE_RESULTS_GV_IS_OFF_SCALE_TITLE"), resultModel.BellelixResult.SampleName);
                         var message = String.Format(Provider.GetText("MULTIPLE_RESULTS_GV_IS_OFF_SCALE_MESSAGE"), ResultList[i].BellelixResult.SampleName);
@@ -313,7 +313,7 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
         public async Task SaveResult(bool isMultiResult, int resNumber)
         {
             //Prepare the Result to be saved
-            ApplicationResultModel TempResult = new ApplicationResultModel();
+            ApplicationResultModel TempResult;
             // A resNumber of -1 means a single result, and the handler's current Result is saved
             // instead.
             if (isMultiResult && resNumber != -1)
@@ -443,7 +443,7 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
 
         }
 
-        public async Task<bool> GetNewResult(ApplicationResultModel resultModel, bool ShowViewModel)
+        public async Task<bool> GetNewResult(ApplicationResultModel resultModel, bool saveAndShow)
         {
             logger.Log(LogLevel.Info, "LateralFlowResultHandler: Scan Started");
 
@@ -634,7 +634,7 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
             // serializes whatever Result holds.
             await AddResultInfo(resultModel);
 
-            if (ShowViewModel)
+            if (saveAndShow)
             {
                 // A -1 index selects the single current Result.
                 await SaveResult(false, -1);

@@ -36,7 +36,7 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
             ShareCommand = new Command(ShareAction, () => ShareVisible);
             StripCommand = new Command(StripAction);
             
-            ResultHandler = (IResultHandler) new GenericFactory().Create<IResultHandler>("SOLTENOR.Plugin.LateralFlowResultHandler.LateralFlowResultHandler");
+            ResultHandler = new GenericFactory().Create<IResultHandler>("SOLTENOR.Plugin.LateralFlowResultHandler.LateralFlowResultHandler");
 
             if (Result.TestStrips != null)
                 StripDetailVisible = true;

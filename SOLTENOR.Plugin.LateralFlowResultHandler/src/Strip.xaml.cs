@@ -35,9 +35,9 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
             base.OnAppearing();
 
             var carousel = this.FindByName<CarouselPage>("LateralFlowResultHandlerCarousel");
-            var result = this.BindingContext as StripDetailViewModel;
+            var viewModel = this.BindingContext as StripDetailViewModel;
 
-            var numStrips = result.Result.TestStrips.Count;
+            var numStrips = viewModel.Result.TestStrips.Count;
 
             // This runs to Count - 1 because the constructor already added a page. With 0 or 1
             // strips no page is added.
@@ -160,25 +160,25 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
 
 
 
-            var nextImageLeft = new Image { AutomationId = "StripDetailPage-Image-NextArrow" };
-            var nextImageRight = new Image { AutomationId = "StripDetailPage-Image-BackArrow" };
+            var nextArrowImage = new Image { AutomationId = "StripDetailPage-Image-NextArrow" };
+            var backArrowImage = new Image { AutomationId = "StripDetailPage-Image-BackArrow" };
 
-            var nextButtonLeft = new Button { AutomationId = "StripDetailPage-Button-ForwardButton", BackgroundColor = Color.Transparent, BorderColor = Color.Transparent };
-            var backbuttonLeft = new Button { AutomationId = "StripDetailPage-Button-BackButton", BackgroundColor = Color.Transparent, BorderColor = Color.Transparent };
+            var forwardButton = new Button { AutomationId = "StripDetailPage-Button-ForwardButton", BackgroundColor = Color.Transparent, BorderColor = Color.Transparent };
+            var backButton = new Button { AutomationId = "StripDetailPage-Button-BackButton", BackgroundColor = Color.Transparent, BorderColor = Color.Transparent };
 
-            layout.Children.Add(nextImageLeft, Constraint.Constant(50), Constraint.Constant(50));
+            layout.Children.Add(nextArrowImage, Constraint.Constant(50), Constraint.Constant(50));
             // The arrow is a square 10% of the page height, placed 45% of the way down. On an
             // 800-high page it is 80x80 at y 360.
-            layout.Children.Add(nextImageRight, Constraint.Constant(0), Constraint.RelativeToParent((parent) => { return parent.Height * 0.45; }),
+            layout.Children.Add(backArrowImage, Constraint.Constant(0), Constraint.RelativeToParent((parent) => { return parent.Height * 0.45; }),
                         Constraint.RelativeToParent((parent) => { return parent.Height * 0.10; }),Constraint.RelativeToParent((parent) => { return parent.Height * 0.10; }));
 
             // This is a full-height tap strip on the right edge, as wide as 10% of the height.
             // With width 400 and height 800 it sits at x 320 and is 80 wide.
-            layout.Children.Add(nextButtonLeft, Constraint.RelativeToParent((parent) => { return parent.Width - parent.Height * 0.10; }), Constraint.Constant(0), 
+            layout.Children.Add(forwardButton, Constraint.RelativeToParent((parent) => { return parent.Width - parent.Height * 0.10; }), Constraint.Constant(0), 
                         Constraint.RelativeToParent((parent) => { return parent.Height * 0.10; }), Constraint.RelativeToParent((parent) => { return parent.Height; }));
 
             // This is the matching full-height tap strip on the left edge, starting at x 0.
-            layout.Children.Add(backbuttonLeft, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent((parent) => { return parent.Height * 0.10; }), Constraint.RelativeToParent((parent) => { return parent.Height; }));
+            layout.Children.Add(backButton, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent((parent) => { return parent.Height * 0.10; }), Constraint.RelativeToParent((parent) => { return parent.Height; }));
 
             page.Content = layout;
 

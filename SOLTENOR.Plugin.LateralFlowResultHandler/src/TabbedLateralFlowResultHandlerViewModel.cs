@@ -38,7 +38,7 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
             ResultHandler = new GenericFactory().Create<IResultHandler>("SOLTENOR.Plugin.LateralFlowResultHandler.LateralFlowResultHandler");
 
             //Set LFT strip images and interpretations
-            LateralFlowTestResult lftResult = (LateralFlowTestResult)Result;
+            LateralFlowTestResult lftResult = Result;
 
             // With no strip list the strip detail section is hidden and StripDetail stays empty.
             if (lftResult.TestStrips == null)
@@ -50,7 +50,7 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
                 StripDetailVisible = true;
                 // The same Result is read as an interpreted result, and Interpretations is indexed
                 // by strip position, so it must hold at least as many entries as TestStrips.
-                LateralFlowTestInterpretedResult intResult = (LateralFlowTestInterpretedResult)Result;
+                LateralFlowTestInterpretedResult intResult = Result;
 
                 // One StripInterpretation per strip, in strip order; for three strips, entries 0
                 // to 2 pair image i with interpretation i.
@@ -79,11 +79,11 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
             {
                 Result = ResultHandler.MultiResult[ResultNumber];
                 StripDetail.Clear();
-                LateralFlowTestResult lftResult = (LateralFlowTestResult)Result;
+                LateralFlowTestResult lftResult = Result;
                 StripDetailVisible = lftResult.TestStrips != null;
                 if (lftResult.TestStrips != null)
                 {
-                    LateralFlowTestInterpretedResult intResult = (LateralFlowTestInterpretedResult)Result;
+                    LateralFlowTestInterpretedResult intResult = Result;
                     for (int stripNumber = 0; stripNumber < lftResult.TestStrips.Count; stripNumber++)
                     {
                         StripDetail.Add(new StripInterpretation
@@ -236,9 +236,6 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
             }
             else
             {
-                var desModel = new ApplicationResultModel();
-                var desResultModel = Result.GetType();
-
                 // Only the first registered share provider is used, even when several are
                 // registered.
                 Soltenor.ResolveFirst<IShareResult<ApplicationResultModel>>().Share(Result);
@@ -251,16 +248,16 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
         /// </summary>
         private ApplicationResultModel GetDeserializedModel(ApplicationResultModel model)
         {
-            var result = JsonConvert.DeserializeObject(((LateralFlowTestResult)model).TestStripsJson, typeof(ApplicationResultModel)) as ApplicationResultModel;
+            var result = JsonConvert.DeserializeObject(model.TestStripsJson, typeof(ApplicationResultModel)) as ApplicationResultModel;
 
-            ((LateralFlowTestResult)model).TestStrips = JsonConvert.DeserializeObject(((LateralFlowTestResult)model).TestStripsJson, typeof(List<LateralFlowTestStrip>)) as List<LateralFlowTestStrip>;
-            ((LateralFlowTestResult)result).BellelixResult = JsonConvert.DeserializeObject(((LateralFlowTestResult)model).BellelixResultJson, typeof(BellelixResult)) as BellelixResult;
-            ((LateralFlowTestResult)result).CollectionData = JsonConvert.DeserializeObject(((LateralFlowTestResult)model).CollectionDataJson, typeof(List<CollectionData>)) as List<CollectionData>;
-            ((BaseResult)result).Barcode = JsonConvert.DeserializeObject(((LateralFlowTestResult)model).BarcodeJson, typeof(List<string>)) as List<string>;
+            model.TestStrips = JsonConvert.DeserializeObject(model.TestStripsJson, typeof(List<LateralFlowTestStrip>)) as List<LateralFlowTestStrip>;
+            result.BellelixResult = JsonConvert.DeserializeObject(model.BellelixResultJson, typeof(BellelixResult)) as BellelixResult;
+            result.CollectionData = JsonConvert.DeserializeObject(model.CollectionDataJson, typeof(List<CollectionData>)) as List<CollectionData>;
+            result.Barcode = JsonConvert.DeserializeObject(model.BarcodeJson, typeof(List<string>)) as List<string>;
 
-            ((LateralFlowTestResult)result).TimeStampInfo = JsonConvert.DeserializeObject(((BaseResult)model).TimeStampInfoJson, typeof(TimeStampInfo)) as TimeStampInfo;
+            result.TimeStampInfo = JsonConvert.DeserializeObject(model.TimeStampInfoJson, typeof(TimeStampInfo)) as TimeStampInfo;
 
-            ((LateralFlowTestInterpretedResult)result).Interpretations = JsonConvert.DeserializeObject(((LateralFlowTestInterpretedResult)model).InterpretationJson, typeof(ObservableCollection<LateralFlowInterpretation>)) as ObservableCollection<LateralFlowInterpretation>;
+            result.Interpretations = JsonConvert.DeserializeObject(model.InterpretationJson, typeof(ObservableCollection<LateralFlowInterpretation>)) as ObservableCollection<LateralFlowInterpretation>;
 
             return result;
         }

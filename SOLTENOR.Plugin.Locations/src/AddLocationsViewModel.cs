@@ -66,9 +66,9 @@ namespace SOLTENOR.Plugin.Locations
                 var retry = _langProvider.GetText("ERROR_LOCATION_UPLOAD_FAILED_ALERT_RETRY");
                 // The accept button is the retry text, so true means the user chose to retry, not
                 // that an upload succeeded.
-                var uploadSuccess = await Application.Current.MainPage.DisplayAlert(title, message, retry, cancel);
+                var retryChosen = await Application.Current.MainPage.DisplayAlert(title, message, retry, cancel);
 
-                if (uploadSuccess)
+                if (retryChosen)
                 {
                     // A retry re-runs validation and upload with the current field values, and
                     // each failure nests one more call and alert until the user cancels.

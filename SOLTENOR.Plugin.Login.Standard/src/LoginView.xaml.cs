@@ -343,15 +343,15 @@ namespace SOLTENOR.Plugin.Login.Standard
         /// </summary>
         public async Task ShowErrorAlert(AuthenticationStatus status)
         {
-            string title = status.ToString() + "_TITLE";
-            string message = status.ToString() + "_MESSAGE";
-            string infoMessage = languageProvider.GetText(title);
+            string titleKey = status.ToString() + "_TITLE";
+            string messageKey = status.ToString() + "_MESSAGE";
+            string titleText = languageProvider.GetText(titleKey);
             // The message text can include the status number through the {0} placeholder.
-            string formattedMessage = string.Format(languageProvider.GetText(message), (int)status);
-            string infoTitle = languageProvider.GetText(message);
+            string formattedMessage = string.Format(languageProvider.GetText(messageKey), (int)status);
+            string infoTitle = languageProvider.GetText(messageKey);
             string infoButton = languageProvider.GetText("AUTHENTICATION_STATUS_ALERT_CONFIRM");
 
-            await Application.Current.MainPage.DisplayAlert(infoMessage, formattedMessage, infoButton);
+            await Application.Current.MainPage.DisplayAlert(titleText, formattedMessage, infoButton);
         }
         #endregion
     }

@@ -83,10 +83,10 @@ namespace SOLTENOR.Plugin.RemoteStorage
                 if (ResourceProxy.GetResource("EnableMaximumResultAge", false))
                     await ResultRepo.DeleteOldResultsAsync();
 
-                var _isPortalRequired = ResourceProxy.GetResource("IsPortalRequired", false);
+                var isPortalRequired = ResourceProxy.GetResource("IsPortalRequired", false);
                 // When offline or when no portal is required, nothing is uploaded and pending
                 // results stay pending for a later run.
-                if (api.IsConnected && _isPortalRequired)
+                if (api.IsConnected && isPortalRequired)
                 {
                     var pendingResults = await ResultRepo.GetPendingResultsAsync();
 
@@ -159,11 +159,6 @@ namespace SOLTENOR.Plugin.RemoteStorage
                                 else
                                 {
 
-                                    // This is the same object as Result, not a copy, so the
-                                    // deserialised fields below are also set on the object that
-                                    // UpdateAsync later saves.
-                                    var tempResult = Result;
-                                            
                                     if (Result.TestStripsJson != null)
                                     {
                                         try
@@ -172,7 +167,7 @@ namespace SOLTENOR.Plugin.RemoteStorage
                                             // that fails, a second attempt reads the whole model
                                             // and takes its TestStrips.
                                             var teststrips = JsonConvert.DeserializeObject<List<LateralFlowTestStrip>>(Result.TestStripsJson);
-                                            tempResult.TestStrips = teststrips;
+                                            Result.TestStrips = teststrips;
                                         }
                                         catch
                                         {
@@ -180,7 +175,7 @@ namespace SOLTENOR.Plugin.RemoteStorage
                                             try
                                             {
                                                 var teststrips = JsonConvert.DeserializeObject<ApplicationResultModel>(Result.TestStripsJson);
-                                                tempResult.TestStrips = teststrips.TestStrips;
+                                                Result.TestStrips = teststrips.TestStrips;
                                                 Soltenor.Resolve<ILoggerService>().Print("Result TestStripsJson in the old format");
                                             }
                                             catch
@@ -202,37 +197,37 @@ namespace SOLTENOR.Plugin.RemoteStorage
                                         // logged, stays pending, and the loop moves on to the next
                                         // result.
                                         var barcode = JsonConvert.DeserializeObject<List<string>>(Result.BarcodeJson);
-                                        tempResult.Barcode = barcode;
+                                        Result.Barcode = barcode;
                                     }
                                             
                                     if (Result.TimeStampInfoJson != null)
                                     {
                                         var timestamp = JsonConvert.DeserializeObject<TimeStampInfo>(Result.TimeStampInfoJson);
-                                        tempResult.TimeStampInfo = timestamp;
+                                        Result.TimeStampInfo = timestamp;
                                     }
 
                                     if (Result.CollectionDataJson != null)
                                     {
                                         var collection = JsonConvert.DeserializeObject<List<CollectionData>>(Result.CollectionDataJson);
-                                        tempResult.CollectionData = collection;
+                                        Result.CollectionData = collection;
                                     }
                                             
                                     if (Result.SVTResultJson != null)
                                     {
                                         var svtresult = JsonConvert.DeserializeObject<ColourTestResult>(Result.SVTResultJson);
-                                        tempResult.SVTResult = svtresult;
+                                        Result.SVTResult = svtresult;
                                     }
                                             
                                     if (Result.ResultDataJson != null)
                                     {
                                         var resultdata = JsonConvert.DeserializeObject<Dictionary<string, string>>(Result.ResultDataJson);
-                                        tempResult.ResultData = resultdata;
+                                        Result.ResultData = resultdata;
                                     }
 
                                     if (Result.QuestionnaireDataJson != null)
                                     {
-                                        var resultdata = JsonConvert.DeserializeObject<QuestionnaireData>(Result.QuestionnaireDataJson);
-                                        tempResult.QuestionnaireData = resultdata;
+                                        var questionnaireData = JsonConvert.DeserializeObject<QuestionnaireData>(Result.QuestionnaireDataJson);
+                                        Result.QuestionnaireData = questionnaireData;
                                     }
                                     }
                                     catch (Exception e)
@@ -257,7 +252,7 @@ namespace SOLTENOR.Plugin.RemoteStorage
                                                 var dtoPackage = dtoPackages.First();
                                                 var synchronisation = new Synchronisation<LateralFlowTestInterpretedResult, ILateralFlowTestDTO, IDTOConverter<LateralFlowTestInterpretedResult, ILateralFlowTestDTO>>();
 
-                                                success = await synchronisation.Upload(tempResult, dtoPackage.DTO, dtoPackage.Converter);
+                                                success = await synchronisation.Upload(Result, dtoPackage.DTO, dtoPackage.Converter);
                                             }
                                             else
                                             {
@@ -279,7 +274,7 @@ namespace SOLTENOR.Plugin.RemoteStorage
 
                                                 var synchronisation = new Synchronisation<LateralFlowTestInterpretedResult, LateralFlowTestResultDTO, LateralFlowTestResultDTOConverter>();
 
-                                                success = await synchronisation.Upload(tempResult, new LateralFlowTestResultDTO(), new LateralFlowTestResultDTOConverter());
+                                                success = await synchronisation.Upload(Result, new LateralFlowTestResultDTO(), new LateralFlowTestResultDTOConverter());
                                             }
 
                                             if (success)

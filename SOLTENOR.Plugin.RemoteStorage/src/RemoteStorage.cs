@@ -326,8 +326,8 @@ namespace SOLTENOR.Plugin.RemoteStorage
                 {
                     // Null properties are left out of the body, unlike Update and Delete, which
                     // serialise nulls.
-                    var x = JsonConvert.SerializeObject(item, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
-                    requestMessage.Content = new StringContent(x, Encoding.UTF8, "application/json");
+                    var json = JsonConvert.SerializeObject(item, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
+                    requestMessage.Content = new StringContent(json, Encoding.UTF8, "application/json");
 
                     // Unlike the other timeout lookups, this one has no fallback, so a missing or
                     // badly typed "timeoutinseconds" resource throws out of the create call.

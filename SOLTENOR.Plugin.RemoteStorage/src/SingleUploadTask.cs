@@ -22,7 +22,6 @@ namespace SOLTENOR.Plugin.RemoteStorage
         public async Task<T> UploadSingleResult<T>(ApplicationResultModel model)
         {
             IResultRepository < ApplicationResultModel > results = Soltenor.ResolveFirst<IResultRepository<ApplicationResultModel>>();
-            ApplicationResultModel Result = model;
             IAuthentication auth = Soltenor.ResolveFirst<IAuthentication>();
             // Stays empty for any auth method other than Device or User, so the ownership check
             // then passes only for a result whose AuthorisationID is also empty.
@@ -38,21 +37,18 @@ namespace SOLTENOR.Plugin.RemoteStorage
             }
 
             // A result stamped with a different device ID or username is never uploaded or marked.
-            if (Result.AuthorisationID != id)
+            if (model.AuthorisationID != id)
             {
                 return default(T);
             }
 
-            // This is the same instance as Result, so the fields set below also land on the object
-            // later saved by UpdateAsync.
-            ApplicationResultModel updatedResult = Result;
             // convert stuff
-            if (Result.TestStripsJson != null)
+            if (model.TestStripsJson != null)
             {
                 try
                 {
-                    List<LateralFlowTestStrip> strips = JsonConvert.DeserializeObject<List<LateralFlowTestStrip>>(Result.TestStripsJson);
-                    updatedResult.TestStrips = strips;
+                    List<LateralFlowTestStrip> strips = JsonConvert.DeserializeObject<List<LateralFlowTestStrip>>(model.TestStripsJson);
+                    model.TestStrips = strips;
                 }
                 catch
                 {
@@ -62,8 +58,8 @@ namespace SOLTENOR.Plugin.RemoteStorage
                     try
                     {
                         //try older version... just in case
-                        ApplicationResultModel oldResult = JsonConvert.DeserializeObject<ApplicationResultModel>(Result.TestStripsJson);
-                        updatedResult.TestStrips = oldResult.TestStrips;
+                        ApplicationResultModel oldResult = JsonConvert.DeserializeObject<ApplicationResultModel>(model.TestStripsJson);
+                        model.TestStrips = oldResult.TestStrips;
                         Soltenor.Resolve<ILoggerService>().Print("Result TestStripsJson in the old format");
                     }
                     catch
@@ -75,40 +71,40 @@ namespace SOLTENOR.Plugin.RemoteStorage
 
             // Unlike the strips, these fields have no fallback: malformed JSON here throws before
             // the try below and escapes this method instead of returning default.
-            if (Result.BarcodeJson != null)
+            if (model.BarcodeJson != null)
             {
-                List<string> barcodes = JsonConvert.DeserializeObject<List<string>>(Result.BarcodeJson);
-                updatedResult.Barcode = barcodes;
+                List<string> barcodes = JsonConvert.DeserializeObject<List<string>>(model.BarcodeJson);
+                model.Barcode = barcodes;
             }
 
-            if (Result.TimeStampInfoJson != null)
+            if (model.TimeStampInfoJson != null)
             {
-                TimeStampInfo timestamps = JsonConvert.DeserializeObject<TimeStampInfo>(Result.TimeStampInfoJson);
-                updatedResult.TimeStampInfo = timestamps;
+                TimeStampInfo timestamps = JsonConvert.DeserializeObject<TimeStampInfo>(model.TimeStampInfoJson);
+                model.TimeStampInfo = timestamps;
             }
 
-            if (Result.CollectionDataJson != null)
+            if (model.CollectionDataJson != null)
             {
-                List<CollectionData> collectionData = JsonConvert.DeserializeObject<List<CollectionData>>(Result.CollectionDataJson);
-                updatedResult.CollectionData = collectionData;
+                List<CollectionData> collectionData = JsonConvert.DeserializeObject<List<CollectionData>>(model.CollectionDataJson);
+                model.CollectionData = collectionData;
             }
 
-            if (Result.SVTResultJson != null)
+            if (model.SVTResultJson != null)
             {
-                ColourTestResult sVTResult = JsonConvert.DeserializeObject<ColourTestResult>(Result.SVTResultJson);
-                updatedResult.SVTResult = sVTResult;
+                ColourTestResult sVTResult = JsonConvert.DeserializeObject<ColourTestResult>(model.SVTResultJson);
+                model.SVTResult = sVTResult;
             }
 
-            if (Result.ResultDataJson != null)
+            if (model.ResultDataJson != null)
             {
-                Dictionary<string, string> resultData = JsonConvert.DeserializeObject<Dictionary<string, string>>(Result.ResultDataJson);
-                updatedResult.ResultData = resultData;
+                Dictionary<string, string> resultData = JsonConvert.DeserializeObject<Dictionary<string, string>>(model.ResultDataJson);
+                model.ResultData = resultData;
             }
 
-            if(Result.QuestionnaireDataJson != null)
+            if(model.QuestionnaireDataJson != null)
             {
-                QuestionnaireData qd = JsonConvert.DeserializeObject<QuestionnaireData>(Result.QuestionnaireDataJson);
-                updatedResult.QuestionnaireData = qd;
+                QuestionnaireData qd = JsonConvert.DeserializeObject<QuestionnaireData>(model.QuestionnaireDataJson);
+                model.QuestionnaireData = qd;
             }
 
             //get dto converters...
@@ -123,7 +119,7 @@ namespace SOLTENOR.Plugin.RemoteStorage
                 {
                     ILateralFlowTestDTOPackage dtoPackage = converters.First();
                     Synchronisation<LateralFlowTestInterpretedResult, ILateralFlowTestDTO, IDTOConverter<LateralFlowTestInterpretedResult, ILateralFlowTestDTO>> syncMethod = new Synchronisation<LateralFlowTestInterpretedResult, ILateralFlowTestDTO, IDTOConverter<LateralFlowTestInterpretedResult, ILateralFlowTestDTO>>();
-                    output = await syncMethod.UploadWithResponse<T>(updatedResult, dtoPackage.DTO, dtoPackage.Converter);
+                    output = await syncMethod.UploadWithResponse<T>(model, dtoPackage.DTO, dtoPackage.Converter);
                 }
                 else
                 {
@@ -144,7 +140,7 @@ namespace SOLTENOR.Plugin.RemoteStorage
                         logger.Print("=========WARNING==========");
                     }
                     Synchronisation<LateralFlowTestInterpretedResult, LateralFlowTestResultDTO, LateralFlowTestResultDTOConverter> defaultOutput = new Synchronisation<LateralFlowTestInterpretedResult, LateralFlowTestResultDTO, LateralFlowTestResultDTOConverter>();
-                    output = await defaultOutput.UploadWithResponse<T>(updatedResult, new LateralFlowTestResultDTO(), new LateralFlowTestResultDTOConverter());
+                    output = await defaultOutput.UploadWithResponse<T>(model, new LateralFlowTestResultDTO(), new LateralFlowTestResultDTOConverter());
                 }
 
                 // A default response counts as failure, so the result stays pending and is not
@@ -152,8 +148,8 @@ namespace SOLTENOR.Plugin.RemoteStorage
                 if (!EqualityComparer<T>.Default.Equals(output, default(T)))
                 {
                     //success... Mark as Uploaded, Update...
-                    Result.IsPending = false;
-                    await results.UpdateAsync(Result);
+                    model.IsPending = false;
+                    await results.UpdateAsync(model);
 
                     // Pruning is off unless the "DeleteResultAfterUpload" resource is set.
                     bool doDelete = Soltenor.ResolveFirst<IResourceProxy>().GetResource<bool>("DeleteResultAfterUpload", false);

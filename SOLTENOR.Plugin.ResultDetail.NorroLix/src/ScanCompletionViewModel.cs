@@ -326,21 +326,21 @@ namespace SOLTENOR.Plugin.ResultDetail.NorroLix
         private async Task<DownloadModel> GetDownloadModel(string url, bool postResult = false)
         {
             DownloadModel dlModel = null;
-            bool getnewendpoint = false;
+            bool refetchAnswers = false;
 
             if (ResultModel.ResultData.ContainsKey("NorroLixAnswersDownloadedJson"))
             {
                 try
                 {
-                    var endpointJson = ResultModel.ResultData["NorroLixAnswersDownloadedJson"];
-                    dlModel = JsonConvert.DeserializeObject<DownloadModel>(endpointJson);
+                    var answersJson = ResultModel.ResultData["NorroLixAnswersDownloadedJson"];
+                    dlModel = JsonConvert.DeserializeObject<DownloadModel>(answersJson);
                     if (dlModel.results != null)
                     {
-                        foreach (var mm in dlModel.results)
+                        foreach (var entry in dlModel.results)
                         {
                             // Parameter values are scaled down by 100 on every load. The raw JSON
                             // is what gets stored, so the division is never applied twice.
-                            mm.Parameter /= 100;
+                            entry.Parameter /= 100;
                         }
                     }
 
@@ -348,35 +348,35 @@ namespace SOLTENOR.Plugin.ResultDetail.NorroLix
                     // again.
                     if (dlModel.status == "processing" || dlModel.status == "error")
                     {
-                        getnewendpoint = true;
+                        refetchAnswers = true;
                     }
                 }
                 catch (Exception e)
                 {
                     e.ToString();
-                    getnewendpoint = true;
+                    refetchAnswers = true;
                 }
             }
             else {
-                getnewendpoint = true;
+                refetchAnswers = true;
             }
 
-            if (getnewendpoint)
+            if (refetchAnswers)
             {
                 try
                 {
                     const string key = "API-Base";
                     string apiBase = Soltenor.ResolveFirst<IResourceProxy>().GetResource<string>(key, "");
-                    var fileSystemManager = Soltenor.ResolveFirst<IRemoteStorage>();
+                    var remoteStorage = Soltenor.ResolveFirst<IRemoteStorage>();
                     // The relative data URL is prefixed with the "API-Base" resource, which
                     // defaults to empty.
-                    var endpointJson = await fileSystemManager.ReadString(apiBase + url);
-                    dlModel = JsonConvert.DeserializeObject<DownloadModel>(endpointJson);
+                    var answersJson = await remoteStorage.ReadString(apiBase + url);
+                    dlModel = JsonConvert.DeserializeObject<DownloadModel>(answersJson);
                     if (dlModel.results != null)
                     {
-                        foreach (var mm in dlModel.results)
+                        foreach (var entry in dlModel.results)
                         {
-                            mm.Parameter /= 100;
+                            entry.Parameter /= 100;
                         }
                     }
 
@@ -384,7 +384,7 @@ namespace SOLTENOR.Plugin.ResultDetail.NorroLix
                     {
                         ResultModel.ResultData.Remove("NorroLixAnswersDownloadedJson");
                     }
-                    ResultModel.ResultData.Add("NorroLixAnswersDownloadedJson", endpointJson);
+                    ResultModel.ResultData.Add("NorroLixAnswersDownloadedJson", answersJson);
                     ResultModel.ResultDataJson = JsonConvert.SerializeObject(ResultModel.ResultData);
                     var repo = Soltenor.ResolveFirst<IResultRepository<ApplicationResultModel>>();
                     await repo.UpdateAsync(ResultModel);
@@ -414,7 +414,7 @@ namespace SOLTENOR.Plugin.ResultDetail.NorroLix
             }
 
             
-            var resultInterpretation = (LateralFlowTestInterpretedResult)ResultModel;
+            var resultInterpretation = ResultModel;
 
             // An "invalid" first interpretation goes to the invalid-scan page instead, and no
             // upload happens.

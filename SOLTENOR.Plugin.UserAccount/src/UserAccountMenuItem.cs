@@ -16,9 +16,9 @@ namespace SOLTENOR.Plugin.UserAccount
             _baseUI = Soltenor.ResolveFirst<IBaseUI>();
             Title = Soltenor.Resolve<ILanguageProvider>().GetText("USER_ACCOUNT_MENU_ITEM");
 
-            if(Application.Current.Resources.TryGetValue("UserAccountPluginMenuImageStyle", out object eventStyle))
+            if(Application.Current.Resources.TryGetValue("UserAccountPluginMenuImageStyle", out object style))
             {
-                ImageStyle = (Style)eventStyle;
+                ImageStyle = (Style)style;
             }
 
             // The Detail region is replaced with a fresh NavigationPage each time, so the old

@@ -163,21 +163,21 @@ namespace SOLTENOR.Plugin.UserTypeManager
                 if (data.UserData.AvailableSites != null)
                 {
                     
-                    foreach (AvailableSite location in data.UserData.AvailableSites)
+                    foreach (AvailableSite site in data.UserData.AvailableSites)
                     {
 
                         // Only the site name is stored; the site ID is not copied into the
                         // location.
-                        BaseLocation l = new BaseLocation()
+                        BaseLocation location = new BaseLocation()
                         {
-                            Name = location.SiteName
+                            Name = site.SiteName
                         };
 
                         // The table name comes from the type name, so renaming BaseLocation
                         // changes the queried table. The site name is bound as a parameter.
                         string loc_query = "SELECT COUNT(*) FROM " + typeof(BaseLocation).Name + " WHERE Name = ? ";
 
-                        int count = await locations.ExecuteScalarAsync<int>(loc_query, new object[] { location.SiteName });
+                        int count = await locations.ExecuteScalarAsync<int>(loc_query, new object[] { site.SiteName });
 
                         // Sites are only added, never removed, and a name already present is
                         // skipped, so repeated downloads do not create duplicates. Duplicates
@@ -185,7 +185,7 @@ namespace SOLTENOR.Plugin.UserTypeManager
                         // next check.
                         if(count == 0)
                         {
-                            await locations.SaveAsync(l);
+                            await locations.SaveAsync(location);
                         }
 
                     }

@@ -166,7 +166,7 @@ namespace SOLTENOR.Plugin.ResultModelManager
         /// </summary>
         public async Task<List<ApplicationResultModel>> ExecuteQueryAsync(string sqlQuery, params object[] args)
         {
-            SepeateQueryModelArgs(ref sqlQuery, ref args);
+            SeparateQueryModelArgs(ref sqlQuery, ref args);
 
             var entities = SecureAttribute.Decrypted(await database.QueryAsync<ApplicationResultModel>(sqlQuery, args).ConfigureAwait(false));
 
@@ -175,7 +175,7 @@ namespace SOLTENOR.Plugin.ResultModelManager
 
         public async Task<int> ExecuteScalarAsync(string sqlQuery, params object[] args)
         {
-            SepeateQueryModelArgs(ref sqlQuery, ref args);
+            SeparateQueryModelArgs(ref sqlQuery, ref args);
 
             var entity = await database.ExecuteScalarAsync<int>(sqlQuery, args).ConfigureAwait(false);
 
@@ -293,7 +293,7 @@ namespace SOLTENOR.Plugin.ResultModelManager
         /// <summary>
         /// Rewrites the query and argument list together so placeholders stay aligned with values.
         /// </summary>
-        private void SepeateQueryModelArgs(ref string sqlQuery, ref object[] args)
+        private void SeparateQueryModelArgs(ref string sqlQuery, ref object[] args)
         {
             List<object> newArgs = new List<object>();
             int count = args.Length;
