@@ -69,12 +69,12 @@ namespace JalmeTix.Imaging.Android
             double[] dataY = baselineLinY.ToArray();
 
             // prepare the initial params for the optimisation
-            double[] position = new double[baselineOrder + 1];
-            int numParams = position.Length;
+            double[] parameters = new double[baselineOrder + 1];
+            int numParams = parameters.Length;
             for (int i = 0; i < numParams; i++)
             {
                 // All coefficients start at 1 as the initial guess for the native optimiser.
-                position[i] = 1.0;
+                parameters[i] = 1.0;
             }
             int numPointsX = dataX.Length;
             int numPointsY = dataY.Length;
@@ -89,7 +89,7 @@ namespace JalmeTix.Imaging.Android
 
             // pin the parameters (will get updated in final polish)
             IntPtr paramsPtr = _paramsBuffer.GetDirectBufferAddress();
-            Marshal.Copy(position, 0, paramsPtr, numParams);
+            Marshal.Copy(parameters, 0, paramsPtr, numParams);
 
             // pin the data to be processed
             IntPtr workingDataXPtr = _dataXBuffer.GetDirectBufferAddress();
@@ -101,30 +101,30 @@ namespace JalmeTix.Imaging.Android
             _lmNDK.FitBaseline(_paramsBuffer, _dataXBuffer, _dataYBuffer, numPointsX, baselineOrder);
 
             // move the values from the buffer that we pinned to an easily manipulated array
-            Marshal.Copy(paramsPtr, position, 0, numParams);
+            Marshal.Copy(paramsPtr, parameters, 0, numParams);
 
             // generate the final pseudo baseline model which will be directly subtracted from the input profile data
             int numPoints = profile.Length;
             float[] baseline = new float[numPoints];
-            LMFunction f = new PolynomialFunction(position);
+            LMFunction f = new PolynomialFunction(parameters);
             for (int i = 0; i < numPoints; i++)
             {
                 // The baseline is evaluated at sample indices 0..n-1, matching the x values used
                 // for the fit.
-                baseline[i] = (float)f.GetY((double)i, position);
+                baseline[i] = (float)f.GetY(i, parameters);
             }
 
             // calculate the mean squared error of the optimal fit
             double[] errors = new double[numPointsY];
-            double totalSD = 0f;
+            double sumSquaredErrors = 0f;
             for (int i = 0; i < numPointsY; i++)
             {
-                errors[i] = dataY[i] - f.GetY(dataX[i], position);
-                totalSD += errors[i] * errors[i];
+                errors[i] = dataY[i] - f.GetY(dataX[i], parameters);
+                sumSquaredErrors += errors[i] * errors[i];
             }
             // Averages over fitted points only. If no region contains samples, this divides by
             // zero and the result is NaN.
-            float mean_squared_error = (float)totalSD / numPointsY;
+            float mean_squared_error = (float)sumSquaredErrors / numPointsY;
 
             // return the baseline modelled fit
             BaselineFitResult result = new BaselineFitResult()
@@ -229,9 +229,9 @@ namespace JalmeTix.Imaging.Android
 			// Trim line: we are using directly the profiled stripped in the dalrebex trimmed.
 			// The summation controls in which is the lenght of the effective profile (see beginning of dalrebexCode)
 			int lengthNonTrimmedProfile = profileLength - (2 * trimSamples);
-			float[] inputGaussian = new float[lengthNonTrimmedProfile];
+			float[] trimmedProfile = new float[lengthNonTrimmedProfile];
 			for (int i = 0; i < lengthNonTrimmedProfile; i++)
-				inputGaussian[i] = profile[i + trimSamples];
+				trimmedProfile[i] = profile[i + trimSamples];
 
 			double gaussianPeakLocation = double.NaN;
             if (method == "window")
@@ -242,7 +242,7 @@ namespace JalmeTix.Imaging.Android
                 {
                     // Lines are darker than the background, so subtracting from 255 turns them
                     // into positive peaks that the fit can find.
-                    invertedSamples[i] = 255.0 - inputGaussian[i];
+                    invertedSamples[i] = 255.0 - trimmedProfile[i];
                 }
 
                 int windowLen = lengthNonTrimmedProfile / div;
@@ -288,7 +288,7 @@ namespace JalmeTix.Imaging.Android
                 if (fittedResultCount == 0)
                 {
                     Console.WriteLine("Gaussian Control peak - Could not find any gaussian peaks");
-                    result.FittedProfile = inputGaussian;
+                    result.FittedProfile = trimmedProfile;
                     return result;
                 }
 
@@ -311,7 +311,7 @@ namespace JalmeTix.Imaging.Android
                 if (maxResult.Parameters == null)
                 {
                     Console.WriteLine("Gaussian Control peak - Could not find control line peak");
-                    result.FittedProfile = inputGaussian;
+                    result.FittedProfile = trimmedProfile;
                     return result;
                 }
 
@@ -326,8 +326,8 @@ namespace JalmeTix.Imaging.Android
 
             // Keep Control line in the same position all the time (use the middle position of the prior ControlProfileRegion)
             int[] controlRegionIdx = dalrebexModel.StripInfoCollection[stripIdx].ControlProfileRegion[0];
-            int region = (controlRegionIdx[1] - controlRegionIdx[0]) / 2;      // (e.g. 40)
-            int controlLocation = controlRegionIdx[0] + region;                // (e.g. 255 + 115 + 40 = 255 + 155)
+            int halfRegionLength = (controlRegionIdx[1] - controlRegionIdx[0]) / 2;      // (e.g. 40)
+            int controlLocation = controlRegionIdx[0] + halfRegionLength;                // (e.g. 255 + 115 + 40 = 255 + 155)
             double diff = gaussianPeakLocation - controlLocation;
             // The shift is clamped to ±trimSamples. This keeps the resampling loop within
             // 0..profileLength and keeps the output length equal to the trimmed length.
@@ -371,23 +371,23 @@ namespace JalmeTix.Imaging.Android
             // of the coefficients that is close
             int numParams = 3;
             if (offset) { numParams = 4; }
-            double[] position = new double[numParams];
+            double[] parameters = new double[numParams];
 
             if (offset)
             {
-                position[0] = 1;
+                parameters[0] = 1;
                 // Starting the centre at the window middle keeps the optimiser near a peak inside
                 // the window. Integer division puts it at 20 for a length of 41.
-                position[1] = length / 2;
-                position[2] = 2;
+                parameters[1] = length / 2;
+                parameters[2] = 2;
                 // In offset mode the parameters are [amplitude, centre, width, offset].
-                position[3] = 30;
+                parameters[3] = 30;
             }
             else
             {
-                position[0] = 1;
-                position[1] = length / 2;
-                position[2] = 1;
+                parameters[0] = 1;
+                parameters[1] = length / 2;
+                parameters[2] = 1;
             }
 
             // Pin the data to be processed
@@ -400,13 +400,13 @@ namespace JalmeTix.Imaging.Android
             IntPtr workingSignalPtr = _signalBuffer.GetDirectBufferAddress();
             Marshal.Copy(signal, 0, workingSignalPtr, length);
             IntPtr workingParamsPtr = _paramsBuffer.GetDirectBufferAddress();
-            Marshal.Copy(position, 0, workingParamsPtr, numParams);
+            Marshal.Copy(parameters, 0, workingParamsPtr, numParams);
 
             // Call these functions to run the iterative minimisation in native code
             _lmNDK.FitGaussian(_signalBuffer, length, _paramsBuffer, numParams, offset);
 
             // Copy the values back into a managed array
-            Marshal.Copy(workingParamsPtr, position, 0, numParams);
+            Marshal.Copy(workingParamsPtr, parameters, 0, numParams);
 
             double[] residuals = new double[length];
             double sumSquaredResiduals = 0f;
@@ -417,11 +417,11 @@ namespace JalmeTix.Imaging.Android
                 {
                     // The exponent divides by (2σ)², not 2σ². Here the width parameter is read
                     // accordingly, and the residuals must match the model used by the native fit.
-                    residuals[i] = signal[i] - ((position[0] * Math.Exp(-Math.Pow(i - position[1], 2) / Math.Pow(2 * position[2], 2))) + position[3]);
+                    residuals[i] = signal[i] - ((parameters[0] * Math.Exp(-Math.Pow(i - parameters[1], 2) / Math.Pow(2 * parameters[2], 2))) + parameters[3]);
                 }
                 else
                 {
-                    residuals[i] = signal[i] - (position[0] * Math.Exp(-Math.Pow(i - position[1], 2) / Math.Pow(2 * position[2], 2)));
+                    residuals[i] = signal[i] - (parameters[0] * Math.Exp(-Math.Pow(i - parameters[1], 2) / Math.Pow(2 * parameters[2], 2)));
                 }
                 sumSquaredResiduals += residuals[i] * residuals[i];
             }
@@ -445,7 +445,7 @@ namespace JalmeTix.Imaging.Android
             // the minFitPerc check.
             float rSquared = 1f - (float)(sumSquaredResiduals / totalVariation);
 
-            gaussianResult.Parameters = position;
+            gaussianResult.Parameters = parameters;
             gaussianResult.RSquared = rSquared;
 
             return gaussianResult;

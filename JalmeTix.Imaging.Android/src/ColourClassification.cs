@@ -80,16 +80,14 @@ namespace JalmeTix.Imaging.Android
 
             // Get the mean LAB value (this in fact can be run just for control area)
             float[] labMean = new float[2];
-            int height, width;
-            height = width = 0;
-            // Only three-dimensional LAB data is indexed below; this value is not used.
-            int dim = labImage.Rank;
-            width = labImage.GetLength(0);   // columns
-            height = labImage.GetLength(1);  // rows
+            int cols, rows;
+            cols = rows = 0;
+            rows = labImage.GetLength(0);   // rows
+            cols = labImage.GetLength(1);   // columns
 
-            for (int r = 0; r < width; r++)
+            for (int r = 0; r < rows; r++)
             {
-                for (int c = 0; c < height; c++)
+                for (int c = 0; c < cols; c++)
                 {
                     // Only the a and b channels (1 and 2) are averaged, so lightness has no effect
                     // on the prediction.
@@ -98,28 +96,28 @@ namespace JalmeTix.Imaging.Android
                 }
             }
             // This averages over every pixel. With the fixed 28x28 resize, the divisor is 784.
-            labMean[0] /= (float)(width * height);
-            labMean[1] /= (float)(width * height);
+            labMean[0] /= (float)(rows * cols);
+            labMean[1] /= (float)(rows * cols);
 
             // Colour classification (classifier probabilities of (a,b))
             float[] classProb = _classifierList[0].PredictProbability(labMean);
             ClassProbability.Add(classProb);
 
-            string predictedNumber = null;
+            string prediction = null;
             // The comparison is strict, so a class whose probability equals _minProb does not
             // count. When no class passes, "-" is returned in place of a class name.
             bool anyCorrect = Array.Exists(classProb, element => element > _minProb);
             if (anyCorrect)
             {
                 int max_idx = _classifierList[0].GetMaxIdx(classProb);
-                predictedNumber = _classifierList[0].Classes[max_idx];
+                prediction = _classifierList[0].Classes[max_idx];
             }
             else
             {
                 Console.WriteLine("Can't predict number, max probability is lower than threshold");
-                predictedNumber = "-";
+                prediction = "-";
             }
-            return predictedNumber;
+            return prediction;
         }
 
 		/// <summary>
@@ -130,7 +128,7 @@ namespace JalmeTix.Imaging.Android
 		{
             int width = evrimexImage.Width;
             // Loop the areas and take image correspoding to the area 
-            List<string> predictedNumberList = new List<string>();
+            List<string> predictions = new List<string>();
 
             // Initialize list with value of classification probability prediction
             // for each area analysed in the colour classification.
@@ -166,13 +164,13 @@ namespace JalmeTix.Imaging.Android
                 int numSamplesCols = _dalrebexModel.SvtInfoCollection[indexArea].SamplesCols;
 
                 // Perform colour classification for each SVT strip associated neighborhood
-                string predictedNumber = GetColour(homography, width, emguImage.Data, corners, numSamplesRows, numSamplesCols, indexArea);
-                predictedNumberList.Add(predictedNumber);
+                string prediction = GetColour(homography, width, emguImage.Data, corners, numSamplesRows, numSamplesCols, indexArea);
+                predictions.Add(prediction);
             }
 
             // This counter only makes the debug image file names unique between calls.
             _saveCounter++;
-            return predictedNumberList;
+            return predictions;
         }
 
         /// <summary>
@@ -190,12 +188,12 @@ namespace JalmeTix.Imaging.Android
         /// </summary>
         private string GetColour(Matrix homography, int width, byte[,,] rgbArray, List<float[]> corners, int numSamplesRows, int numSamplesCols, int indexArea)
         {
-            string predictedNumber = null;
+            string prediction = null;
 
             // geometric transformation and pixel sampling
-            float[,,] svtLineNeighOutOneChannel;
+            float[,,] sampledArea;
                 
-            svtLineNeighOutOneChannel = _analyser.ExtractFullArea(rgbArray, homography, corners, numSamplesRows, numSamplesCols);
+            sampledArea = _analyser.ExtractFullArea(rgbArray, homography, corners, numSamplesRows, numSamplesCols);
 
             Image<Emgu.CV.Structure.Rgb, byte> strippedImage = new Image<Emgu.CV.Structure.Rgb, byte>(numSamplesCols, numSamplesRows);
             byte[,,] strippedImageData = strippedImage.Data;
@@ -208,7 +206,7 @@ namespace JalmeTix.Imaging.Android
                     {
                         // The cast to byte truncates the sampled values. This assumes they already
                         // lie within 0 to 255.
-                        strippedImageData[r, c, chan] = (byte)svtLineNeighOutOneChannel[r, c, chan];
+                        strippedImageData[r, c, chan] = (byte)sampledArea[r, c, chan];
                     }
                 }
             }
@@ -230,16 +228,16 @@ namespace JalmeTix.Imaging.Android
                 // area leaves zeros at the end; samples of a larger area past its end are dropped.
                 float[] inputVector = new float[3 * _size.Width * _size.Height];
                 int counter = 0;
-                for (int c = 0; c < dim1; c++)
+                for (int r = 0; r < dim1; r++)
                 {
-                    for (int r = 0; r < dim2; r++)
+                    for (int c = 0; c < dim2; c++)
                     {
                         for (int chan = 0; chan < numChannels; chan++)
                         {
                             // The vector is filled row by row, with the channels of each pixel
                             // interleaved (r0c0 R,G,B, then r0c1 ...).
                             if (counter + chan < inputVector.Length)
-                                inputVector[counter + chan] = strippedImage.Data[c, r, chan];
+                                inputVector[counter + chan] = strippedImage.Data[r, c, chan];
                         }
                         counter += numChannels;
                     }
@@ -250,7 +248,7 @@ namespace JalmeTix.Imaging.Android
                 float[] classRegValues = _classifierList[indexArea].PredictRegression(inputVector, numChannels);
                 // The median of the regression outputs is the reported value.
                 float classRegMedian = _analyser.GetMedian(classRegValues);
-                predictedNumber = classRegMedian.ToString();
+                prediction = classRegMedian.ToString();
             }
             else
             {
@@ -262,21 +260,21 @@ namespace JalmeTix.Imaging.Android
 
                 // Get the mean LAB value (this in fact can be run just for control area)
                 float[] labMean = new float[2];
-                int labHeight, labWidth;
-                labHeight = labWidth = 0;
-                labWidth = labImage.GetLength(0);   // columns
-                labHeight = labImage.GetLength(1);  // rows
+                int labCols, labRows;
+                labCols = labRows = 0;
+                labRows = labImage.GetLength(0);   // rows
+                labCols = labImage.GetLength(1);   // columns
 
-                for (int r = 0; r < labWidth; r++)
+                for (int r = 0; r < labRows; r++)
                 {
-                    for (int c = 0; c < labHeight; c++)
+                    for (int c = 0; c < labCols; c++)
                     {
                         labMean[0] += labImage[r, c, 1];
                         labMean[1] += labImage[r, c, 2];
                     }
                 }
-                labMean[0] /= (float)(labWidth * labHeight);
-                labMean[1] /= (float)(labWidth * labHeight);
+                labMean[0] /= (float)(labRows * labCols);
+                labMean[1] /= (float)(labRows * labCols);
 
                 // Run probabilistic classifier
                 // Get input vector save it in list
@@ -291,15 +289,15 @@ namespace JalmeTix.Imaging.Android
                 if (anyCorrect)
                 {
                     int max_idx = _classifierList[indexArea].GetMaxIdx(classProb);
-                    predictedNumber = _classifierList[indexArea].Classes[max_idx];
+                    prediction = _classifierList[indexArea].Classes[max_idx];
                 }
                 else
                 {
                     Console.WriteLine("Can't predict colour, maximum probability is lower than minimum probability threshold");
-                    predictedNumber = "-";
+                    prediction = "-";
                 }
             }
-            return predictedNumber;
+            return prediction;
         }
     }
 }

@@ -162,8 +162,8 @@ namespace JalmeTix.Imaging.Android
             if (Array.Exists(values, element => element > _minProb))
             {
                 //Find max probability
-                var issuesIdx = _classifier.GetMaxIdx(values);
-                prediction = _classifier.Classes[issuesIdx];
+                var bestClassIdx = _classifier.GetMaxIdx(values);
+                prediction = _classifier.Classes[bestClassIdx];
                 // The "empty" class is turned into a space, so that position stays one character
                 // wide in the joined string.
                 if (prediction == "empty")
@@ -198,8 +198,8 @@ namespace JalmeTix.Imaging.Android
             if (Array.Exists(values, element => element > _minProb))
             {
                 //Find max probability
-                var issuesIdx = _classifier.GetMaxIdx(values);
-                prediction = _classifier.Classes[issuesIdx];
+                var bestClassIdx = _classifier.GetMaxIdx(values);
+                prediction = _classifier.Classes[bestClassIdx];
                 if (prediction == "empty")
                 {
                     prediction = " ";
@@ -227,8 +227,7 @@ namespace JalmeTix.Imaging.Android
             float[,,] imageData = image.Data;
             float[] hy = new float[numRows * numCols];
             float[] hx = new float[numRows * numCols];
-            // filter is never read; the central differences below apply [-1, 0, 1] inline.
-            float[] filter = new float[] { -1, 0, 1 };//the [X i] component is iterator from -1 to 1
+            // The central differences below apply the filter [-1, 0, 1] inline.
             for (int i = 0; i < numRows; i++)
             {
                 for (int j = 0; j < numCols; j++)

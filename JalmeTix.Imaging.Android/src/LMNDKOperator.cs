@@ -230,16 +230,16 @@ namespace JalmeTix.Imaging.Android
             }
             // Mask, weights and model data are copied once here; later changes to the managed
             // arrays do not reach native code.
-            var address1 = _maskBuffer.GetDirectBufferAddress();
-            System.Runtime.InteropServices.Marshal.Copy(_mask, 0, address1, _mask.Length);
-            var address3 = _weightsBuffer.GetDirectBufferAddress();
-            System.Runtime.InteropServices.Marshal.Copy(_weights, 0, address3, _weights.Length);
-            var address4 = _modelProfilesBuffer.GetDirectBufferAddress();
-            System.Runtime.InteropServices.Marshal.Copy(_profileModel.BindingProfiles, 0, address4, _profileModel.BindingProfiles.Length);
-            var address5 = _modelValuesBuffer.GetDirectBufferAddress();
-            System.Runtime.InteropServices.Marshal.Copy(_profileModel.BindingValues, 0, address5, _profileModel.BindingValues.Length);
-            var address6 = _modelVariancesBuffer.GetDirectBufferAddress();
-            System.Runtime.InteropServices.Marshal.Copy(_profileModel.BindingVariances, 0, address6, _profileModel.BindingVariances.Length);
+            var maskAddress = _maskBuffer.GetDirectBufferAddress();
+            System.Runtime.InteropServices.Marshal.Copy(_mask, 0, maskAddress, _mask.Length);
+            var weightsAddress = _weightsBuffer.GetDirectBufferAddress();
+            System.Runtime.InteropServices.Marshal.Copy(_weights, 0, weightsAddress, _weights.Length);
+            var modelProfilesAddress = _modelProfilesBuffer.GetDirectBufferAddress();
+            System.Runtime.InteropServices.Marshal.Copy(_profileModel.BindingProfiles, 0, modelProfilesAddress, _profileModel.BindingProfiles.Length);
+            var modelValuesAddress = _modelValuesBuffer.GetDirectBufferAddress();
+            System.Runtime.InteropServices.Marshal.Copy(_profileModel.BindingValues, 0, modelValuesAddress, _profileModel.BindingValues.Length);
+            var modelVariancesAddress = _modelVariancesBuffer.GetDirectBufferAddress();
+            System.Runtime.InteropServices.Marshal.Copy(_profileModel.BindingVariances, 0, modelVariancesAddress, _profileModel.BindingVariances.Length);
 
 
             // This order matters: the session is initialised first, then the values, profiles and
@@ -258,10 +258,10 @@ namespace JalmeTix.Imaging.Android
                 {
                     throw new ArgumentException("LM NIO Buffer is not direct!");
                 }
-                var address10 = _fit0Buffer.GetDirectBufferAddress();
-                var address11 = _fit1Buffer.GetDirectBufferAddress();
-                System.Runtime.InteropServices.Marshal.Copy(_linearFit[0], 0, address10, _linearFit[0].Length);
-                System.Runtime.InteropServices.Marshal.Copy(_linearFit[1], 0, address11, _linearFit[1].Length);
+                var fit0Address = _fit0Buffer.GetDirectBufferAddress();
+                var fit1Address = _fit1Buffer.GetDirectBufferAddress();
+                System.Runtime.InteropServices.Marshal.Copy(_linearFit[0], 0, fit0Address, _linearFit[0].Length);
+                System.Runtime.InteropServices.Marshal.Copy(_linearFit[1], 0, fit1Address, _linearFit[1].Length);
                 _lmNDK.MFASetLinearModeFitData(_fit0Buffer, _fit1Buffer);
             }
         }
@@ -278,14 +278,14 @@ namespace JalmeTix.Imaging.Android
             {
                 throw new ArgumentException("LM NIO Buffer is not direct!");
             }
-            var address2 = _profileBuffer.GetDirectBufferAddress();
-            System.Runtime.InteropServices.Marshal.Copy(profile, 0, address2, _lenProfile);
-            var address3 = _paramsBuffer.GetDirectBufferAddress();
-            System.Runtime.InteropServices.Marshal.Copy(parameters, 0, address3, _numParams);
+            var profileAddress = _profileBuffer.GetDirectBufferAddress();
+            System.Runtime.InteropServices.Marshal.Copy(profile, 0, profileAddress, _lenProfile);
+            var paramsAddress = _paramsBuffer.GetDirectBufferAddress();
+            System.Runtime.InteropServices.Marshal.Copy(parameters, 0, paramsAddress, _numParams);
             // The shared buffers make concurrent calls on one instance overwrite each other.
-            bool convergeCase2 = _lmNDK.MFAIterate(_profileBuffer, _paramsBuffer);
+            bool converged = _lmNDK.MFAIterate(_profileBuffer, _paramsBuffer);
             System.Runtime.InteropServices.Marshal.Copy(_paramsBuffer.GetDirectBufferAddress(), parameters, 0, _numParams);
-            return convergeCase2;
+            return converged;
         }
 
         /// <summary>
@@ -298,8 +298,8 @@ namespace JalmeTix.Imaging.Android
             {
                 throw new ArgumentException("LM NIO Buffer is not direct!");
             }
-            var address2 = _paramsBuffer.GetDirectBufferAddress();
-            System.Runtime.InteropServices.Marshal.Copy(parameters, 0, address2, _numParams);
+            var paramsAddress = _paramsBuffer.GetDirectBufferAddress();
+            System.Runtime.InteropServices.Marshal.Copy(parameters, 0, paramsAddress, _numParams);
             _lmNDK.MFAInterpolateProfile(_paramsBuffer, _fitProfileBuffer, _fitErrorBuffer);
             System.Runtime.InteropServices.Marshal.Copy(_fitProfileBuffer.GetDirectBufferAddress(), _fitProfile, 0, _lenProfile);
             System.Runtime.InteropServices.Marshal.Copy(_fitErrorBuffer.GetDirectBufferAddress(), _fitError, 0, _lenProfile);

@@ -416,7 +416,7 @@ namespace JalmeTix.Imaging.Android
         {
             var numPoints = _numPointsModel;
 
-            var result = new double[3];
+            var homogeneousPoint = new double[3];
             float[] p;
             var bitmap = Bitmap.CreateBitmap(_currentBitmap.Width, _currentBitmap.Height, _currentBitmap.GetConfig());
             var canvas = new Canvas(bitmap);
@@ -431,10 +431,10 @@ namespace JalmeTix.Imaging.Android
             for (var i = 0; i < numPoints; i++)
             {
                 p = _model.PointCollection[i].Point;
-                result[0] = p[0]; result[1] = p[1]; result[2] = 1.0F;
+                homogeneousPoint[0] = p[0]; homogeneousPoint[1] = p[1]; homogeneousPoint[2] = 1.0F;
 
-                var transpPoint = new Matrix(result, 3);
-                var xformedPoint = OptimalH * transpPoint;
+                var pointVector = new Matrix(homogeneousPoint, 3);
+                var xformedPoint = OptimalH * pointVector;
                 // Dividing by the third coordinate turns the homogeneous point back into pixel
                 // coordinates.
                 D x = xformedPoint[0, 0] / xformedPoint[2, 0];
@@ -469,11 +469,11 @@ namespace JalmeTix.Imaging.Android
             return bitmap;
         }
 
-        private void PrintStatusToFile(string filepath, EResultDALREBEX isPMFfit, string statusPath)
+        private void PrintStatusToFile(string filepath, EResultDALREBEX fitResult, string statusPath)
         {
             using (var statusFile = File.AppendText(statusPath))
             {
-                var pass = isPMFfit == EResultDALREBEX.Fitted ? 1 : 0;
+                var pass = fitResult == EResultDALREBEX.Fitted ? 1 : 0;
                 // The file name is taken from the part after the last '/', so this expects
                 // Android-style paths.
                 var file = filepath.Split('/')[filepath.Split('/').Length - 1];

@@ -18,10 +18,10 @@ namespace SOLTENOR.PluginFramework.Base.Droid
         Context localContext;
         Android.Support.V7.Widget.Toolbar toolbar;
 
-        private float x1 { get; set; }
-        private float x2 { get; set; }
-        private float y1 { get; set; }
-        private float y2{ get; set; }
+        private float downX { get; set; }
+        private float moveX { get; set; }
+        private float downY { get; set; }
+        private float moveY{ get; set; }
 
         public ChoreographyUIStageCarouselRenderer(Context context) : base(context)
         {
@@ -37,8 +37,8 @@ namespace SOLTENOR.PluginFramework.Base.Droid
                     if (((ChoreographyUIStageCarouselPage)this.Element).EnableBackButtonOverride == true)
                     {
                         var mainActivity = localContext as Android.App.Activity;
-                        var iId = Resources.GetIdentifier("toolbar", "id", mainActivity.PackageName);
-                        toolbar = mainActivity.FindViewById<Android.Support.V7.Widget.Toolbar>(iId);
+                        var toolbarId = Resources.GetIdentifier("toolbar", "id", mainActivity.PackageName);
+                        toolbar = mainActivity.FindViewById<Android.Support.V7.Widget.Toolbar>(toolbarId);
                         if (toolbar != null)
                         {
                             toolbar.NavigationClick += BackButtonClicked;
@@ -71,27 +71,27 @@ namespace SOLTENOR.PluginFramework.Base.Droid
         {
                 base.OnGenericMotionEvent(e);
 
-            var xfCarouselLayout = this.Element as ChoreographyUIStageCarouselPage;
-            if (xfCarouselLayout != null)
+            var carouselPage = this.Element as ChoreographyUIStageCarouselPage;
+            if (carouselPage != null)
             {
-                if (xfCarouselLayout.SwipeDisabled == true)
+                if (carouselPage.SwipeDisabled == true)
                 {
                     if (e.ActionMasked == MotionEventActions.Down)
                     {
                         // The Down position is kept as the start point for every later event in
                         // the same gesture.
-                        x1 = e.GetX();
-                        y1 = e.GetY();
+                        downX = e.GetX();
+                        downY = e.GetY();
 
                         return base.DispatchTouchEvent(e);
                     }
                     else
                     {
-                        x2 = e.GetX();
-                        y2 = e.GetY();
+                        moveX = e.GetX();
+                        moveY = e.GetY();
 
-                        float dx = Math.Abs(x1 - x2);
-                        float dy = Math.Abs(y1 - y2);
+                        float dx = Math.Abs(downX - moveX);
+                        float dy = Math.Abs(downY - moveY);
 
                         // A move that is more horizontal than vertical is dropped, e.g. dx 40 and
                         // dy 10 returns false, so the carousel never pages; vertical moves and

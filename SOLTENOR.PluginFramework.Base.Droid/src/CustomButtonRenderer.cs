@@ -42,12 +42,12 @@ namespace SOLTENOR.PluginFramework.Base.Droid
             if (button == null)
                 return;
 
-            var shader = new PaintDrawable(button.BackgroundColor.ToAndroid());
+            var background = new PaintDrawable(button.BackgroundColor.ToAndroid());
             // The corner radius is multiplied by 4 for this background. A CornerRadius of 5 gives
             // 20.
-            shader.SetCornerRadius(button.CornerRadius * 4.0f);
+            background.SetCornerRadius(button.CornerRadius * 4.0f);
 
-            var rippleShader = new RippleDrawable(Android.Content.Res.ColorStateList.ValueOf(Android.Graphics.Color.LightGray), shader, null);
+            var rippleShader = new RippleDrawable(Android.Content.Res.ColorStateList.ValueOf(Android.Graphics.Color.LightGray), background, null);
             Control.SetBackground(rippleShader);
             // Removing the animator drops the default elevation shadow on press.
             Control.StateListAnimator = null;

@@ -29,19 +29,19 @@ namespace SOLTENOR.PluginFramework.Base.Droid
 
             base.OnElementChanged(e);
 
-            var args = e.NewElement as SOLTENORCustomButtonOld;
-            if (args == null)
+            var button = e.NewElement as SOLTENORCustomButtonOld;
+            if (button == null)
                 return;
 
             // CustomFontStyle holds the file name and extension under "Fonts/"; if the font fails
             // to load, this is logged and the default font is kept.
-            if (args.CustomFontStyle != null)
+            if (button.CustomFontStyle != null)
             {
                 TextView nativeButton = Control;
 
                 try
                 {
-                    Typeface newFont = Typeface.CreateFromAsset(context.Assets, "Fonts/" + args.CustomFontStyle[0] + args.CustomFontStyle[1]);
+                    Typeface newFont = Typeface.CreateFromAsset(context.Assets, "Fonts/" + button.CustomFontStyle[0] + button.CustomFontStyle[1]);
                     nativeButton.Typeface = newFont;
                 }
                 catch (System.Exception e1)
@@ -52,8 +52,8 @@ namespace SOLTENOR.PluginFramework.Base.Droid
 
             try
             {
-                StartColor = args.StartColor;
-                EndColor = args.EndColor;
+                StartColor = button.StartColor;
+                EndColor = button.EndColor;
             }
             catch (System.Exception)
             {
@@ -69,7 +69,7 @@ namespace SOLTENOR.PluginFramework.Base.Droid
             {
                 // The gradient spans the full width horizontally, and Mirror tiling repeats it
                 // reflected past the edges.
-                Android.Graphics.LinearGradient lgrad = new Android.Graphics.LinearGradient(
+                Android.Graphics.LinearGradient gradient = new Android.Graphics.LinearGradient(
                     0, 0, Width, 0,
                     StartColor.ToAndroid(),
                     EndColor.ToAndroid(),
@@ -79,7 +79,7 @@ namespace SOLTENOR.PluginFramework.Base.Droid
                 {
                     Dither = true
                 };
-                paint.SetShader(lgrad);
+                paint.SetShader(gradient);
 
                 canvas.DrawPaint(paint);
 
@@ -93,14 +93,14 @@ namespace SOLTENOR.PluginFramework.Base.Droid
         {
             // Applies only when the element is a SOLTENORCustomButton; corner radius and border
             // come from that element.
-            if (Element is SOLTENORCustomButton args)
+            if (Element is SOLTENORCustomButton button)
             {
-                int[] htmlColors = { args.StartColor.ToAndroid(), args.EndColor.ToAndroid() };
-                var gradientDrawable = new Android.Graphics.Drawables.GradientDrawable(Android.Graphics.Drawables.GradientDrawable.Orientation.LeftRight, htmlColors);
+                int[] gradientColors = { button.StartColor.ToAndroid(), button.EndColor.ToAndroid() };
+                var gradientDrawable = new Android.Graphics.Drawables.GradientDrawable(Android.Graphics.Drawables.GradientDrawable.Orientation.LeftRight, gradientColors);
                 gradientDrawable.SetGradientType(Android.Graphics.Drawables.GradientType.LinearGradient);
                 gradientDrawable.SetShape(Android.Graphics.Drawables.ShapeType.Rectangle);
-                gradientDrawable.SetCornerRadius(args.CornerRadius);
-                gradientDrawable.SetStroke((int)args.BorderWidth, args.BorderColor.ToAndroid());
+                gradientDrawable.SetCornerRadius(button.CornerRadius);
+                gradientDrawable.SetStroke((int)button.BorderWidth, button.BorderColor.ToAndroid());
                 Control.Background = gradientDrawable;
             }
         }

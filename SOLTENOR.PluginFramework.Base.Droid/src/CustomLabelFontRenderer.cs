@@ -28,20 +28,20 @@ namespace SOLTENOR.PluginFramework.Base.Droid
 
             // Only SOLTENORCustomLabel elements are customised; any other label keeps the stock
             // rendering.
-            var roundedLabel = e.NewElement as SOLTENORCustomLabel;
+            var customLabel = e.NewElement as SOLTENORCustomLabel;
 
-            if (roundedLabel != null)
+            if (customLabel != null)
             {
                 TextView label = Control;
 
-                if (roundedLabel.CustomFontStyle != null)
+                if (customLabel.CustomFontStyle != null)
                 {
                     try
                     {
                         // The font asset path is "Fonts/" followed by the first two elements of
                         // CustomFontStyle joined with no separator, so the style needs at least
                         // two elements.
-                        Typeface tf = Typeface.CreateFromAsset(context.Assets, "Fonts/" + roundedLabel.CustomFontStyle[0] + roundedLabel.CustomFontStyle[1]);
+                        Typeface tf = Typeface.CreateFromAsset(context.Assets, "Fonts/" + customLabel.CustomFontStyle[0] + customLabel.CustomFontStyle[1]);
                         label.Typeface = tf;
                     }
                     catch (System.Exception exc)
@@ -54,10 +54,10 @@ namespace SOLTENOR.PluginFramework.Base.Droid
 
                 // A MultiLineNumber of -1 means no line limit, so the control's default line
                 // settings are left alone.
-                if (Control != null && roundedLabel.MultiLineNumber != -1)
+                if (Control != null && customLabel.MultiLineNumber != -1)
                 {
                     Control.SetSingleLine(false);
-                    Control.SetMaxLines(roundedLabel.MultiLineNumber);
+                    Control.SetMaxLines(customLabel.MultiLineNumber);
                 }
             }
         }

@@ -26,17 +26,17 @@ namespace SOLTENOR.PluginFramework.Base.Droid
         {
             base.OnElementChanged(e);
 
-            var customDatePicker = e.NewElement as SOLTENORCustomPicker;
+            var customPicker = e.NewElement as SOLTENORCustomPicker;
 
             // Only SOLTENORCustomPicker elements are customised; the stock underline is kept
             // unless ShowUnderline is false.
-            if (customDatePicker != null && Control != null)
+            if (customPicker != null && Control != null)
             {
-                SetCustomFont(customDatePicker);
-                SetPlaceholderColor(customDatePicker);
-                SetIconSource(customDatePicker);
+                SetCustomFont(customPicker);
+                SetPlaceholderColor(customPicker);
+                SetIconSource(customPicker);
 
-                if (!customDatePicker.ShowUnderline)
+                if (!customPicker.ShowUnderline)
                     Control.SetBackgroundColor(Android.Graphics.Color.Transparent);
             }
         }
@@ -47,25 +47,25 @@ namespace SOLTENOR.PluginFramework.Base.Droid
 
             // The element is read from the renderer rather than from the sender, so these updates
             // apply to the picker this renderer currently shows.
-            var customDatePicker = this.Element as SOLTENORCustomPicker;
+            var customPicker = this.Element as SOLTENORCustomPicker;
 
-            if (customDatePicker != null && Control != null)
+            if (customPicker != null && Control != null)
             {
                 // Property names are matched as literal strings, so renaming a bindable property
                 // means updating the matching case here.
                 switch (e.PropertyName)
                 {
                     case "PlaceholderColor":
-                        SetPlaceholderColor(customDatePicker);
+                        SetPlaceholderColor(customPicker);
                         break;
                     case "CustomFont":
-                        SetCustomFont(customDatePicker);
+                        SetCustomFont(customPicker);
                         break;
                     case "IconSource":
-                        SetIconSource(customDatePicker);
+                        SetIconSource(customPicker);
                         break;
                     case "IsIconVisible":
-                        SetIconVisible(customDatePicker);
+                        SetIconVisible(customPicker);
                         break;
                 }
             }

@@ -43,7 +43,7 @@ namespace SOLTENOR.PluginFramework.Base.Droid
             
             page = GetContainingPage(e.NewElement);
 
-            var progressBar = new Android.Widget.ProgressBar(context, null, Android.Resource.Attribute.ProgressBarStyleHorizontal) { Progress = Convert.ToInt32(((Xamarin.Forms.ProgressBar)Element).Progress * 100) };
+            var progressBar = new Android.Widget.ProgressBar(context, null, Android.Resource.Attribute.ProgressBarStyleHorizontal) { Progress = Convert.ToInt32(Element.Progress * 100) };
             // SrcIn tints the progress drawable with ProgressColor while keeping its shape.
             progressBar.ProgressDrawable.SetColorFilter(Element.ProgressColor.ToAndroid(), Android.Graphics.PorterDuff.Mode.SrcIn);          
             
@@ -82,7 +82,7 @@ namespace SOLTENOR.PluginFramework.Base.Droid
             // creation.
             if (e.PropertyName != SOLTENORCustomProgressBar.ProgressColorProperty.PropertyName && e.PropertyName == Xamarin.Forms.ProgressBar.ProgressProperty.PropertyName)
             {
-                Control.Progress = Convert.ToInt32(((Xamarin.Forms.ProgressBar)Element).Progress * 100);
+                Control.Progress = Convert.ToInt32(Element.Progress * 100);
             }
         }
     }

@@ -29,22 +29,22 @@ namespace SOLTENOR.PluginFramework.Base.Droid
         {
             get
             {
-                var androidId = global::Android.OS.Build.Serial;
+                var deviceId = global::Android.OS.Build.Serial;
                 // The build serial is used first; when it is blank, "unknown" or "0", ANDROID_ID
                 // is tried instead, and if that fails too the serial value is returned as it is.
-                if (string.IsNullOrWhiteSpace(androidId) || androidId == "unknown" || androidId == "0")
+                if (string.IsNullOrWhiteSpace(deviceId) || deviceId == "unknown" || deviceId == "0")
                 {
                     try
                     {
                         // get ANDROID_ID
-                        androidId = Settings.Secure.GetString(global::Android.App.Application.Context.ContentResolver, Settings.Secure.AndroidId);
+                        deviceId = Settings.Secure.GetString(global::Android.App.Application.Context.ContentResolver, Settings.Secure.AndroidId);
                     }
                     catch (Exception ex)
                     {
                         Android.Util.Log.Warn("DeviceInfo", "Unable to get id: ", ex.ToString());
                     }
                 }
-                return androidId;
+                return deviceId;
             }
         }
 
@@ -52,15 +52,15 @@ namespace SOLTENOR.PluginFramework.Base.Droid
         {
             get
             {
-                var androidId = string.Empty;
+                var packagesConfig = string.Empty;
                 // Reads the "packages.config" asset on every access, so it throws if the asset is
                 // not bundled.
                 using (StreamReader streamReader = new StreamReader(global::Android.App.Application.Context.Assets.Open("packages.config")))
                 {
-                    androidId = streamReader.ReadToEnd();
+                    packagesConfig = streamReader.ReadToEnd();
                 }
 
-                return androidId;
+                return packagesConfig;
             }
         }
 
@@ -87,8 +87,6 @@ namespace SOLTENOR.PluginFramework.Base.Droid
 
         public void AlertNoise()
         {
-            var xfView = Xamarin.Forms.Forms.Context.ApplicationContext;
-
             Android.Net.Uri notification = RingtoneManager.GetDefaultUri(RingtoneType.Notification);
             Ringtone r = RingtoneManager.GetRingtone(Xamarin.Forms.Forms.Context.ApplicationContext, notification);
             r.Play();

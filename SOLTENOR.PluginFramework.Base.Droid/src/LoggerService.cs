@@ -44,18 +44,18 @@ namespace SOLTENOR.PluginFramework.Base.Droid
         TimeSpan _logDelay;
 
         public string LogFilePath => _logFilePath ??
-                                     (_logFilePath = GetFileUri(_eventLogFileName));
+                                     (_logFilePath = GetFilePath(_eventLogFileName));
 
         public string UnhandledExceptionFilePath => _unhandledExceptionFilePath ??
                                                     (_unhandledExceptionFilePath =
-                                                        GetFileUri(_unhandledExceptionFileName));
+                                                        GetFilePath(_unhandledExceptionFileName));
 
         public string SecureLogFilePath => _secureLogFilePath ??
-                                           (_secureLogFilePath = GetSecureFileUri(_eventLogFileName));
+                                           (_secureLogFilePath = GetSecureFilePath(_eventLogFileName));
 
         public string SecureUnhandledExceptionFilePath => _secureUnhandledExceptionFilePath ??
                                                           (_secureUnhandledExceptionFilePath =
-                                                              GetSecureFileUri(_unhandledExceptionFileName));
+                                                              GetSecureFilePath(_unhandledExceptionFileName));
 
         TimeSpan LogDelay
         {
@@ -271,7 +271,7 @@ namespace SOLTENOR.PluginFramework.Base.Droid
         /// These paths sit in the root of shared external storage, so writing them depends on the
         /// storage permission.
         /// </summary>
-        string GetFileUri(string filename)
+        string GetFilePath(string filename)
         {
 #pragma warning disable 618
             filename = filename + ".txt";
@@ -282,7 +282,7 @@ namespace SOLTENOR.PluginFramework.Base.Droid
         /// <summary>
         /// The Personal folder is the app's private files directory, which other apps cannot read.
         /// </summary>
-        string GetSecureFileUri(string filename)
+        string GetSecureFilePath(string filename)
         {
             filename = filename + ".txt";
             return Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.Personal), filename);

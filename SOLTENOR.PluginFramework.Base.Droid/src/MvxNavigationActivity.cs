@@ -35,7 +35,7 @@ namespace SOLTENOR.PluginFramework.Base.Droid
     public class MvxNavigationActivity : Xamarin.Forms.Platform.Android.FormsAppCompatActivity, IMvxPageNavigationProvider
     {
         private IBaseUI _baseUI;
-        private IResourceProxy _resProx;
+        private IResourceProxy _resourceProxy;
         private NavigationPage _navPage;
         private Plugin.Messenger.INDXMessenger _messenger;
 
@@ -58,7 +58,7 @@ namespace SOLTENOR.PluginFramework.Base.Droid
 
             _baseUI = Soltenor.ResolveFirst<IBaseUI>();
 
-            _resProx = Soltenor.ResolveFirst<IResourceProxy>();
+            _resourceProxy = Soltenor.ResolveFirst<IResourceProxy>();
 
             // assuming initalized from above
             Mvx.Resolve<IMvxPageNavigationHost>().NavigationProvider = this;
@@ -78,13 +78,13 @@ namespace SOLTENOR.PluginFramework.Base.Droid
             }
 
 
-            if (_resProx.GetResource<bool>("OverrideAndroidAccessibilityFontSetting", false))
+            if (_resourceProxy.GetResource<bool>("OverrideAndroidAccessibilityFontSetting", false))
                 InitFontScale();
 
-            bool blurScreen = _resProx.GetResource<bool>("HavePrivacyScreen", false);
+            bool privacyScreen = _resourceProxy.GetResource<bool>("HavePrivacyScreen", false);
 
             // FLAG_SECURE blocks screenshots and blanks the app preview in the recent-apps list.
-            if (blurScreen) this.Window.SetFlags(WindowManagerFlags.Secure, WindowManagerFlags.Secure);
+            if (privacyScreen) this.Window.SetFlags(WindowManagerFlags.Secure, WindowManagerFlags.Secure);
         }
 
         /// <summary>
@@ -138,10 +138,10 @@ namespace SOLTENOR.PluginFramework.Base.Droid
         protected override void OnStop()
         {
             base.OnStop();
-            var _logger = Soltenor.Resolve<ILoggerService>();
-            var _messenger = Soltenor.Resolve<Plugin.Messenger.INDXMessenger>();
-            _logger.Log(LogLevel.Trace, "Application Entered Background");
-            _messenger.Publish(new SOLTENORApplicationBackgroundMessage(this));
+            var logger = Soltenor.Resolve<ILoggerService>();
+            var messenger = Soltenor.Resolve<Plugin.Messenger.INDXMessenger>();
+            logger.Log(LogLevel.Trace, "Application Entered Background");
+            messenger.Publish(new SOLTENORApplicationBackgroundMessage(this));
         }
 
         public NavigationPage NavigationPage
@@ -152,10 +152,10 @@ namespace SOLTENOR.PluginFramework.Base.Droid
         protected override void OnStart()
         {
             base.OnStart();
-            var _logger = Soltenor.Resolve<ILoggerService>();
-            var _messenger = Soltenor.Resolve<Plugin.Messenger.INDXMessenger>();
-            _logger.Log(LogLevel.Trace, "Application Entered Foreground");
-            _messenger.Publish(new SOLTENORApplicationForegroundMessage(this));
+            var logger = Soltenor.Resolve<ILoggerService>();
+            var messenger = Soltenor.Resolve<Plugin.Messenger.INDXMessenger>();
+            logger.Log(LogLevel.Trace, "Application Entered Foreground");
+            messenger.Publish(new SOLTENORApplicationForegroundMessage(this));
             // Permissions are requested each time the activity starts.
             Soltenor.Resolve<IPermissionsService>().RequestPermissions();
         }
@@ -246,13 +246,13 @@ namespace SOLTENOR.PluginFramework.Base.Droid
         /// </summary>
         protected void CheckThirdPartyWrapper(Intent intent)
         {
-            string KEY = Soltenor.ResolveFirst<IResourceProxy>().GetResource("IncomingAndroidJSONExtra", "json");
+            string extraKey = Soltenor.ResolveFirst<IResourceProxy>().GetResource("IncomingAndroidJSONExtra", "json");
 
 
-            if (intent.Extras != null && intent.Extras.ContainsKey(KEY))
+            if (intent.Extras != null && intent.Extras.ContainsKey(extraKey))
             {
                 var wrapperSvc = Soltenor.Resolve<IThirdPartyWrapperHelperService>();
-                string data = intent.Extras.GetString(KEY);
+                string data = intent.Extras.GetString(extraKey);
 
                 if (wrapperSvc.ParseData(data))
                 {

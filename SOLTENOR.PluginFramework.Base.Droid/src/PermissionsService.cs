@@ -35,7 +35,7 @@ namespace SOLTENOR.PluginFramework.Base.Droid
         /// </summary>
         public bool RequestCameraPermission()
         {
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 var hasPermission = HasCameraPermission;
                 if (!hasPermission)
@@ -48,7 +48,7 @@ namespace SOLTENOR.PluginFramework.Base.Droid
 
         public bool RequestLocationPermission()
         {
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 var hasPermission = HasLocationPermission;
                 if (!hasPermission)
@@ -61,7 +61,7 @@ namespace SOLTENOR.PluginFramework.Base.Droid
 
         public bool RequestStoragePermission()
         {
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 var hasPermission = HasWriteStoragePermission;
                 if (!hasPermission)
@@ -74,7 +74,7 @@ namespace SOLTENOR.PluginFramework.Base.Droid
 
         public bool RequestCallPhonePermission()
         {
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 var hasPermission = HasPhonePermission;
                 if (!hasPermission)
@@ -87,7 +87,7 @@ namespace SOLTENOR.PluginFramework.Base.Droid
 
         public bool RequestSMSPermission()
         {
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 var hasPermission = HasSMSPermission;
                 if (!hasPermission)
@@ -104,7 +104,7 @@ namespace SOLTENOR.PluginFramework.Base.Droid
         /// </summary>
         public bool RequestSharePermission()
         {
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                var hasPermission = HasSMSPermission && HasWriteStoragePermission;
                var permissions = new[] { Manifest.Permission.SendSms, Manifest.Permission.WriteExternalStorage };
@@ -122,7 +122,7 @@ namespace SOLTENOR.PluginFramework.Base.Droid
         /// </summary>
         public void RequestPermissions()
         {
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 List<string> permissions = new List<string>();
                 if (!HasCameraPermission)

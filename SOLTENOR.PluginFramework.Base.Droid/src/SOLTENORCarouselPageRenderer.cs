@@ -16,10 +16,10 @@ namespace SOLTENOR.PluginFramework.Base.Droid
     {
         Context localContext;
 
-        float X1 { get; set; }
-        float X2 { get; set; }
-        float Y1 { get; set; }
-        float Y2 { get; set; }
+        float DownX { get; set; }
+        float MoveX { get; set; }
+        float DownY { get; set; }
+        float MoveY { get; set; }
 
         public SOLTENORCarouselPageRenderer(Context context) : base(context)
         {
@@ -39,27 +39,27 @@ namespace SOLTENOR.PluginFramework.Base.Droid
         {
             base.OnGenericMotionEvent(e);
 
-            var xfCarouselLayout = this.Element as SOLTENORCarouselPage;
-            if (xfCarouselLayout != null)
+            var carouselPage = this.Element as SOLTENORCarouselPage;
+            if (carouselPage != null)
             {
-                if (xfCarouselLayout.SwipeDisabled == true)
+                if (carouselPage.SwipeDisabled == true)
                 {
                     if (e.ActionMasked == MotionEventActions.Down)
                     {
                         // The Down point is kept as the start of the gesture for the comparisons
                         // below.
-                        X1 = e.GetX();
-                        Y1 = e.GetY();
+                        DownX = e.GetX();
+                        DownY = e.GetY();
 
                         return base.DispatchTouchEvent(e);
                     }
                     else
                     {
-                        X2 = e.GetX();
-                        Y2 = e.GetY();
+                        MoveX = e.GetX();
+                        MoveY = e.GetY();
 
-                        float dx = Math.Abs(X1 - X2);
-                        float dy = Math.Abs(Y1 - Y2);
+                        float dx = Math.Abs(DownX - MoveX);
+                        float dy = Math.Abs(DownY - MoveY);
 
                         // Horizontal-leaning moves are swallowed so the carousel cannot page, e.g.
                         // dx 40 and dy 10 returns false; vertical moves and ties are passed on.

@@ -21,21 +21,20 @@ namespace SOLTENOR.PluginFramework.Base.Droid
         public override void Draw(Android.Graphics.Canvas canvas)
         {
             var shape = (ShapeView)Element;
-            var innerRect = new Android.Graphics.Rect();
-            GetDrawingRect(innerRect);
-            // outerRect refers to the same Rect as innerRect, so Inset shrinks both. A 100 px wide
-            // view with stroke 4 gives width 92 and radius 46, and the stroke reaches 48, inside
-            // the bounds.
-            var outerRect = innerRect;
-            outerRect.Inset((int)shape.StrokeWidth, (int)shape.StrokeWidth);
+            var rect = new Android.Graphics.Rect();
+            GetDrawingRect(rect);
+            // Inset shrinks the drawing rect by the stroke width on each side. A 100 px wide view
+            // with stroke 4 gives width 92 and radius 46, and the stroke reaches 48, inside the
+            // bounds.
+            rect.Inset((int)shape.StrokeWidth, (int)shape.StrokeWidth);
             // The fill is drawn first and the same paint is then reused for the outline on top.
             // The radius uses width only, so height is ignored.
-            Paint p = new Paint { Color = shape.Color.ToAndroid(), AntiAlias = true };
-            canvas.DrawCircle(outerRect.ExactCenterX(), outerRect.ExactCenterY(), outerRect.Width() / 2f, p);
-            p.Color = shape.StrokeColor.ToAndroid();
-            p.StrokeWidth = (float)shape.StrokeWidth;
-            p.SetStyle(Paint.Style.Stroke); 
-            canvas.DrawCircle(outerRect.ExactCenterX(), outerRect.ExactCenterY(), outerRect.Width() / 2f, p);
+            Paint paint = new Paint { Color = shape.Color.ToAndroid(), AntiAlias = true };
+            canvas.DrawCircle(rect.ExactCenterX(), rect.ExactCenterY(), rect.Width() / 2f, paint);
+            paint.Color = shape.StrokeColor.ToAndroid();
+            paint.StrokeWidth = (float)shape.StrokeWidth;
+            paint.SetStyle(Paint.Style.Stroke); 
+            canvas.DrawCircle(rect.ExactCenterX(), rect.ExactCenterY(), rect.Width() / 2f, paint);
         }               
     }
 }

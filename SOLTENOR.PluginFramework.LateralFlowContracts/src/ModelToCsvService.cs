@@ -28,16 +28,15 @@ namespace SOLTENOR.PluginFramework.LateralFlowContracts
         {
 
             var builder = new StringBuilder();
-            var font = model.GetType();
+            var modelType = model.GetType();
             // DeclaredProperties leaves out inherited members, so base-class fields are skipped
             // for most types.
-            var properties = font.GetTypeInfo().DeclaredProperties.ToArray();
+            var properties = modelType.GetTypeInfo().DeclaredProperties.ToArray();
             var testResult = "LateralFlowTestResultDTO";
             // For LateralFlowTestResultDTO, GetProperties is used instead, so its PortalApiModel
             // base properties are included.
             if (model.GetType().Name.Equals(testResult))
             {
-                LateralFlowTestResultDTO res = new LateralFlowTestResultDTO();
                 properties = typeof(LateralFlowTestResultDTO).GetProperties().ToArray();
             }
             for (int i = 0; i < properties.Length; i++)

@@ -453,7 +453,7 @@ namespace JalmeTix.Imaging.Analysis
 				v[0] = init;
 				return v;
 			}
-			float h = ((float)(end - init)) / ((float) (nSamples - 1));
+			float h = (end - init) / ((float) (nSamples - 1));
 			for (int i = 0; i < nSamples; i++) {
 				v [i] = init + ((float)i) * h;
 			}

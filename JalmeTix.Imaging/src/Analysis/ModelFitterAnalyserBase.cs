@@ -262,10 +262,10 @@ namespace JalmeTix.Imaging.Analysis
 
 			// A two-coefficient polynomial fitted at each profile position, relating model values
 			// to the intensity at that position.
-			PolynomialFunction p = new PolynomialFunction (new double[2]);
-			double reset = 1E-30;
+			PolynomialFunction polynomial = new PolynomialFunction (new double[2]);
+			double minDeltaChi2 = 1E-30;
 			int maxIter = 100;
-			bool[] c = new bool[] { true, true};
+			bool[] isFree = new bool[] { true, true};
 
 			// ToArray implies Values holds floats; they are widened to double for the solver.
 			double[] x = ConvertToDouble (_profileModel.Values.ToArray ());
@@ -274,7 +274,7 @@ namespace JalmeTix.Imaging.Analysis
 				double[] y = SliceProfiles (i);
 				double[][] data = new double[][] { x, y};
 
-				LMA lma = new LMA (p, new double[] { 1, 1}, data, null, c, new Matrix (2, 2), reset, maxIter);
+				LMA lma = new LMA (polynomial, new double[] { 1, 1}, data, null, isFree, new Matrix (2, 2), minDeltaChi2, maxIter);
 				lma.Fit ();
 
 				parameters [0] [i] = lma.Parameters [0];

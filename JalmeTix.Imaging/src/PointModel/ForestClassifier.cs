@@ -83,7 +83,7 @@ namespace JalmeTix.Imaging.PointModel
             }
             for (int i = 0; i < classFrequency.Length; i++)
             {
-                classFrequency[i] = (float)classFrequency[i] / (float)treeCount;
+                classFrequency[i] = classFrequency[i] / (float)treeCount;
             }
             return classFrequency;
         }
@@ -125,7 +125,7 @@ namespace JalmeTix.Imaging.PointModel
 
                 }
                 // The prediction is the mean of the first leaf value over all trees.
-                predictedValue[i] = (float)(prediction / treeCount);
+                predictedValue[i] = prediction / treeCount;
             }
             return predictedValue;
         }

@@ -26,7 +26,7 @@ namespace JalmeTix.Imaging.PointModel
             _size = size;
             // The Huber threshold S is 15 and is fixed here. Distances below 15 pass through
             // linearly.
-            S = (double)15;
+            S = 15.0;
         }
 
         #endregion Constructor.
@@ -43,29 +43,29 @@ namespace JalmeTix.Imaging.PointModel
         /// <returns>Approximate pixel distance between the two images</returns>
         public double GetFunctionValue(float[] pArray, double[] parameters, int[] distMap)
         {
-            double resultFirst = 0; // variable to hold intermediate results
+            double mappedX = 0; // variable to hold intermediate results
             int resultIndex1 = 0; // array index pointing to pixel points x
             int resultIndex2 = 0; // array index pointing to pixel points y
             double pX = pArray[0];
-            double resultCandidate, resultCondidate2;
+            double resultCandidate, mappedY;
             double pY = pArray[1];
             // Same eight-parameter projective mapping as DistanceFunction, taking the template
             // point into image coordinates.
             double denominator = pX * parameters[6] + pY * parameters[7] + 1;
             double reciprocal = 1 / denominator; // Speeds up the computation by avoiding division.
-            resultFirst = (pX * parameters[0] + pY * parameters[1] + parameters[2])
+            mappedX = (pX * parameters[0] + pY * parameters[1] + parameters[2])
                            * reciprocal;
 
-            resultCondidate2 = (pX * parameters[3] + pY * parameters[4] + parameters[5])
+            mappedY = (pX * parameters[3] + pY * parameters[4] + parameters[5])
                                 * reciprocal;
 
             // Figure out which pixel this is and write back a value
-            resultIndex1 = (int)Math.Floor(resultFirst);
-            resultIndex2 = (int)Math.Floor(resultCondidate2);
+            resultIndex1 = (int)Math.Floor(mappedX);
+            resultIndex2 = (int)Math.Floor(mappedY);
 
             // Figure out in which pixel of the image matrix resides.
-            resultCandidate = resultFirst - resultIndex1;
-            resultCondidate2 = resultCondidate2 - resultIndex2;
+            resultCandidate = mappedX - resultIndex1;
+            mappedY = mappedY - resultIndex2;
 
             double retVal = 0.0;
 
@@ -78,10 +78,10 @@ namespace JalmeTix.Imaging.PointModel
                 // when the given repeat time, the fit does not align with the point of focus in
                 // the image.See line 212, pointModeling.cs.
 
-                retVal = distMap[resultIndex2 * _size.Width + resultIndex1] * (1 - resultCandidate) * (1 - resultCondidate2)
-                       + distMap[resultIndex2 * _size.Width + (resultIndex1 + 1)] * resultCandidate * (1 - resultCondidate2)
-                       + distMap[(resultIndex2 + 1) * _size.Width + resultIndex1] * (1 - resultCandidate) * resultCondidate2
-                       + distMap[(resultIndex2 + 1) * _size.Width + (resultIndex1 + 1)] * resultCandidate * resultCondidate2;
+                retVal = distMap[resultIndex2 * _size.Width + resultIndex1] * (1 - resultCandidate) * (1 - mappedY)
+                       + distMap[resultIndex2 * _size.Width + (resultIndex1 + 1)] * resultCandidate * (1 - mappedY)
+                       + distMap[(resultIndex2 + 1) * _size.Width + resultIndex1] * (1 - resultCandidate) * mappedY
+                       + distMap[(resultIndex2 + 1) * _size.Width + (resultIndex1 + 1)] * resultCandidate * mappedY;
 
                 // Apply the Huber function to the data.
                 if (Math.Abs(retVal) < S)
@@ -109,19 +109,19 @@ namespace JalmeTix.Imaging.PointModel
         {
             // Central-difference step of 1e-9. The residual changes only through sub-pixel
             // interpolation, which is piecewise linear, so the tiny step gives the local slope.
-            double result =
+            double delta =
             0.000000001; // have to make sure that the delta parameter is very small & we calculate & balance the pixel value.
                          // Note that the delta
-            double[] a_positive = new double[parameters.Length];
-            Array.Copy(parameters, a_positive, parameters.Length);
-            a_positive[paramIdx] = parameters[paramIdx] + result;
+            double[] shiftedParameters = new double[parameters.Length];
+            Array.Copy(parameters, shiftedParameters, parameters.Length);
+            shiftedParameters[paramIdx] = parameters[paramIdx] + delta;
 
-            double res_f = GetFunctionValue(pArray, a_positive, distMap);
+            double res_f = GetFunctionValue(pArray, shiftedParameters, distMap);
 
-            a_positive[paramIdx] = parameters[paramIdx] - result;
-            double res_b = GetFunctionValue(pArray, a_positive, distMap);
+            shiftedParameters[paramIdx] = parameters[paramIdx] - delta;
+            double res_b = GetFunctionValue(pArray, shiftedParameters, distMap);
 
-            return (res_f - res_b) / (2.0000000000 * result);
+            return (res_f - res_b) / (2.0000000000 * delta);
         }
 
         #endregion Methods

@@ -552,12 +552,12 @@ namespace JalmeTix.Imaging.PointModel
                 // Interchange columns and rows not to get zero on diagonal.
                 if (irow != icol)
                 {
-                    for (int seb = 0; seb < n; seb++)
+                    for (int col = 0; col < n; col++)
 
                     {
-                        dummy = _metricI[irow][seb];
-                        _metricI[irow][seb] = _metricI[icol][seb];
-                        _metricI[icol][seb] = dummy;
+                        dummy = _metricI[irow][col];
+                        _metricI[irow][col] = _metricI[icol][col];
+                        _metricI[icol][col] = dummy;
                     }
                 }
 
@@ -579,16 +579,16 @@ namespace JalmeTix.Imaging.PointModel
                     _metricI[icol][l] *= pivinv;
                 }
 
-                for (int goose = 0; goose < n; goose++)
+                for (int row = 0; row < n; row++)
                 {
-                    if (goose != icol) // Reduce the rows.
+                    if (row != icol) // Reduce the rows.
                     {
-                        dummy = _metricI[goose][icol];
+                        dummy = _metricI[row][icol];
                         // The slot is zeroed first for the same reason, so the subtraction leaves
                         // -dummy/pivot there, which is the inverse entry.
-                        _metricI[goose][icol] = 0.0;
+                        _metricI[row][icol] = 0.0;
                         for (int l = 0; l < n; l++)
-                            _metricI[goose][l] -= _metricI[icol][l] * dummy;
+                            _metricI[row][l] -= _metricI[icol][l] * dummy;
                     }
                 }
             } // The main loop and end quit time... EXIT!
@@ -600,11 +600,11 @@ namespace JalmeTix.Imaging.PointModel
                 // which recovers the inverse of the unpermuted matrix.
                 if (indxr[k] != indxc[k])
                 {
-                    for (int matrox = 0; matrox < n; matrox++)
+                    for (int row = 0; row < n; row++)
                     {
-                        double temp = _metricI[matrox][indxr[k]];
-                        _metricI[matrox][indxr[k]] = _metricI[matrox][indxc[k]];
-                        _metricI[matrox][indxc[k]] = temp;
+                        double temp = _metricI[row][indxr[k]];
+                        _metricI[row][indxr[k]] = _metricI[row][indxc[k]];
+                        _metricI[row][indxc[k]] = temp;
                     }
                 }
             }

@@ -89,15 +89,15 @@ namespace JalmeTix.Imaging.PointModel
             {
                 // Every field has to pass its check. Method must be non-null and the upper search
                 // limit has to be positive.
-                bool foo = Trim >= 0,
-                      bar = DivProfile >= 1,
-                      quu = StepSearch >= 1,
-                      kaz = SearchLimits.Length == 2,
-                      kazz = SearchLimits[1] > 0 && SearchLimits[1] != int.MaxValue && SearchLimits[0] != int.MinValue,
-                      farr = MinFitPerc >= 0,
-                      baz = Method != null;
+                bool trimSet = Trim >= 0,
+                      divProfileSet = DivProfile >= 1,
+                      stepSearchSet = StepSearch >= 1,
+                      hasTwoLimits = SearchLimits.Length == 2,
+                      limitsSet = SearchLimits[1] > 0 && SearchLimits[1] != int.MaxValue && SearchLimits[0] != int.MinValue,
+                      minFitPercSet = MinFitPerc >= 0,
+                      methodSet = Method != null;
 
-                if (!foo || !bar || !quu || !kazz || !kaz || !farr || !baz)
+                if (!trimSet || !divProfileSet || !stepSearchSet || !limitsSet || !hasTwoLimits || !minFitPercSet || !methodSet)
                 {
                     return false;
                 }

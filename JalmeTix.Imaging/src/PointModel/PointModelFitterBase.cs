@@ -268,7 +268,6 @@ namespace JalmeTix.Imaging.PointModel
 			if (_resFitted != EResultDALREBEX.ENoFit)
 			{
 				optimalH = OptimalH;
-				var closestEdges = ClosestEdges;
 				numInliers = NumInliers;
 				meanSquaredError = MeanSquaredError;
 			}
@@ -359,8 +358,6 @@ namespace JalmeTix.Imaging.PointModel
 				if (_resFitted != EResultDALREBEX.ENoFit)
 				{
 					optimalH = OptimalH;					
-					var closestEdges = ClosestEdges;
-					var numInliers = NumInliers;
 					meanSquaredError = MeanSquaredError;
 				}
 				_stopwatch.Stop();
@@ -371,10 +368,10 @@ namespace JalmeTix.Imaging.PointModel
 				// Takes the text after the last '/' up to the first '.', e.g. "a/b/img01.png"
 				// gives "img01", so pathResultDataset must end with a separator.
 				string filename = imgFiles[i].Split('/')[imgFiles[i].Split('/').Length - 1].Split('.')[0];
-				string mask = _selectionResultsDataset + filename + "-out.png";
+				string outputImageFilename = _selectionResultsDataset + filename + "-out.png";
 				_stopwatch.Start();
 				datasetResults[i] = new DatasetDALREBEXResult { ImageName = imgFiles[i], ResultDALREBEX = _resFitted };
-				SaveOutputData(imgFiles[i], _resFitted, pathStatusFile, mask);
+				SaveOutputData(imgFiles[i], _resFitted, pathStatusFile, outputImageFilename);
 				if (optimalH != null)
 				{
 					_T = optimalH.Copy();
@@ -382,7 +379,7 @@ namespace JalmeTix.Imaging.PointModel
 
 					if (_logger != null)
 						_logger.Log(ToString(), "Fit successful. Num Inliers = " + NumInliers + " MeanSquaredError = " + MeanSquaredError);
-					SaveResultImage(true, mask);
+					SaveResultImage(true, outputImageFilename);
 				}
 				else
 				{
@@ -391,7 +388,7 @@ namespace JalmeTix.Imaging.PointModel
 
 					if (_logger != null)
 						_logger.Log(ToString(), "Fit unsuccessful.");
-					SaveResultImage(false, mask);
+					SaveResultImage(false, outputImageFilename);
 				}
 				_stopwatch.Stop();
 				if (_logger != null)
@@ -539,21 +536,21 @@ namespace JalmeTix.Imaging.PointModel
 					var isGoodP1 = IsInlier(p1, normTransformed);
 					var isGoodP2 = IsInlier(p2, normTransformed);
 
-					float probP1 = 0;
-					float probP2 = 0;
+					float cosP1 = 0;
+					float cosP2 = 0;
 
 					if (isGoodP1.Key || isGoodP2.Key)
 					{
 						InlierState.Add(1);
 						if (isGoodP1.Key)
 						{
-							probP1 = isGoodP1.Value;
+							cosP1 = isGoodP1.Value;
 							if(isGoodP2.Key)
 							{
-								probP2 = isGoodP2.Value;
+								cosP2 = isGoodP2.Value;
 								// When both candidates qualify, the one better aligned with the
 								// normal wins; on a tie p1 is kept.
-								if (probP1 < probP2)
+								if (cosP1 < cosP2)
 								{
 									ClosestEdges.Add(p2);
 								}
@@ -646,17 +643,17 @@ namespace JalmeTix.Imaging.PointModel
 					float dImagey = _gradY[point.Y * _size.Width + point.X];
 					// A zero gradient gives a NaN cosine, and the comparison below is then false,
 					// so the point is rejected.
-					float cosTeta = (norm.X * dImagex + norm.Y * dImagey) / (float)(Math.Sqrt(dImagex * dImagex + dImagey * dImagey) * Math.Sqrt(norm.X * norm.X + norm.Y * norm.Y));
+					float cosTheta = (norm.X * dImagex + norm.Y * dImagey) / (float)(Math.Sqrt(dImagex * dImagex + dImagey * dImagey) * Math.Sqrt(norm.X * norm.X + norm.Y * norm.Y));
 
 					// Math.Abs accepts either gradient polarity. _maxNormError is in radians, e.g.
 					// 0.5236 requires |cos| >= 0.866.
-					if (Math.Abs(cosTeta) >= Math.Cos(_maxNormError))
+					if (Math.Abs(cosTheta) >= Math.Cos(_maxNormError))
 					{
-						return new KeyValuePair<bool, float>(true, Math.Abs(cosTeta));
+						return new KeyValuePair<bool, float>(true, Math.Abs(cosTheta));
 					}
 					else
 					{
-						return new KeyValuePair<bool, float>(false, Math.Abs(cosTeta));
+						return new KeyValuePair<bool, float>(false, Math.Abs(cosTheta));
 					}
 				}
 				else

@@ -11,12 +11,12 @@ namespace SOLTENOR.PluginFramework.BaseContracts
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            var proertyName = (string)parameter;
+            var propertyName = (string)parameter;
             // The cast throws if the value is not a T.
             var instance = (T)value;
             object output;
             // An unknown property name gives null here, and GetValue then throws.
-            var property = typeof(T).GetRuntimeProperty(proertyName);
+            var property = typeof(T).GetRuntimeProperty(propertyName);
             output = property.GetValue(value);
             return output;
         }
