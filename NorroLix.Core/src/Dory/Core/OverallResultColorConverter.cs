@@ -18,7 +18,7 @@ namespace Dory.Core
         {
             var interpretationList = (IList)value;
 
-            string classificationAsNegative = "Negative";
+            string overallClassification = "Negative";
 
             // An empty list leaves white.
             var colour = Color.White;
@@ -27,9 +27,9 @@ namespace Dory.Core
                 // The colour is taken before the check, so when every item is Negative the last
                 // item's colour is kept.
                 colour = interpretation.BindableColour;
-                if (interpretation.Classification != classificationAsNegative)
+                if (interpretation.Classification != overallClassification)
                 {
-                    classificationAsNegative = interpretation.Classification;
+                    overallClassification = interpretation.Classification;
                     break;
                 }
             }

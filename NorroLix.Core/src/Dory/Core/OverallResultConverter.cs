@@ -21,13 +21,13 @@ namespace Dory.Core
 
             // This stays "Negative" when the list is empty or every item is Negative, giving the
             // key "Negative_OVERALL".
-            string classificationAsNegative = "Negative";
+            string overallClassification = "Negative";
 
             foreach (LateralFlowInterpretation interpretation in interpretationList)
             {
-                if (interpretation.Classification != classificationAsNegative)
+                if (interpretation.Classification != overallClassification)
                 {
-                    classificationAsNegative = interpretation.Classification;
+                    overallClassification = interpretation.Classification;
                     break;
                 }
             }
@@ -35,7 +35,7 @@ namespace Dory.Core
             var language = Soltenor.Resolve<ILanguageProvider>();
             // Example: the classifications [Negative, Invalid, Positive] give the key
             // "Invalid_OVERALL", because the scan stops at the first non-Negative item.
-            var text = language.GetText($"{classificationAsNegative}_OVERALL");
+            var text = language.GetText($"{overallClassification}_OVERALL");
 
             return text;
         }

@@ -90,7 +90,7 @@ namespace NorroLix.Core
         /// </summary>
         public string GetRegionName()
         {
-            return "Detail";
+            return RegionConstants.Detail;
         }
 	}
 }

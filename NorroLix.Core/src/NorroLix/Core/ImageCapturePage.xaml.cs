@@ -138,7 +138,7 @@ namespace NorroLix.Core
         /// <returns>The name of the attach point.</returns>
         public string GetRegionName()
         {
-            return "Detail";
+            return RegionConstants.Detail;
         }
 
         protected override bool OnBackButtonPressed()
@@ -202,12 +202,12 @@ namespace NorroLix.Core
                 // asp * height. When that is wider than the parent, it shifts left by half the
                 // overflow to stay centred. For example, with a parent 400 wide and 600 high and
                 // asp 1.0, the width is 600 and x is -100.
-                var parent_W = parent.Width;
-                var parent_H = asp * parent.Height;
-                if (parent_H <= parent_W)
+                var parentWidth = parent.Width;
+                var previewWidth = asp * parent.Height;
+                if (previewWidth <= parentWidth)
                     return 0;
                 else
-                    return ((parent_H - parent_W) / 2) * -1;
+                    return ((previewWidth - parentWidth) / 2) * -1;
             }),
             yConstraint: Constraint.Constant(0),
             widthConstraint: Constraint.RelativeToParent((l) => { return asp * l.Height; }),

@@ -109,7 +109,7 @@ namespace NorroLix.Core
                         HeightRequest = heightRequest,
                         WidthRequest = widthRequest,
                         BorderWidth = borderWidth,
-                        BorderRadius = Convert.ToInt32(borderRadius),
+                        BorderRadius = borderRadius,
                         BorderColor = Color.Gray,
                         BackgroundColor = Color.White
                     };
@@ -122,7 +122,7 @@ namespace NorroLix.Core
                         HeightRequest = heightRequest,
                         WidthRequest = widthRequest,
                         BorderWidth = borderWidth,
-                        BorderRadius = Convert.ToInt32(borderRadius),
+                        BorderRadius = borderRadius,
                         BorderColor = Color.Gray,
                         BackgroundColor = Color.Gray
                     };
@@ -170,7 +170,7 @@ namespace NorroLix.Core
         /// <inheritdoc/>
         public string GetRegionName()
         {
-            return "Detail";
+            return RegionConstants.Detail;
         }
     }
 }

@@ -34,7 +34,7 @@ namespace NorroLix.Core
         public string GetRegionName()
         {
             // The page is injected into the "Detail" region of the master-detail layout.
-            return "Detail"; // Main
+            return RegionConstants.Detail; // Main
         }
 
         /// <summary>

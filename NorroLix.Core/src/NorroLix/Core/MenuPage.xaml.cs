@@ -41,7 +41,7 @@ namespace NorroLix.Core
             var viewModel = (BindingContext as MenuViewModel);
             // This is the number of menu items shown in the top list, counted from the start of
             // MenuItems.
-            var dashButtonOnTop = Soltenor.ResolveFirst<IResourceProxy>().GetResource<int>("NorroLixMenuItemsOnTop");
+            var menuItemsOnTop = Soltenor.ResolveFirst<IResourceProxy>().GetResource<int>("NorroLixMenuItemsOnTop");
 
             var items = viewModel.MenuItems;
             var onTop = new List<IMenuItem>();
@@ -53,7 +53,7 @@ namespace NorroLix.Core
                 // Items with an index below the configured count go to the top list. For example,
                 // with a count of 2 and 5 items, indexes 0 and 1 go on top and 2 to 4 go below. A
                 // count of 0 or less puts every item in the bottom list.
-                if (counter <= dashButtonOnTop-1)
+                if (counter <= menuItemsOnTop-1)
                 {
                     onTop.Add(items[counter]);
 

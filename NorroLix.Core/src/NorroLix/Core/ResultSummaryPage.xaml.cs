@@ -19,13 +19,13 @@ namespace NorroLix.Core
         void Handle_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             // Get Item
-            var button = (sender as ListView).SelectedItem as DetailedResult;
+            var selectedResult = (sender as ListView).SelectedItem as DetailedResult;
             // Only the first tap opens the extended detail, until the page appears again.
             if (extendedDetailOpen.Equals(false))
             {
                 extendedDetailOpen = true;
                 var viewModel = (BindingContext as ResultSummaryViewModel);
-                viewModel.ExtendedAction(button);
+                viewModel.ExtendedAction(selectedResult);
             }
         }
         /// <summary>
@@ -48,7 +48,7 @@ namespace NorroLix.Core
         /// <returns>Region Name</returns>
         public string GetRegionName()
         {
-            return "Detail"; // Main
+            return RegionConstants.Detail; // Main
         }
         protected override void OnAppearing()
         {

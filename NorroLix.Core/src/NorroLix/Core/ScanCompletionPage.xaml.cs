@@ -37,7 +37,7 @@ namespace NorroLix.Core
         /// <returns>Region Name</returns>
         public string GetRegionName()
         {
-            return "Detail"; // Main
+            return RegionConstants.Detail; // Main
         }
 
         /// <summary>

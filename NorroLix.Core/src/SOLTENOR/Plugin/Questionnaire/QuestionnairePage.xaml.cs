@@ -136,7 +136,7 @@ namespace SOLTENOR.Plugin.Questionnaire
 
         public string GetRegionName()
         {
-            return "Detail";
+            return RegionConstants.Detail;
         }
 
         protected override bool OnBackButtonPressed()

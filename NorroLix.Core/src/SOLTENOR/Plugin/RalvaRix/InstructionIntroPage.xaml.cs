@@ -25,7 +25,7 @@ namespace SOLTENOR.Plugin.RalvaRix
 
         public string GetRegionName()
         {
-            return "Detail";
+            return RegionConstants.Detail;
         }
 
         /// <summary>Back is the flow's: the controller returns to the dashboard from this first stage.</summary>

@@ -20,7 +20,7 @@ namespace SOLTENOR.Plugin.RalvaRix
 
         public string GetRegionName()
         {
-            return "Detail";
+            return RegionConstants.Detail;
         }
 
         protected override bool OnBackButtonPressed()

@@ -21,7 +21,7 @@ namespace SOLTENOR.Plugin.RalvaRix
 
         public string GetRegionName()
         {
-            return "Detail";
+            return RegionConstants.Detail;
         }
 
         protected override bool OnBackButtonPressed()
