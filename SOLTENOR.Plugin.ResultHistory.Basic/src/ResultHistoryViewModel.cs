@@ -496,29 +496,14 @@ namespace SOLTENOR.Plugin.ResultHistory.Basic
 
                     if (prop != null)
                     {
-                        object Output = prop.GetValue(newModel);
-
-                        if (prop.PropertyType.Equals(typeof(DateTime)))
-                        {
-                            // Dates are reduced to their short date text, so all
-                            // results from the same day appear as one filter value. The exact text
-                            // depends on the current culture's date format.
-                            Output = ((DateTime)Output).ToShortDateString();
-                        }
-
-                        if (prop.Name == "Interpretations")
-                        {
-                            // For Interpretations only the Classification of the first entry is
-                            // used as the filter value. An empty or missing collection gives no value.
-                            Output = (Output as ObservableCollection<LateralFlowInterpretation>)?.FirstOrDefault()?.Classification;
-                        }
+                        string Output = FilterText(prop, prop.GetValue(newModel));
 
                         // Values are added only once, so each distinct value shows a single time
                         // in the picker. Entries are added to the existing list and never removed
                         // here.
-                        if (Output != null && !_filterFieldList.Contains(Output.ToString()))
+                        if (Output != null && !_filterFieldList.Contains(Output))
                         {
-                            _filterFieldList.Add(Output.ToString());
+                            _filterFieldList.Add(Output);
                         }
                     }
 
@@ -539,6 +524,21 @@ namespace SOLTENOR.Plugin.ResultHistory.Basic
                 ResultList.Add(new ResultHistoryListItem(Result));
             }
             return ResultList;
+        }
+
+        /// <summary>
+        /// A result's text under a filter: a date by its short date text, so all results from the
+        /// same day are one value (in the current culture's date format); Interpretations by the
+        /// Classification of its first entry, none for an empty or missing collection; any other
+        /// value by ToString().
+        /// </summary>
+        private static string FilterText(PropertyInfo property, object value)
+        {
+            if (property.PropertyType.Equals(typeof(DateTime)))
+                return ((DateTime)value).ToShortDateString();
+            if (property.Name == "Interpretations")
+                return (value as ObservableCollection<LateralFlowInterpretation>)?.FirstOrDefault()?.Classification;
+            return value?.ToString();
         }
 
         private static object GetJsonSortValue<T>(string json, PropertyInfo property) where T : class
@@ -579,32 +579,17 @@ namespace SOLTENOR.Plugin.ResultHistory.Basic
                     FilteredResults.Clear();
                     foreach (var result in Results)
                     {
-                        ApplicationResultModel newModel = new ApplicationResultModel();
-                        newModel = result;
+                        ApplicationResultModel newModel = result;
                         PropertyInfo filterProperty = typeof(ApplicationResultModel).GetProperty(selectedFilter.ResultField);
                         var value = filterProperty?.GetValue(newModel);
 
                         if (filterProperty != null && value != null)
                         {
-                            object Output = value;
+                            // The same text that GetFilterFields put into FilterFieldList, so the two
+                            // compare like with like.
+                            string Output = FilterText(filterProperty, value);
 
-                            if (filterProperty.PropertyType.Equals(typeof(DateTime)))
-                            {
-                                // Dates are compared by their short date text.
-                                // That must match the text GetFilterFields put into
-                                // FilterFieldList, or nothing will equal fieldText.
-                                Output = ((DateTime)Output).ToShortDateString();
-                            }
-
-                            if (filterProperty.Name == "Interpretations")
-                            {
-                                // The Interpretations value is reduced to its first entry's
-                                // Classification, in the same way as in GetFilterFields, so the
-                                // two lists compare like with like.
-                                Output = (Output as ObservableCollection<LateralFlowInterpretation>)?.FirstOrDefault()?.Classification;
-                            }
-
-                            if (Output != null && Output.ToString().Equals(fieldText))
+                            if (Output != null && Output.Equals(fieldText))
                             {
                                 FilteredResults.Add(new ResultHistoryListItem(result));
                             }
