@@ -38,6 +38,15 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
             ResultHandler = new GenericFactory().Create<IResultHandler>("SOLTENOR.Plugin.LateralFlowResultHandler.LateralFlowResultHandler");
 
             //Set LFT strip images and interpretations
+            FillStripDetail();
+        }
+
+        /// <summary>
+        /// Fills StripDetail from Result: one entry per strip, or none, with the section hidden, when
+        /// the result has no strip list.
+        /// </summary>
+        void FillStripDetail()
+        {
             LateralFlowTestResult lftResult = Result;
 
             // With no strip list the strip detail section is hidden and StripDetail stays empty.
@@ -79,21 +88,7 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
             {
                 Result = ResultHandler.MultiResult[ResultNumber];
                 StripDetail.Clear();
-                LateralFlowTestResult lftResult = Result;
-                StripDetailVisible = lftResult.TestStrips != null;
-                if (lftResult.TestStrips != null)
-                {
-                    LateralFlowTestInterpretedResult intResult = Result;
-                    for (int stripNumber = 0; stripNumber < lftResult.TestStrips.Count; stripNumber++)
-                    {
-                        StripDetail.Add(new StripInterpretation
-                        {
-                            Base64Img = lftResult.TestStrips[stripNumber].StripImageBase64,
-                            Interpretation = intResult.Interpretations[stripNumber],
-                            TestType = intResult.Interpretations[stripNumber].Name
-                        });
-                    }
-                }
+                FillStripDetail();
             }
         }
 
