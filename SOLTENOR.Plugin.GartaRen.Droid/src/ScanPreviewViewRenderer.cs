@@ -40,7 +40,6 @@ namespace SOLTENOR.Plugin.GartaRen.Droid
 		{
 			Logger.Print("PreviewRenderer: CaptureImage called");
             _captureImageCallback = callback;
-            _captureRequestCount++;
             if (_camera != null)
             {
                 _camera.SetPreviewCallback(this);
@@ -329,10 +328,7 @@ namespace SOLTENOR.Plugin.GartaRen.Droid
             JalmeTix.Imaging.ImageBasics.ROI roi = new JalmeTix.Imaging.ImageBasics.ROI(0,0,_width,_height);
 
             var nimage = new JalmeTix.Imaging.Android.EvrimexImage(data,roi,_width,_height);          
-            var requestCount = _captureRequestCount;
             _captureImageCallback( nimage);
-            if (requestCount == _captureRequestCount)
-                _camera.SetPreviewCallback(null);
         }
 
         /// <summary>
@@ -383,7 +379,6 @@ namespace SOLTENOR.Plugin.GartaRen.Droid
         private Android.App.AlertDialog.Builder _alert;
 
         private Action<EvrimexImage> _captureImageCallback;
-        private int _captureRequestCount;
 
         private ImageCaptureViewModel _viewModel;
         
