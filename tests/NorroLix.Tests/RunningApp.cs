@@ -2,9 +2,8 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using ActivityHost = Android.App.ActivityHost;
@@ -20,9 +19,10 @@ using Xunit;
 namespace NorroLix.Tests
 {
     /// <summary>
-    /// The program as the README starts it, once per test run: the server stand-in on a free port, and
-    /// the app launched from its launcher activity on a main thread of its own, shown on the text
-    /// screen. Tests type the text screen's commands and read the page it prints after each.
+    /// The program as the README starts it, once per test run: the server stand-in on the port that
+    /// the app's API-Base setting names (so one started from the README is stopped first), and the app
+    /// launched from its launcher activity on a main thread of its own, shown on the text screen. Tests
+    /// type the text screen's commands and read the page it prints after each.
     /// </summary>
     public static class RunningApp
     {
@@ -119,10 +119,21 @@ namespace NorroLix.Tests
             Directory.CreateDirectory(data);
             Environment.SetEnvironmentVariable("NORROLIX_DATA", data);
 
-            var port = FreePort();
-            var server = NorroLix.Server.Program.Create(new[] { "--port", port.ToString(), "--processing-seconds", "1" });
-            server.StartAsync().Wait();
-            var session = new Session { ServerUrl = "http://127.0.0.1:" + port + "/" };
+            // The app calls its server from its first start on (the checks on entering the foreground).
+            string xaml;
+            using (var reader = new StreamReader(typeof(NorroLix.Core.FormsApp).Assembly.GetManifestResourceStream("NorroLix.Core.src.NorroLix.Core.FormsApp.xaml")))
+                xaml = reader.ReadToEnd();
+            var apiBase = new Uri(Regex.Match(xaml, "x:Key=\"API-Base\">([^<]+)<").Groups[1].Value);
+            var server = NorroLix.Server.Program.Create(new[] { "--port", apiBase.Port.ToString(), "--processing-seconds", "1" });
+            try
+            {
+                server.StartAsync().Wait();
+            }
+            catch (AggregateException e) when (e.InnerException is IOException)
+            {
+                throw new InvalidOperationException("Port " + apiBase.Port + " of the app's API-Base is in use: stop the server started from the README first.", e);
+            }
+            var session = new Session { ServerUrl = apiBase.ToString() };
 
             var thread = new Thread(() =>
             {
@@ -135,25 +146,7 @@ namespace NorroLix.Tests
             thread.IsBackground = true;
             thread.Start();
             SpinWait.SpinUntil(() => session.Output.Pages > 0, TimeSpan.FromSeconds(60));
-            // The app's settings point at this run's server, as they point at the started one.
-            var pointed = new TaskCompletionSource<bool>();
-            Device.BeginInvokeOnMainThread(() =>
-            {
-                Application.Current.Resources["API-Base"] = session.ServerUrl;
-                Application.Current.Resources["Hub-Base"] = session.ServerUrl + "hub/";
-                pointed.SetResult(true);
-            });
-            pointed.Task.Wait();
             return session;
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         private class Session
