@@ -23,6 +23,8 @@ namespace NorroLix.Tests
             var pages = RunningApp.OnMainThread(() =>
             {
                 var helpers = new SOLTENORBasePresentationHelpers();
+                // The questionnaire is reached only after the countdown page has stored its start; one long past starts no timer.
+                Soltenor.ResolveFirst<IKeyStore>().SetKey("NORROLIX_TIMER_TIME_STARTED_KEY", DateTime.Now.ToUniversalTime().AddHours(-1).ToString());
                 var app = SynchronizationContext.Current;
                 var built = new List<Page>();
                 foreach (var (pageType, viewModelType) in PagesWithViewModels())
