@@ -213,7 +213,7 @@ namespace JalmeTix.Imaging.Android
         }
         
         /// <summary>
-        /// Does nothing until a previous gray frame exists. Otherwise it estimates the inter-frame
+        /// Does nothing until a previous gray frame with corners exists. Otherwise it estimates the inter-frame
         /// homography from FAST corners tracked with pyramidal LK and left-multiplies it onto
         /// currentHomography.
         /// </summary>
@@ -224,8 +224,15 @@ namespace JalmeTix.Imaging.Android
                 _stopwatch.Start();
                 List<MKeyPoint> keypoints = _featDetector.Detect(_lastGray).ToList();
                 int numKeypoints = keypoints.Count;
-                // Uses at most _maxSizeFeatures points, keeping the strongest responses. With zero
-                // keypoints the point array is empty, and the inlier ratio below divides by zero.
+                // With no keypoints (a textureless frame) there is nothing to track, and homography
+                // estimation throws on empty point arrays, so the homography is left unchanged.
+                if (numKeypoints == 0)
+                {
+                    _stopwatch.Reset();
+                    return;
+                }
+
+                // Uses at most _maxSizeFeatures points, keeping the strongest responses.
                 if( numKeypoints < _maxSizeFeatures )
                 {
                     _sizeFeatures = numKeypoints;
@@ -503,9 +510,8 @@ namespace JalmeTix.Imaging.Android
                 {
                     for (var j = 0; j < OptimalH.ColumnDimension; j++)
                     {
-                        // Uses the current culture's number format, while ReadHomographyFile
-                        // parses with the invariant culture.
-                        homographyFile.Write(OptimalH[i, j] + " ");
+                        // Written with the invariant culture, as ReadHomographyFile parses it.
+                        homographyFile.Write(OptimalH[i, j].ToString(System.Globalization.CultureInfo.InvariantCulture) + " ");
                     }
                 }
                 homographyFile.WriteLine();
