@@ -16,14 +16,14 @@ namespace SOLTENOR.Plugin.BaseUI.MasterDetail
     public class AppStartupService : SOLTENORBaseAppStartupService
     {
         private IResourceProxy Resources => Soltenor.ResolveFirst<IResourceProxy>();
-        public override void Start(object hint)
+        public override async void Start(object hint)
         {
             ShowViewModel<MenuViewModel>();
             base.Start(hint);
 
-            // Not awaited, so Start returns before the checks end, and exceptions thrown inside
-            // are not seen by the caller.
-            StartUpProcess();
+            // Start returns to its caller at the checks' first wait; an exception thrown inside
+            // is raised on the UI thread instead of being lost.
+            await StartUpProcess();
         }
 
         private async Task StartUpProcess()
