@@ -147,9 +147,9 @@ namespace SOLTENOR.Plugin.GartaRen
 		private readonly TimeSpan _tick = TimeSpan.FromMilliseconds(200);
 
         /// <summary>
-        /// Subscribes to app background and foreground messages before parsing, so these
-        /// subscriptions exist even when the stored end time is invalid and the countdown never
-        /// starts.
+        /// Subscribes to app background and foreground messages before parsing; when the stored
+        /// end time is invalid the countdown never starts and they are released again, since the
+        /// foreground handler would end a countdown that never ran (its end time stays the default).
         /// </summary>
         private void StartTimer()
         {
@@ -177,6 +177,8 @@ namespace SOLTENOR.Plugin.GartaRen
             else
             {
                 Logger.LogAndPrint(LogLevel.Info, "ERROR: Keystore value " + ScanWindowOfOpportunityTimerEndKey + " does not contain a valid DateTime");
+                Messenger.Unsubscribe<SOLTENORApplicationBackgroundMessage>(_onBackgrounded);
+                Messenger.Unsubscribe<SOLTENORApplicationForegroundMessage>(_onForegrounded);
             }
         }
 
