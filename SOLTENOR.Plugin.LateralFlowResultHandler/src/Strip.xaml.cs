@@ -165,6 +165,8 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
 
             var forwardButton = new Button { AutomationId = "StripDetailPage-Button-ForwardButton", BackgroundColor = Color.Transparent, BorderColor = Color.Transparent };
             var backButton = new Button { AutomationId = "StripDetailPage-Button-BackButton", BackgroundColor = Color.Transparent, BorderColor = Color.Transparent };
+            forwardButton.Clicked += ForwardButton_Clicked;
+            backButton.Clicked += BackButton_Clicked;
 
             layout.Children.Add(nextArrowImage, Constraint.Constant(50), Constraint.Constant(50));
             // The arrow is a square 10% of the page height, placed 45% of the way down. On an
@@ -187,16 +189,22 @@ namespace SOLTENOR.Plugin.LateralFlowResultHandler
 
         private void BackButton_Clicked(object sender, EventArgs e)
         {
-            // The current page must not be the first one, or pos - 1 is not a valid index.
+            // On the first page there is no page before it, and the tap does nothing.
             var pos = Carousel.Children.IndexOf(Carousel.CurrentPage);
-            Carousel.CurrentPage = Carousel.Children[pos - 1];
+            if (pos > 0)
+            {
+                Carousel.CurrentPage = Carousel.Children[pos - 1];
+            }
         }
 
         private void ForwardButton_Clicked(object sender, EventArgs e)
         {
-            // The current page must not be the last one, or pos + 1 is not a valid index.
+            // On the last page there is no page after it, and the tap does nothing.
             var pos = Carousel.Children.IndexOf(Carousel.CurrentPage);
-            Carousel.CurrentPage = Carousel.Children[pos + 1];
+            if (pos < Carousel.Children.Count - 1)
+            {
+                Carousel.CurrentPage = Carousel.Children[pos + 1];
+            }
         }
 
 

@@ -4,9 +4,12 @@ using System.Globalization;
 using System.Linq;
 using System.Threading;
 using MvvmCross.Core.ViewModels;
+using Newtonsoft.Json;
+using SOLTENOR.Plugin.LateralFlowResultHandler;
 using SOLTENOR.Plugin.Internationalisation;
 using SOLTENOR.PluginFramework;
 using SOLTENOR.PluginFramework.BaseContracts;
+using SOLTENOR.PluginFramework.LateralFlowContracts;
 using Xamarin.Forms;
 using Xunit;
 
@@ -62,6 +65,30 @@ namespace NorroLix.Tests
             GC.Collect();
             lock (failures)
                 Assert.True(failures.Count + missing.Count == 0, string.Join("\n", failures.Concat(missing)));
+        }
+
+        [Fact]
+        public void TheStripPagesTapStripsStepThroughTheStripsAndStopAtTheEnds()
+        {
+            var shown = RunningApp.OnMainThread(() =>
+            {
+                // As the result page's strip button opens it: the result as JSON, then the page with its view model.
+                var strip = new LateralFlowTestStrip { CLine = new LateralFlowCLine(), TLines = new List<LateralFlowTLine>() };
+                var viewModel = new StripDetailViewModel();
+                viewModel.Init(JsonConvert.SerializeObject(new ApplicationResultModel { TestStrips = new List<LateralFlowTestStrip> { strip, strip } }));
+                var page = new StripDetailPage { BindingContext = viewModel };
+                page.SendAppearing();
+                var steps = new List<int>();
+                foreach (var side in new[] { "Back", "Forward", "Forward", "Back" })
+                {
+                    ((RelativeLayout)((ContentPage)page.CurrentPage).Content).Children.OfType<Button>()
+                        .Single(b => b.AutomationId == "StripDetailPage-Button-" + side + "Button").SendClicked();
+                    steps.Add(page.Children.IndexOf(page.CurrentPage));
+                }
+                return steps;
+            });
+
+            Assert.Equal(new[] { 0, 1, 1, 0 }, shown);
         }
 
         [Fact]
