@@ -213,9 +213,9 @@ namespace JalmeTix.Imaging.Android
         }
         
         /// <summary>
-        /// Does nothing until a previous gray frame with corners exists. Otherwise it estimates the inter-frame
-        /// homography from FAST corners tracked with pyramidal LK and left-multiplies it onto
-        /// currentHomography.
+        /// Does nothing until a previous gray frame with corners exists. Otherwise it estimates the
+        /// inter-frame homography from FAST corners tracked with pyramidal LK and left-multiplies it
+        /// onto currentHomography.
         /// </summary>
         protected override void Track(ref Matrix currentHomography)
         {
